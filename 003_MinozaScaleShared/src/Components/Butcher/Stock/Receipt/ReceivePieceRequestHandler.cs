@@ -1,0 +1,79 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using MediatR;
+using Microsoft.EntityFrameworkCore;
+using Slagerij.Core.Data;
+using Slagerij.Core.Data.Models;
+using Minoza.Scale.Shared.Infrastructure;
+
+namespace Minoza.Scale.Shared.Components.Butcher.Stock.Receipt;
+
+public class ReceivePieceRequestHandler : IRequestHandler<ReceivePieceRequest, Voorraad>
+{
+    private readonly IDbConnectionFactory _dbConnectionFactory;
+
+    public ReceivePieceRequestHandler(IDbConnectionFactory dbConnectionFactory)
+    {
+        _dbConnectionFactory = dbConnectionFactory;
+    }
+
+    public async Task<Voorraad> Handle(ReceivePieceRequest request, CancellationToken cancellationToken)
+    {
+        if (request.WeightKg <= 0m)
+        {
+            throw new ArgumentOutOfRangeException("WeightKg", "Nothing on the scale");
+        }
+        using (MySqlContext con = _dbConnectionFactory.CreateButcherConnection())
+        {
+            LeveringRegel line = await con.LeveringRegels.Include((LeveringRegel i) => i.Levering).Include((LeveringRegel i) => i.Batch)
+                .ThenInclude((Batch i) => i.Ras)
+                .Include((LeveringRegel i) => i.Batch)
+                .ThenInclude((Batch i) => i.Leveracier)
+                .SingleAsync((LeveringRegel i) => i.Id == request.LineId, cancellationToken);
+            if (line.Batch == null)
+            {
+                throw new InvalidOperationException("Deze regel heeft nog geen batch. Vul eerst de batchgegevens in.");
+            }
+            Product product = await con.Product.SingleAsync((Product i) => i.Id == request.ProductId, cancellationToken);
+            if (line.ProductId != product.Id)
+            {
+                line.ProductId = product.Id;
+                if (line.Levering.LeverancierId.HasValue)
+                {
+                    int supplierId = line.Levering.LeverancierId.Value;
+                    if (!string.IsNullOrEmpty(line.LeverancierPlu))
+                    {
+                        LeverancierArtikel entity = await con.LeverancierArtikelen.FirstOrDefaultAsync((LeverancierArtikel i) => i.LeverancierId == supplierId && i.LeverancierPlu == line.LeverancierPlu, cancellationToken);
+                        if (entity == null)
+                        {
+                            con.LeverancierArtikelen.Add(new LeverancierArtikel
+                            {
+                                LeverancierId = supplierId,
+                                LeverancierPlu = line.LeverancierPlu,
+                                ProductId = product.Id
+                            });
+                        }
+                        else
+                        {
+                            entity.ProductId = product.Id;
+                        }
+                    }
+                }
+            }
+            Voorraad piece = new Voorraad
+            {
+                Batch = line.Batch,
+                Product = product,
+                Gewicht = request.WeightKg,
+                Status = VoorraadStatus.InStock,
+                MutatieTijd = DateTime.Now,
+                LeveringRegelId = line.Id,
+                Tht = PieceShelfLife.For(product, Array.Empty<Voorraad>())
+            };
+            con.Voorrraad.Add(piece);
+            await con.SaveChangesAsync(cancellationToken);
+            return piece;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Blazored.Modal;
+using Blazored.Modal.Services;
+using Minoza.Scale.Shared.Handlers;
+using MediatR;
+using Microsoft.AspNetCore.Components;
+
+namespace Minoza.Scale.Shared.Components.Shared;
+
+public partial class ScaleLoader
+{
+
+}

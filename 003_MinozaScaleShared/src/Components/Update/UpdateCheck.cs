@@ -1,0 +1,57 @@
+/*
+ * Two MediatR requests backed by Velopack's UpdateManager: one asks the update feed for a newer
+ * release, the other reports the installed version. Both handlers choose the feed by process
+ * bitness, with a separate feed for 64-bit processes, so the two choices must stay in step.
+ */
+using MediatR;
+using Velopack;
+
+namespace Minoza.Scale.Shared.Components.Update;
+
+public record CheckForUpdates : IRequest<UpdateInfo>;
+public record GetCurrentVersion : IRequest<string>;
+
+public class CheckForUpdatesHandler : IRequestHandler<CheckForUpdates, UpdateInfo>
+{
+    public async Task<UpdateInfo?> Handle(CheckForUpdates request, CancellationToken cancellationToken)
+    {
+        var repository = "https://updates.example/scale/";
+        if (Environment.Is64BitProcess)
+        {
+            repository = "https://updates.example/scale_x64/";
+        }
+        // Checks against the feed chosen above; a null result means no newer release is available.
+        var mgr = new UpdateManager(repository);
+        var updateInfo = await mgr.CheckForUpdatesAsync();
+        
+        if (updateInfo is null) return null;
+    
+        return updateInfo;
+    
+    }
+}
+
+public class GetCurrentVersionHandler : IRequestHandler<GetCurrentVersion, string>
+{
+    public async Task<string> Handle(GetCurrentVersion request, CancellationToken cancellationToken)
+    {
+        var repository = "https://updates.example/scale/";
+        if (Environment.Is64BitProcess)
+        {
+            repository = "https://updates.example/scale_x64/";
+        }
+
+        try
+        {
+            var mgr = new UpdateManager(repository);
+            // A null CurrentVersion gives "Ontwikkelversie", and any exception while creating the
+            // manager or reading the version gives "Onbekend".
+            return mgr.CurrentVersion?.ToString() ?? "Ontwikkelversie";
+        }
+        catch (Exception ex)
+        {
+            return "Onbekend";
+        }
+    
+    }
+}

@@ -1,0 +1,4 @@
+namespace Minoza.Scale.Shared.Hardware.Board
+{
+    public record DisplayState(int BrightnessPercent, bool BacklightOn);
+}

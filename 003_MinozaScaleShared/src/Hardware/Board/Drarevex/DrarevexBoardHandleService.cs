@@ -1,0 +1,44 @@
+using System.Runtime;
+using System.Diagnostics.CodeAnalysis;
+using static Minoza.Scale.Shared.Hardware.Board.Drarevex.KEApiCS;
+
+namespace Minoza.Scale.Shared.Hardware.Board.Drarevex
+{
+    /// <summary>
+    /// Drarevex board handle wrapper class
+    /// </summary>
+    public class DrarevexBoardHandleService
+    {
+        public bool InitializeBoard()
+        {
+            return (KEApiLibInitialize() == 0);
+        }
+
+        public Keapi_Board_Info GetBoardInfo()
+        {
+            KEApiGetBoardInfo(out var boardInfo);
+            return boardInfo;
+        }
+
+        public int GetBootCount()
+        {
+            int BootCountValue = 0;
+            KEApiGetBootCounter(out BootCountValue);
+
+            return BootCountValue;
+        }
+
+        public int GetBacklightValue()
+        {
+            int BacklightValue = 0;
+            KEApiGetBacklightValue(1, out BacklightValue);
+
+            return BacklightValue;
+        }
+
+        public bool SetBacklightValue(int backlightValue)
+        {
+            return (KEApiSetBacklightValue(1, backlightValue) == 0);
+        }
+    }
+}

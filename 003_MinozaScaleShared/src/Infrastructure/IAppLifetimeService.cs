@@ -1,0 +1,7 @@
+namespace Minoza.Scale.Shared.Infrastructure
+{
+    public interface IAppLifetimeService
+    {
+        void Exit();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Minoza.Scale.Shared;
+
+public class LoadcellSimulatorOptions
+{
+    public bool Enabled { get; set; }
+}

@@ -1,0 +1,18 @@
+/*
+ * The latest scale reading, shared by reference; Weight is 1 and NettWeight 1000 until the first
+ * parsed reply.
+ */
+namespace Minoza.Scale.Shared;
+
+public class WeightData
+{
+    public decimal Weight { get; set; } = 1;
+
+    public decimal NettWeight { get; set; } = 1000;
+
+    public decimal Tarra { get; set; }
+
+    public string? WeightString { get; set; }
+
+    public LoadcellStatus LoadcellStatus { get; set; }
+}

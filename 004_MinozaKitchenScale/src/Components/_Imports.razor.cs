@@ -1,0 +1,8 @@
+namespace Minoza.Kitchen.Scale.Components;
+
+public class _Imports
+{
+    protected void Execute()
+    {
+    }
+}

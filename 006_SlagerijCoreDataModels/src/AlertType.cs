@@ -1,0 +1,11 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum AlertType
+    {
+        Invoice,
+        Mail,
+        Payment,
+        Animal,
+        Other
+    }
+}

@@ -1,0 +1,10 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum Application
+    {
+        Portal,
+        Order,
+        API,
+        All
+    }
+}

@@ -1,0 +1,11 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum BackgroundTaskRowState
+    {
+        Success,
+        Info,
+        Error,
+        Warn
+    }
+
+}

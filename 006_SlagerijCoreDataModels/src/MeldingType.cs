@@ -1,0 +1,10 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum MeldingType
+    {
+        Success,
+        Information,
+        Warning,
+        Error
+    }
+}

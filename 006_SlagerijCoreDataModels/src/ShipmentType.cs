@@ -1,0 +1,8 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum ShipmentType
+    {
+        PostNL,
+        MyParcel
+    }
+}

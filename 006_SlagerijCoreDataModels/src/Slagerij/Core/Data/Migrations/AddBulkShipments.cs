@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+
+namespace Slagerij.Core.Data.Migrations
+{
+    public partial class AddBulkShipments : Microsoft.EntityFrameworkCore.Migrations.Migration
+    {
+        public AddBulkShipments()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum TaskStatus
+    {
+        InProgress,
+        Done,
+        Failed,
+        Canceled
+    }
+}

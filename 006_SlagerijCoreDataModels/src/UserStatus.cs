@@ -1,0 +1,9 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum UserStatus
+    {
+        New,
+        Active,
+        Inactive
+    }
+}

@@ -1,0 +1,12 @@
+namespace Slagerij.Core.Data.Models
+{
+    public enum VoorraadStatus
+    {
+        InVoorraad,
+        Overschreven,
+        Verwerkt,
+        InToonbank,
+        Verkocht,
+        Afval
+    }
+}

@@ -1,0 +1,2 @@
+namespace Minoza.Scale.Core.RemoteSessions;
+public enum RemoteSessionRole { Viewer, Device }
