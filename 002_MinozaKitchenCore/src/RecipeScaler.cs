@@ -68,4 +68,7 @@ public enum WeighProgress
     TooLittle,
     OnTarget,
     TooMuch,
+
+    /// <summary>Same as <see cref="TooMuch"/>.</summary>
+    Over = TooMuch,
 }

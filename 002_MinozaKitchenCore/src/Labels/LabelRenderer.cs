@@ -1,4 +1,3 @@
-using Minoza.Kitchen.Core.Products;
 using QRCoder;
 using SixLabors.Fonts;
 using SixLabors.ImageSharp;
@@ -170,11 +169,11 @@ public partial class LabelRenderer
 
     private float DrawAllergens(IImageProcessingContext ctx, Layout l, LabelContent content, float y, float width)
     {
-        var line = content.Allergens == Allergen.None
+        var line = content.Allergens == Allergens.None
             ? "Allergenen: geen"
             : "Allergenen: " + AllergenInfo.ToDutchList(content.Allergens, ", ").ToUpperInvariant();
         y = DrawText(ctx, line, Font(l.AllergenFont, FontStyle.Bold), Margin, y, width) + 2;
-        if (content.MayContain != Allergen.None)
+        if (content.MayContain != Allergens.None)
         {
             var other = "Kan sporen bevatten van: " + AllergenInfo.ToDutchList(content.MayContain, ", ").ToLowerInvariant();
             y = DrawText(ctx, other, Font(l.MayContainFont, FontStyle.Regular), Margin, y, width) + 2;

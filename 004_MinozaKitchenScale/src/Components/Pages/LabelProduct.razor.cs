@@ -54,7 +54,7 @@ public partial class LabelProduct : LiveComponent
             return;
         }
 
-        var preferred = SourceBatchId is null ? StorageType.Refrigerated : StorageType.Frozen;
+        var preferred = SourceBatchId is null ? StorageType.Refrigerated : StorageType.Thawed;
         _shelfLife = _product.ShelfLives.FirstOrDefault(s => s.Storage == preferred)
                      ?? _product.ShelfLives.FirstOrDefault(s => s.Storage == StorageType.Refrigerated)
                      ?? _product.ShelfLives.FirstOrDefault(s => s.Storage != StorageType.Frozen)

@@ -1,0 +1,21 @@
+namespace Minoza.Kitchen.Core;
+
+/// <summary>
+/// How a batch is kept. The value order is the sort order on screen and
+/// the number the server carries.
+/// </summary>
+public enum StorageType
+{
+    Chilled,
+    Frozen,
+    Ambient,
+    Thawed,
+    HotHolding,
+
+    /// <summary>Same as <see cref="Chilled"/>.</summary>
+    Refrigerated = Chilled,
+    /// <summary>Same as <see cref="Chilled"/>.</summary>
+    Cooled = Chilled,
+    /// <summary>Same as <see cref="Frozen"/>.</summary>
+    Vriezer = Frozen,
+}
