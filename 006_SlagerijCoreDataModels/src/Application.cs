@@ -1,4 +1,4 @@
-namespace Slagerij.Core.Data.Models
+namespace Slagerij.Core.Data.Models.Enums
 {
     public enum Application
     {

@@ -25,5 +25,11 @@ namespace Slagerij.Core.Data.Models
 
         [ForeignKey("LeveringRegelId")]
         public virtual LeveringRegel LeveringRegel { get; set; }
+
+        public static class StatusVoorraadValues
+        {
+            public const VoorraadStatus Available = VoorraadStatus.InVoorraad;
+            public const VoorraadStatus PartiallyFilled = VoorraadStatus.InToonbank;
+        }
     }
 }

@@ -35,8 +35,9 @@ public class LabelService
 #pragma warning disable CA1031 // Do not catch general exception types
             try
             {
-                SystemFonts.TryGet(labelItem.Font, out var family);
-                var font = family.CreateFont(labelItem.FontSize, labelItem.FontStyle);
+                if (!SystemFonts.TryGet(labelItem.Font ?? string.Empty, out var family))
+                    family = FallbackFontFamily();
+                var font = family.CreateFont(labelItem.FontSize, (FontStyle)labelItem.FontStyle);
 
                 int openSourceRotation = ((labelItem.Rotation % 360) + 360) % 360;
                 int diameter = 2 * Math.Max(label.Width, label.Height);
@@ -66,21 +67,25 @@ public class LabelService
                         break;
 
                     case ItemType.Code11:
-                        GenerateBarcode(surface, BarcodeFormat.EAN_13, labelItem, font);
+                        GenerateBarcode(surface, BarcodeFormat.EAN_13, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
+                        break;
+
+                    case ItemType.Code128Barcode:
+                        GenerateBarcode(surface, BarcodeFormat.CODE_128, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
                         break;
 
                     case ItemType.QrCode:
-                        GenerateBarcode(surface, BarcodeFormat.CODABAR, labelItem, font);
+                        GenerateBarcode(surface, BarcodeFormat.CODABAR, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
                         break;
 
                     case ItemType.Code2d:
-                        var writer = new BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
+                        var writer = new ZXing.ImageSharp.BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
                         {
                             Format = BarcodeFormat.QR_CODE,
                             Options = { Margin = 0, Height = labelItem.Height, Width = labelItem.Width }
                         };
                         var qrImg = writer.Write(labelItem.Content!);
-                        surface.Mutate(x => x.DrawImage(qrImg, new Point(labelItem.Left, labelItem.Top), new GraphicsOptions()));
+                        surface.Mutate(x => x.DrawImage(qrImg, new Point(cl(labelItem.Left), cm(labelItem.Top)), new GraphicsOptions()));
                         break;
 
                     case ItemType.Text:
@@ -116,7 +121,7 @@ public class LabelService
                     layer.Mutate(x => x.Transform(
                         new Rectangle(0, 0, layer.Width, layer.Height),
                         rotationMatrix,
-                        image.Size,
+                        image.Size(),
                         KnownResamplers.NearestNeighbor));
 
                     image.Mutate(x => x.DrawImage(layer, new Point(0, 0), 1f));
@@ -139,14 +144,15 @@ public class LabelService
         Image<Rgba32> canvas,
         BarcodeFormat format,
         LabelItem labelItem,
-        Font font)
+        Font font,
+        Point origin)
     {
         var textJustified = TextMeasurer.MeasureSize(labelItem.Content!, new TextOptions(font));
         int barcodeHeight = Math.Max(
             1,
             labelItem.Height - (int)Math.Ceiling(textJustified.Height) - 2);
 
-        var barcodeWriter = new BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
+        var barcodeWriter = new ZXing.ImageSharp.BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
         {
             Format = format,
             Options = new EncodingOptions
@@ -160,15 +166,30 @@ public class LabelService
 
         var barcodeImg = barcodeWriter.Write(labelItem.Content!);
 
-        canvas.Mutate(x => x.DrawImage(barcodeImg, new SixLabors.ImageSharp.Point(labelItem.Left, labelItem.Top), new GraphicsOptions()));
+        canvas.Mutate(x => x.DrawImage(barcodeImg, origin, new GraphicsOptions()));
 
         var textOptions = new RichTextOptions(font)
         {
-            Origin = new SixLabors.ImageSharp.PointF(labelItem.Left + (barcodeImg.Width / 2f), labelItem.Top + barcodeHeight + 2),
+            Origin = new SixLabors.ImageSharp.PointF(origin.X + (barcodeImg.Width / 2f), origin.Y + barcodeHeight + 2),
             HorizontalAlignment = HorizontalAlignment.Center
         };
 
         canvas.Mutate(x => x.DrawText(textOptions, labelItem.Content!, Color.Black));
+    }
+
+    /// <summary>
+    /// The font for a template font that is not installed here (e.g. Arial on Linux): the first installed of a few
+    /// common sans fonts, else any installed font.
+    /// </summary>
+    private static FontFamily FallbackFontFamily()
+    {
+        foreach (var name in new[] { "Arial", "Liberation Sans", "DejaVu Sans", "Segoe UI", "Helvetica" })
+        {
+            if (SystemFonts.TryGet(name, out var family))
+                return family;
+        }
+
+        return SystemFonts.Families.First();
     }
 
     /// <summary>

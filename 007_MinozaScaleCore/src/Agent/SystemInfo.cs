@@ -43,7 +43,7 @@ public static class SystemInfo
         try
         {
             using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            socket.Connect("1.1.1.1", 80);
+            socket.Connect(Environment.GetEnvironmentVariable("MINOZA_ROUTE_PROBE_HOST") ?? "1.1.1.1", 80);
             if (socket.LocalEndPoint is IPEndPoint ep)
                 selectedIp = ep.Address;
         }

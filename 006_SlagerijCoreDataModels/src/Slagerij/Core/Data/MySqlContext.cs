@@ -12,6 +12,11 @@ namespace Slagerij.Core.Data
         private readonly string _connectionString = "server=db-mysql.example;port=25060;database=minoza;user=<user>;password=<password>;characterset=utf8;Allow User Variables=true;";
         private readonly bool _disableMultipleConnections = true;
 
+        public MySqlContext(string connectionString)
+            : this(connectionString, true)
+        {
+        }
+
         public MySqlContext(string connectionString, bool disableMultipleConnections)
         {
             _connectionString = connectionString;
@@ -26,7 +31,7 @@ namespace Slagerij.Core.Data
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
 
-            if (_disableMultipleConnections)
+            if (_disableMultipleConnections && !optionsBuilder.IsConfigured)
             {
                 optionsBuilder.UseMySql(_connectionString, new MySqlServerVersion(new Version(8, 0, 25)), mysqlOptions =>
                 {
@@ -34,6 +39,30 @@ namespace Slagerij.Core.Data
                 })
                 .EnableSensitiveDataLogging(false);
             }
+        }
+
+        protected override void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<BatchBoer>().HasKey(i => new { i.BatchId, i.BoerId });
+            modelBuilder.Entity<ProductEenheid>().HasKey(i => new { i.ProductId, i.EenheidId });
+            modelBuilder.Entity<ProductGroepProduct>().HasKey(i => new { i.ProductId, i.ProductgroepId });
+            modelBuilder.Entity<ProductRelation>().HasKey(i => new { i.ParentProductId, i.ChildProductId });
+
+            // ProducsAsChild: the relations whose children this product makes; ProductAsParent: those of its parents
+            modelBuilder.Entity<ProductRelation>()
+                .HasOne(i => i.ParentProduct)
+                .WithMany(i => i.ProducsAsChild)
+                .HasForeignKey(i => i.ParentProductId);
+            modelBuilder.Entity<ProductRelation>()
+                .HasOne(i => i.ChildProduct)
+                .WithMany(i => i.ProductAsParent)
+                .HasForeignKey(i => i.ChildProductId);
+
+            modelBuilder.Entity<Alert>().Property(i => i.Data).HasJsonConversion();
+            modelBuilder.Entity<BackgroundTaskItem>().Property(i => i.Data).HasJsonConversion();
+            modelBuilder.Entity<Product>().Property(i => i.MetaData).HasJsonConversion();
+
+            modelBuilder.Seed();
         }
 
         // Create table in db per Prop
