@@ -116,7 +116,7 @@ public static class SessionLauncher
 
             // Over UAC the user's token only runs filtered programs without the scale app's manifest
             // requirements; swap to the unfiltered half of the split token when there is one.
-            if (GetTokenInformation(session, TokenElevationType, out var elevationType, sizeof(int), out _)
+            if (GetTokenInformation(session, TokenElevationType, out int elevationType, sizeof(int), out _)
                 && elevationType == TokenElevationTypeLimited
                 && GetTokenInformation(session, TokenLinkedToken, out linkedSession, nint.Size, out _))
             {
