@@ -7,6 +7,7 @@
  * StopWeight disposes both timers before closing the port and uninitializing JIDA.
  */
 using Microsoft.Extensions.Logging;
+using Minoza.Scale.Hardware.Board;
 using System.Globalization;
 using System.IO.Ports;
 using System.Text.RegularExpressions;
@@ -14,7 +15,7 @@ using System.Text.RegularExpressions;
 namespace Minoza.Scale.Hardware.Loadcell;
 
 /// <summary>
-/// Weight service for ScaleType.UC_CDDT_M and ScaleType.UC_CDDT_S.
+/// Weight service for ScaleType.UcHttM, ScaleType.UcCddtM and ScaleType.UC_CDDT_S.
 ///
 /// Talks to the loadcell over a serial port and keeps the JIDA
 /// board communication open.
@@ -227,8 +228,8 @@ public class UcWeightService : WeightService
             if (matches.Count == 3)
             {
                 // matches[1] is the weight, matches[2] the tarra weight
-                var divider = _options.ScaleType == ScaleType.UC_CDDT_M ? 100 : 1000;
-                var nettDivider = _options.ScaleType == ScaleType.UC_CDDT_M ? 10 : 1;
+                var divider = _options.ScaleType == ScaleType.UcCddtM ? 100 : 1000;
+                var nettDivider = _options.ScaleType == ScaleType.UcCddtM ? 10 : 1;
 
                 // nl-NL uses the comma as decimal sign and the dot as group separator, so a dot
                 // matched by WeightRegex does not act as a decimal point; a failed parse leaves 0.

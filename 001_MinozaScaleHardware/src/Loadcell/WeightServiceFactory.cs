@@ -1,7 +1,7 @@
 /*
  * Picks the weight service from the options: the simulator whenever UseSimulator is set, whatever
- * the scale type, otherwise the service for ScaleType. Each service comes from the container, so
- * its lifetime follows its registration there.
+ * the scale type, otherwise the service for ScaleType; Test and DRAREVEX_SIM have no loadcell and get
+ * the simulator too. Each service comes from the container, so its lifetime follows its registration there.
  */
 using Microsoft.Extensions.DependencyInjection;
 
@@ -26,8 +26,9 @@ public class WeightServiceFactory
         // An unknown scale type throws NotSupportedException; there is no fallback service.
         return _options.ScaleType switch
         {
-            ScaleType.DRAREVEX_FA_300 => _serviceProvider.GetRequiredService<DrarevexWeightService>(),
-            ScaleType.UC_CDDT_S or ScaleType.UC_CDDT_M => _serviceProvider.GetRequiredService<UcWeightService>(),
+            ScaleType.Test or ScaleType.DRAREVEX_SIM => _serviceProvider.GetRequiredService<SimulatorWeightService>(),
+            ScaleType.Drarevex or ScaleType.DrarevexMax or ScaleType.DRAREVEX_FA_300 => _serviceProvider.GetRequiredService<DrarevexWeightService>(),
+            ScaleType.UcHttM or ScaleType.UC_CDDT_S or ScaleType.UcCddtM => _serviceProvider.GetRequiredService<UcWeightService>(),
             _ => throw new NotSupportedException($"No weight service for scale type {_options.ScaleType}"),
         };
     }

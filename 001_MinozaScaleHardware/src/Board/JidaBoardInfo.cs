@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Minoza.Scale.Shared.Hardware.Board
+namespace Minoza.Scale.Hardware.Board
 {
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    struct JidaBoardInfo
+    public struct JidaBoardInfo
     {
         public int Size;
         public int Flags;

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace Minoza.Scale.Shared.Hardware.Board.Drarevex
+namespace Minoza.Scale.Hardware.Board
 {
     public class KEApiCS
     {

@@ -1,4 +1,4 @@
-namespace Minoza.Scale.Shared
+namespace Minoza.Scale.Hardware.Printer
 {
     public enum PrinterSettingType
     {
@@ -6,6 +6,7 @@ namespace Minoza.Scale.Shared
         RewindMotor,
         TakeupMotor,
         TakeawaySensor,
+        DisplaySensor = TakeawaySensor,
         Gap,
         Offset,
         Contrast,

@@ -1,0 +1,10 @@
+using SixLabors.ImageSharp;
+
+namespace Minoza.Scale.Hardware.Printer;
+
+public interface ILabelPrinter
+{
+    PrinterStatus Print(Image label);
+    PrinterStatus Feed();
+    PrinterStatus Calibrate();
+}
