@@ -6,7 +6,7 @@ namespace Minoza.Kitchen.Scale;
 /// Zwevend werkblad om de weegschaal-simulator te sturen: op het plateau
 /// zetten, wegnemen, bijschenken, onstabiel of storing.
 /// </summary>
-public class LoadcellSimulatorWindow : Form
+internal class LoadcellSimulatorWindow : Form
 {
     private readonly SimulatorWeightService _simulator;
     private readonly NumericUpDown _weightInput = new();

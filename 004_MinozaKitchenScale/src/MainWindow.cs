@@ -7,7 +7,7 @@ using Microsoft.Web.WebView2.Core;
 
 namespace Minoza.Kitchen.Scale;
 
-public class MainWindow : Form
+internal class MainWindow : Form
 {
     private static readonly Color SplashColor = Color.FromArgb(0xFA, 0xF6, 0xF1);
 

@@ -11,7 +11,7 @@ static class Program
     static void Main()
     {
         VelopackApp.Build()
-            .WithBeforeUninstallFastCallback(_ =>
+            .OnBeforeUninstallFastCallback(_ =>
             {
                 AgentInstaller.Uninstall();
                 StartupShortcut.Remove("Noa. keuken");

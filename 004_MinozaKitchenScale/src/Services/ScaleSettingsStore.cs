@@ -33,6 +33,7 @@ public class AppConfig
             : new AppConfig();
         // Een omgevingsvariabele gaat voor de instelling uit het bestand.
         config.ServerUrl = Environment.GetEnvironmentVariable("NOA_SERVER_URL") ?? config.ServerUrl;
+        config.DataDirectory = Environment.GetEnvironmentVariable("NOA_DATA_DIR") ?? config.DataDirectory;
         return config;
     }
 }

@@ -53,7 +53,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
         __builder.AddAttribute(19, "title", Sync.LastError);
         switch (Sync.State)
         {
-            case SyncState.NotLinked:
+            case SyncState.NotPaired:
                 __builder.AddMarkupContent(21, "<i class=\"fa fa-link-slash\"></i> Niet gekoppeld");
                 break;
             case SyncState.Online:
