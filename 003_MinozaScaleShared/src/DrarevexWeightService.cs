@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 using Minoza.Scale.Data;
 using Microsoft.Extensions.Logging;

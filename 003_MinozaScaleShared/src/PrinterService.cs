@@ -1,7 +1,7 @@
+using Minoza.Scale.Hardware.Printer;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Data;
 using Minoza.Scale.Shared.Infrastructure;
 using Minoza.Scale.Shared.Utils;
 using LibUsbDotNet;
@@ -15,6 +15,7 @@ using System.IO.Ports;
 using System.Text;
 using static Minoza.Scale.Shared.Utils.PrinterUtils;
 using Image = SixLabors.ImageSharp.Image;
+using PrinterStatus = Minoza.Scale.Shared.Utils.PrinterUtils.PrinterStatus;
 
 namespace Minoza.Scale.Shared
 {
@@ -163,8 +164,7 @@ namespace Minoza.Scale.Shared
                         {
                             ColorType = SixLabors.ImageSharp.Formats.Pbm.PbmColorType.BlackAndWhite,
                             ComponentType = SixLabors.ImageSharp.Formats.Pbm.PbmComponentType.Bit,
-                            Encoding = SixLabors.ImageSharp.Formats.Pbm.PbmEncoding.Binary,
-                            SkipMetadata = true
+                            Encoding = SixLabors.ImageSharp.Formats.Pbm.PbmEncoding.Binary
                         });
 
                         var command = PrinterUtils.Split(stream.ToArray()[11..], 4000);

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Printer;
 using Minoza.Scale.Shared.Infrastructure;
 using LibUsbDotNet;
 using LibUsbDotNet.Main;

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 
 namespace Minoza.Scale.Shared;

@@ -7,6 +7,8 @@
  * timeouts, unexpected lines and unlock results are logged only when they change, so the log does
  * not grow with every poll.
  */
+using Minoza.Scale.Hardware.Board;
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Printer;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Infrastructure;
 using LibUsbDotNet;

@@ -2,6 +2,7 @@
  * The latest scale reading, shared by reference; Weight is 1 and NettWeight 1000 until the first
  * parsed reply.
  */
+using Minoza.Scale.Hardware.Loadcell;
 namespace Minoza.Scale.Shared;
 
 public class WeightData

@@ -46,8 +46,18 @@ public class WeightFactory
         {
             ScaleType.Fresh or ScaleType.Fresh2 => CreateFresh(settings),
             ScaleType.UC or ScaleType.UcGeit => CreateUc(settings),
+            // No loadcell chosen yet (the first start's default row) or a model without its own
+            // driver here: the simulator, so the program starts and the type can be chosen.
+            ScaleType.LibScaleService or ScaleType.LibScaleService_64 or ScaleType.Edge => CreateSimulator(settings),
             _ => throw new Exception("No weight service implemented!")
         };
+    }
+
+    private SimulatorWeightService CreateSimulator(DeviceSettings settings)
+    {
+        var service = _serviceProvider.GetRequiredService<SimulatorWeightService>();
+        service.DeviceSettings = settings;
+        return service;
     }
 
     private DrarevexWeightService CreateFresh(DeviceSettings settings)

@@ -5,6 +5,7 @@
  * on a status change, on a weight or tare change at least 100 ms after the last notice, or after
  * one second in any case.
  */
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 using Minoza.Scale.Data;
 

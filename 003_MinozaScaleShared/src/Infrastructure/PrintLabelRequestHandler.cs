@@ -11,6 +11,7 @@ using Minoza.Scale.Data;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats;
 using SQLite;
+using Unit = MediatR.Unit;
 
 namespace Minoza.Scale.Shared.Infrastructure
 {

@@ -1,5 +1,4 @@
 using Minoza.Scale.Core;
-using Minoza.Scale.Infrastructure.Extensions;
 using Minoza.Scale.Shared.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using Slagerij.Core.Data;

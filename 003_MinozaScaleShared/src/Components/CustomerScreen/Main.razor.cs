@@ -1,9 +1,6 @@
 using Minoza.Scale.Data;
-using Minoza.Scale.Infrastructure.Events;
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Infrastructure;
-using Minoza.Scale.Shared.Infrastructure.Devices.Scales;
-using MinozaScaleShared;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

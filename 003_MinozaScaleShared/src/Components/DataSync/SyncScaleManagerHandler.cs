@@ -18,6 +18,7 @@ using MediatR;
 using System.IO;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Infrastructure;
+using Unit = MediatR.Unit;
 
 /// <summary>
 /// Handles the SyncScaleManager request and always returns Unit.Value, so a caller learns of a

@@ -28,7 +28,7 @@ namespace Minoza.Scale.Shared.Components.Labeling
         {
             using var con = _dbConnectionFactory.CreateButcherConnection();
 
-            var res = await con.Batch.Include(i=>i.Ras).Include(i => i.Leveracier).Where(b =>con.Voorrraad.Any(v=>v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu && v.Status == 3)).OrderBy(b=>b.Datum).Take(1).ToListAsync(cancellationToken);
+            var res = await con.Batch.Include(i=>i.Ras).Include(i => i.Leveracier).Where(b =>con.Voorrraad.Any(v=>v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu && v.Status == VoorraadStatus.InToonbank)).OrderBy(b=>b.Datum).Take(1).ToListAsync(cancellationToken);
 
 
 

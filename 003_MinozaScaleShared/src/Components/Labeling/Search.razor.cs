@@ -3,7 +3,6 @@ using Blazored.Modal.Services;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Components.Settings;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Services;
 using Minoza.Scale.Shared.Utils;
 using MediatR;
 using Microsoft.AspNetCore.Components;

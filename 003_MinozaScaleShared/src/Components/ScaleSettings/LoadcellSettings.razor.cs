@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +8,6 @@ using Blazored.Modal;
 using Blazored.Modal.Services;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Components.Shared.Keyboard;
-using Minoza.Scale.Shared.Services;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;

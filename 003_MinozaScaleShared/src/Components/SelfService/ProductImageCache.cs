@@ -5,7 +5,6 @@
  */
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
-using Minoza.Scale.Shared.Helpers;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;

@@ -4,6 +4,7 @@
  * replaces them and requests a re-render, so a parent holding a reference to the component can
  * push new readings.
  */
+using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Shared.Utils;
 using Minoza.Scale.Data;
 using Microsoft.AspNetCore.Components;

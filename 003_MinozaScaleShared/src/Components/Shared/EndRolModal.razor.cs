@@ -16,7 +16,7 @@ public class EndRolModal : ComponentBase
     {
         var result = PrinterService.FeedLabel();
 
-        if (result is Core.Enums.PrintResult.Success)
+        if (result is Utils.PrinterUtils.PrinterStatus.Normal)
         {
             await ModalInstance.CloseAsync();
         }

@@ -1,9 +1,7 @@
-using Minoza.Scale.Shared.Components.Modals;
 using Microsoft.AspNetCore.Components;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using MediatR;
-using Minoza.Scale.Shared.Components.Modals.Unknown;
 
 namespace Minoza.Scale.Shared.Components.Shared;
 

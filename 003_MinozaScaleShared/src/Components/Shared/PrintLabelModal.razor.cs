@@ -1,5 +1,4 @@
 using System;
-using Minoza.Scale.Shared.Handlers;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Blazored.Modal;

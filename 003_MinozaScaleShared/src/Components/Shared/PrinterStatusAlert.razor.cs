@@ -2,8 +2,6 @@ using Minoza.Scale.Shared.Utils;
 using Microsoft.AspNetCore.Components;
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using Minoza.Scale.Shared.Handlers;
-using Minoza.Scale.Shared.Utils.Non_printed;
 using MediatR;
 using static Minoza.Scale.Shared.Utils.PrinterUtils;
 

@@ -1,6 +1,5 @@
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using Minoza.Scale.Shared.Handlers;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 

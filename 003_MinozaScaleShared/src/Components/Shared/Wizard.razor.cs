@@ -1,5 +1,3 @@
-using Minoza.Scale.Shared.Components.Shared.WizardPages.EditProductPage;
-using Minoza.Scale.Shared.Handlers.Commands;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

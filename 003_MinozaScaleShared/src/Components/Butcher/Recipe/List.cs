@@ -3,6 +3,8 @@
  * office database and attaches each run's steps. Recipes come back sorted by name and runs by
  * creation time. One connection serves the whole request and is disposed when Handle returns.
  */
+using Dommel;
+
 namespace Minoza.Scale.Shared.Components.Butcher.Recipe;
 
 /// <summary>

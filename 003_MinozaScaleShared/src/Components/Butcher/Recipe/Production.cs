@@ -2,6 +2,8 @@
  * Loads one production run by id together with its steps. The steps are sorted by StepOrder and
  * then Id, the same order the list and start handlers use.
  */
+using Dommel;
+
 namespace Minoza.Scale.Shared.Components.Butcher.Recipe;
 
 public record GetProductionProcess(int Id) : MediatR.IRequest<Data.RecipeProduction>;

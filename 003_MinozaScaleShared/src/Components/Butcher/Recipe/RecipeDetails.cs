@@ -38,7 +38,7 @@ public class RecipeDetails : ComponentBase
 
         // Stores the list route under the key "Primair" in the shared page state service before
         // the recipe loads.
-        PageStateSerivce.SetProperty("Primair", "/recipe/list");
+        PageStateSerivce.SetProperty("Productie", "/recipe/list");
 
         Recipe = await Mediator.Send(new GetRecipeDetails(Id));
 

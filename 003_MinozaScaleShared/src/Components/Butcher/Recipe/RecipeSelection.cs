@@ -10,7 +10,6 @@ using System;
 using System.Linq;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Features.Butcher.Recipe;
 using Minoza.Scale.Shared.Infrastructure;
 using Minoza.Scale.Shared.Infrastructure.Butcher;
 using MediatR;

@@ -6,6 +6,8 @@
  * when the first step's id is known for ActiveStep. RecipeCalculator supplies the scaling, unit
  * conversion and duration rules.
  */
+using Dommel;
+
 namespace Minoza.Scale.Shared.Components.Butcher.Recipe;
 
 public record StartProductionRequest(int RecipeId, decimal TotalWeight)

@@ -1,5 +1,4 @@
 using Blazored.Modal;
-using Minoza.Scale.Shared.Infrastructure.BeepSystem.Services;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Components.Shared;
 using MediatR;
@@ -15,7 +16,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock
         [Inject]
         IMediator Mediator { get; set; } = null!;
         [Parameter]
-        public Product? SelectedProduct { get; set; }
+        public Slagerij.Core.Data.Models.Product? SelectedProduct { get; set; }
 
         Voorraad SelectedStock { get; set; } = new Voorraad();
 
@@ -32,7 +33,6 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock
         protected override void OnInitialized()
         {
             WeightService = WeightFactory.GetWeightService();
-            WeightService.StartWeight(true);
             WeightService.OnChange += OnWeightChanged;
         }
 

@@ -10,7 +10,6 @@ using Blazored.Modal;
 using Blazored.Modal.Services;
 using Minoza.Scale.Data;
 using MediatR;
-using Minoza.Scale.Shared.Components.Scale;
 
 namespace Minoza.Scale.Shared.Components.Shared.Keyboard;
 

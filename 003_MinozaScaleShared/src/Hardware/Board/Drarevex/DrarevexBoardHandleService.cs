@@ -1,6 +1,7 @@
+using Minoza.Scale.Hardware.Board;
 using System.Runtime;
 using System.Diagnostics.CodeAnalysis;
-using static Minoza.Scale.Shared.Hardware.Board.Drarevex.KEApiCS;
+using static Minoza.Scale.Hardware.Board.KEApiCS;
 
 namespace Minoza.Scale.Shared.Hardware.Board.Drarevex
 {

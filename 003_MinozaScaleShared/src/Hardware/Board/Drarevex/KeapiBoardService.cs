@@ -6,6 +6,7 @@
  * exceptions. Non-zero result codes are logged as warnings, and a missing or unloadable DLL is
  * logged and swallowed.
  */
+using Minoza.Scale.Hardware.Board;
 using Minoza.Scale.Core;
 using Microsoft.Extensions.Logging;
 
@@ -56,13 +57,14 @@ public class KeapiBoardService : IBoardService
                 : null;
 
             details = new BoardDetails(
-                BoardName: info.boardName,
-                BoardManufacturer: info.boardManufacturer,
+                Board: info.boardName,
+                Manufacturer: info.boardManufacturer,
                 SerialNumber: info.boardSerialNumber,
                 HardwareVersion: info.hardwareVersion,
                 FirmwareVersion: info.firmwareVersion,
                 ManufacturingDate: ToDate(info.manufacturingDate),
-                BootCount: bootCount);
+                BootCount: bootCount,
+                RunningHours: null);
         });
         return details;
     }

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Board;
 using System;
 using Microsoft.Extensions.Logging;
 

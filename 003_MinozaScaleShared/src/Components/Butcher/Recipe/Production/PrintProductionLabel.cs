@@ -147,11 +147,12 @@ public class PrintProductionLabelHandler : IRequestHandler<PrintProductionLabel,
 public static class BatchStickerLayout
 {
     /// <summary>
-    /// Every text item uses Arial and is marked as a main item; only content, position, size and
+    /// Every text item uses Arial, is marked as a main item and prints one row of at most 40
+    /// characters; only content, position, size and
     /// style differ.
     /// </summary>
     private static LabelItem Text(string content, int left, int top, int size, LabelFontStyle style)
-        => new LabelItem { Type = ItemType.Text, Content = content, Left = left, Top = top, Font = "Arial", FontSize = size, FontStyle = style, IsMainItem = true };
+        => new LabelItem { Type = ItemType.Text, Content = content, Left = left, Top = top, Font = "Arial", FontSize = size, FontStyle = style, IsMainItem = true, MaxChars = 40, MaxRows = 1, RowHeight = size + 6 };
 
     /// <summary>The default batch label, used when the recipe has no label template.</summary>
     public static Data.Label Create()

@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using Minoza.Scale.Data;

@@ -5,6 +5,7 @@
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared.Infrastructure;
 using MediatR;
+using Unit = MediatR.Unit;
 using Dommel;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Recipe.Production;

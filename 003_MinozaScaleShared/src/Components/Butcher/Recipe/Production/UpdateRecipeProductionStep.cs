@@ -3,6 +3,7 @@ using Dommel;
 using Minoza.Scale.Data;
 
 using MediatR;
+using Unit = MediatR.Unit;
 using MySqlConnector;
 using System.Data.Common;
 
@@ -67,7 +68,7 @@ public class UpdateRecipeProductionStepHandler : IRequestHandler<UpdateRecipePro
     }
 }
 
-public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Unit>, IRequestHandler<ReopenProductionStep, Unit>, IRequestHandler<ResetRecipeTimer, Unit>, IRequestHandler<FinishProduction, Unit>
+public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Unit>, IRequestHandler<ReopenProductionStep, Unit>, IRequestHandler<ResetRecipeTimer, Unit>, IRequestHandler<FinishProduction, Unit>, IRequestHandler<Sections.SetRecipeTimer, Unit>
 {
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
@@ -99,6 +100,14 @@ public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Un
         return UpdateStepAsync(request.ProductionStepId, step =>
         {
             step.StartTime = null;
+        });
+    }
+
+    public Task<Unit> Handle(Sections.SetRecipeTimer request, CancellationToken cancellationToken)
+    {
+        return UpdateStepAsync(request.ProductionStepId, step =>
+        {
+            step.StartTime = DateTime.Now;
         });
     }
 

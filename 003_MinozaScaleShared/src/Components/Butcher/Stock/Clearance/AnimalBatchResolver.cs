@@ -1,3 +1,7 @@
+using Microsoft.EntityFrameworkCore;
+using Slagerij.Core.Data;
+using Slagerij.Core.Data.Models;
+
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance;
 
 public static class AnimalBatchResolver

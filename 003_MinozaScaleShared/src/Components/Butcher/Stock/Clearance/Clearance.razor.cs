@@ -1,14 +1,9 @@
-using Minoza.Scale.Data.Models.Local;
-using Minoza.Scale.Data.Services;
-using Minoza.Scale.Shared.Components.Butcher.Primair;
+using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Shared.Components.Layout;
-using Minoza.Scale.Shared.Components.Repack;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Services;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Slagerij.Core.Data.Enums;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance;
 
@@ -56,7 +51,7 @@ public partial class Clearance : ComponentBase
     {
         var data = WeightService.WeightData;
 
-        if (data.LoadcellStatus != WeightStatus.stable || data.NettWeight <= 0)
+        if (data.LoadcellStatus != LoadcellStatus.Stable || data.NettWeight <= 0)
         {
             BeepService.ErrorBeep();
             AlertService.ShowToast(data.NettWeight <= 0 ? "Hang het karkas aan de weegschaal" : "Wacht tot het gewicht stabiel is", ToastLevel.Warning);

@@ -1,3 +1,5 @@
+using Microsoft.Extensions.Logging;
+using Slagerij.Core.Data.Models;
 using Minoza.Scale.Shared.Infrastructure;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance;

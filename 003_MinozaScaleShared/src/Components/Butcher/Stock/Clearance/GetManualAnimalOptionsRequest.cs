@@ -1,3 +1,5 @@
+using Slagerij.Core.Data.Models;
+
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance;
 
 public record GetManualAnimalOptionsRequest : IRequest<ManualAnimalOptions>;

@@ -4,7 +4,6 @@ using Slagerij.Core.Data.Models;
 
 
 using Minoza.Scale.Shared.Infrastructure;
-using Minoza.Scale.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production

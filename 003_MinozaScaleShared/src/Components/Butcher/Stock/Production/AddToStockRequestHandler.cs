@@ -3,7 +3,6 @@ using Slagerij.Core.Data;
 using Slagerij.Core.Data.Models;
 
 using Minoza.Scale.Shared.Infrastructure;
-using Minoza.Scale.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production;

@@ -2,7 +2,6 @@ using MediatR;
 using Slagerij.Core.Data.Models;
 
 using Minoza.Scale.Shared.Infrastructure;
-using Minoza.Scale.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production;
@@ -52,6 +51,7 @@ public class GetAllBatchInfoHandler : IRequestHandler<GetAllBatchInfo, GetAllBat
 			.Include(i => i.Leveracier)
 			.Include(i => i.DierSoort)
 			.Include(i => i.Ras)
+			.Include(i => i.Boeren).ThenInclude(i => i.Boer)
 			.SingleOrDefaultAsync(i => i.Id == request.BatchId);
 		
 		
@@ -96,7 +96,7 @@ public class GetAllBatchInfoHandler : IRequestHandler<GetAllBatchInfo, GetAllBat
 
 		return new GetAllBatchInfoResponse()
 		{
-			Boer = batch.Boer,
+			Boer = batch.Boeren.FirstOrDefault()?.Boer,
 			Batch = batch,
 			TotaalGewicht = totaalGewichtKoud,
 			TotaalGewichtWarm = totaalGewichtWarm,

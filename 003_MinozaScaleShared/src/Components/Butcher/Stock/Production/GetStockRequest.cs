@@ -39,7 +39,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production
 				.Include(i => i.Batch)
                 .ThenInclude(i =>i.Ras)
                 .Include(i => i.Batch)
-                .ThenInclude(i=>i.Boer)
+                .ThenInclude(i=>i.Boeren).ThenInclude(i=>i.Boer)
                 .Include(i => i.Batch)
                 .ThenInclude(i=>i.DierSoort)
                 .Include(i => i.Product)

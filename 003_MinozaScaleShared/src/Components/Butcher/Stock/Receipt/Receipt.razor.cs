@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using MediatR;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components;
@@ -6,11 +7,9 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using Minoza.Scale.Data;
-using Minoza.Scale.Shared.Components.Butcher.Products.Products;
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Components.Butcher.Stock.Production;
 using Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip;
-using Minoza.Scale.Shared.Components.Dialogs;
 using Slagerij.Core.Data.Models;
 using Minoza.Scale.Shared.Infrastructure;
 

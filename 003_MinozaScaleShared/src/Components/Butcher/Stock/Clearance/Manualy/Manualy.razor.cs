@@ -6,6 +6,7 @@
  * subscription made at init is removed in Dispose. Saving rereads the scale, sends the animal
  * through MediatR and navigates to the primary stock page of the returned batch.
  */
+using Minoza.Scale.Hardware.Loadcell;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using MediatR;

@@ -6,6 +6,7 @@
  * Because saving comes first, a failing print throws after the slip is already stored as closed.
  */
 using MediatR;
+using Unit = MediatR.Unit;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Requests;
 using Slagerij.Core.Data.Models;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip;

@@ -42,7 +42,7 @@ public partial class EditPackingslip : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         _isLoading = true;
-        PageStateSerivce.SetProperty("Primair", "/butcher/order/list");
+        PageStateSerivce.SetProperty("Pakbon", "/butcher/order/list");
 
         var response = await Mediator.Send(new GetPackingslipRequest(Id));
         Packingslip = response.Packingslip;
@@ -105,7 +105,7 @@ public partial class EditPackingslip : ComponentBase
             {
                 Packingslip.Regels.Add(editPackingslipResult.PackingslipRow);
                 await Mediator.Send(new UpdatePackingslipRequest() { PackingSlip = Packingslip, Complete = false });
-                HandleChangePage(PagesCount, false);
+                HandleChangePage((Packingslip.Regels.Count + PageSize - 1) / PageSize, false);
             }
         }
     }
@@ -174,7 +174,6 @@ public partial class EditPackingslip : ComponentBase
         {
             await Mediator.Send(new ClosePackingslipRequest(Packingslip));
             NavigationManager.NavigateTo("/butcher/order/list", false);
-            await Mediator.Send(new ClosePackingslipRequest(Packingslip));
         }
     }
 

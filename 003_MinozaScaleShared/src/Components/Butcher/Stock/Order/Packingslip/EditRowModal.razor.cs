@@ -58,7 +58,6 @@ public class EditRowModal : ComponentBase, IDisposable
 
         // Gewicht ophalen als component start
         WeightService = WeightFactory.GetWeightService();
-        WeightService.StartWeight(notificationsOnly: true);
         WeightService.OnChange += OnWeightChanged; ;
 
         // Take over labelscanner input (never async)
@@ -108,13 +107,14 @@ public class EditRowModal : ComponentBase, IDisposable
     private void SetPackingslipWeight()
     {
         BeepService.KeyBeep();
+        WeightData = WeightService.GetSerialValue();
         Console.WriteLine($"Set Weight {WeightData.NettWeight}");
         PakbonRegel.Aantal = WeightData.NettWeight;
     }
 
     private void SetLabelDate(EventArgsDateInputSelector dateInput)
     {
-        if(dateInput is not null)
+        if(dateInput?.SelectedDateTime is not null)
             LabelRequest.BestBeforeDate = dateInput.SelectedDateTime.Value;
         else
             BeepService.ErrorBeep();

@@ -44,6 +44,9 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
             .OrderBy(i => i.Id)
             .SingleOrDefaultAsync();
 
+            // Verwijderde regels blijven in de database (DeletedOn), maar horen niet meer op de pakbon.
+            if (packingSlip is not null) packingSlip.Regels = packingSlip.Regels.Where(i => i.DeletedOn == null).ToList();
+
 
             var products = await con.Product
                 .Include(i => i.Btw)

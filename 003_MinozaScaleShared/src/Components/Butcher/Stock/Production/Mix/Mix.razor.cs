@@ -6,6 +6,7 @@
  * is printed only when the new piece goes to the cold store. The scanner take-over and the weight
  * event subscription are created in OnInitialized and must be released in Dispose.
  */
+using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Shared.Infrastructure;
 using Minoza.Scale.Shared.Utils;
 using MediatR;
@@ -129,7 +130,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Mix
             // changed since the last render is caught; a zero or negative weight is reported
             // before instability.
             var weight = _weightService.GetSerialValue();
-            if (weight.LoadcellStatus != SerialValueStatus.SerialValueOk || weight.Weight <= 0)
+            if (weight.LoadcellStatus != LoadcellStatus.Stable || weight.Weight <= 0)
             {
                 BeepService.ErrorBeep();
                 AlertService.ShowToast(weight.Weight <= 0 ? "Leg het gehakt op de weegschaal" : "Wacht tot het gewicht stabiel is", Shared.ToastLevel.Warning);

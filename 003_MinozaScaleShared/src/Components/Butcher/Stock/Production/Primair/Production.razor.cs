@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -6,7 +7,6 @@ using Slagerij.Core.Data.Models;
 using Minoza.Scale.Shared;
 using Minoza.Scale.Shared.Components.Layout;
 using Minoza.Scale.Shared.Components.Shared;
-using Minoza.Scale.Shared.Features.Printing.Thermal;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Primair;
 
@@ -74,6 +74,7 @@ public class PrimairProduction : ComponentBase, IDisposable
 
     private async Task AddToStock(Product product)
     {
+        WeightData = WeightService.GetSerialValue();
         if (WeightData.LoadcellStatus != LoadcellStatus.Ok || WeightData.Weight <= 0)
         {
             BeepService.ErrorBeep();

@@ -37,7 +37,8 @@ public class GetProductsHandler : IRequestHandler<GetBatches, GetBatchResponse>
         {
             return new GetBatchResponse()
             {
-                Batches = await con.Batch.Include(i => i.Boer)
+                Batches = await con.Batch.Include(i => i.Boeren).ThenInclude(i => i.Boer)
+                .Include(i => i.Leveracier)
                 .Include(i => i.DierSoort)
                 .Where(i => i.IsClosed != true)
                 .OrderBy(i => i.Datum)

@@ -1,6 +1,5 @@
 using Blazored.Modal.Services;
 using Blazored.Modal;
-using Minoza.Scale.Core.Handlers;
 using Minoza.Scale.Shared.Components.Labeling;
 using MediatR;
 using Microsoft.AspNetCore.Components;

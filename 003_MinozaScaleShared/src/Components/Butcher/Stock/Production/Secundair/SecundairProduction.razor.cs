@@ -1,3 +1,4 @@
+using Minoza.Scale.Hardware.Loadcell;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair
         protected override async Task OnParametersSetAsync()
         {
             _isLoading = true;
-            PageStateSerivce.SetProperty("Sedundair", "/butcher/stock/primair");
+            PageStateSerivce.SetProperty("Secundair", "/butcher/stock/primair");
             var response = await Mediator.Send(new GetStockRequest(Id));
             Stock = response.Stock;
             ChildProducts = response.ChildProducts;
@@ -109,6 +110,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair
         }
         private void AddToStockList(VoorraadStatus status)
         {
+            WeightData = WeightService.GetSerialValue();
             bool weightStable = WeightData.LoadcellStatus == LoadcellStatus.Ok
                 && WeightData.Weight > 0
                 && WeightData.Weight <= Stock.Gewicht + 0.150M;

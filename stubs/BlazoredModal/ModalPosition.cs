@@ -1,0 +1,12 @@
+// Stands in for Blazored.Modal's ModalPosition (package not served): the positions 003 uses.
+namespace Blazored.Modal;
+
+public enum ModalPosition
+{
+    Middle,
+    TopCenter,
+    TopLeft,
+
+    // The butcher product selection asks for Top where its sibling screens ask for TopCenter.
+    Top = TopCenter
+}
