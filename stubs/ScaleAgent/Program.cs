@@ -53,7 +53,9 @@ while (true)
     {
         var sent = await BroadcastAsync(message);
         var body = Encoding.UTF8.GetBytes($"sent to {sent} app(s)\n");
-        await context.Response.OutputStream.WriteAsync(body);
+        // Linux's HttpListener answers a POST without Content-Length (plain `curl -X POST`) with 411 itself and
+        // closes the response; the message has gone out all the same.
+        try { await context.Response.OutputStream.WriteAsync(body); } catch (ObjectDisposedException) { continue; }
     }
 
     context.Response.Close();

@@ -1,5 +1,6 @@
 using System.Globalization;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Minoza.Kitchen.Core;
@@ -143,6 +144,82 @@ public sealed class KitchenScaleTests : IDisposable
         Assert.Equal(2, reloaded.PendingCount);
         Assert.Equal(BatchStatus.Discarded, Assert.Single(reloaded.History).Status);
         Assert.Empty(reloaded.OpenBatches);
+    }
+
+    [Fact]
+    public void Choosing_an_employee_sets_the_session_and_returns_to_the_page_that_asked()
+    {
+        SetCatalog(c => c.Employees.Add(new EmployeeDto { Id = 3, Name = "Sanne de Vries", Initials = "SV" }));
+        var navigation = _ui.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("medewerker?terug=etiket%2F1");
+        var page = _ui.Render<EmployeeSelection>();
+
+        page.Find("button.tile").Click();
+
+        Assert.Equal("SV", _app.GetRequiredService<KitchenSession>().Employee!.Initials);
+        Assert.Equal("etiket/1", navigation.ToBaseRelativePath(navigation.Uri));
+    }
+
+    [Fact]
+    public void Thawing_a_frozen_batch_closes_it_and_opens_the_label_page_for_its_product()
+    {
+        SetCatalog();
+        var frozen = new BatchDto { Id = Guid.NewGuid(), Code = "100002", ProductId = 1, ProductName = "Tomatensoep", Storage = StorageType.Frozen, PreparedAt = DateTime.Now.AddDays(-5), UseBy = DateTime.Now.AddDays(55) };
+        _store.AddBatch(frozen);
+        var page = _ui.Render<Freezer>();
+
+        page.Find("button.primary").Click();
+
+        Assert.Equal(BatchStatus.Ontdooid, _store.PeekOutbox().Last().Close!.Status);
+        Assert.Empty(_store.OpenBatches);
+        var navigation = _ui.Services.GetRequiredService<NavigationManager>();
+        Assert.Equal($"etiket/1?bron={frozen.Id}", navigation.ToBaseRelativePath(navigation.Uri));
+    }
+
+    [Fact]
+    public void Stock_adds_up_the_open_batches_of_a_product_and_storage()
+    {
+        SetCatalog();
+        for (var i = 0; i < 2; i++)
+            _store.AddBatch(new BatchDto { Id = Guid.NewGuid(), ProductId = 1, ProductName = "Tomatensoep", Storage = StorageType.Chilled, WeightKg = 1.5m, UseBy = DateTime.Now.AddDays(2 + i) });
+
+        var line = Assert.Single(_ui.Render<Stock>().FindAll(".stock-line"));
+
+        Assert.Equal("2×", line.QuerySelector(".count")!.TextContent);
+        Assert.Contains("3,000 kg", line.TextContent);
+    }
+
+    [Fact]
+    public async Task Reprint_prints_a_batch_from_the_history_again_with_its_code_and_stores_nothing()
+    {
+        SetCatalog();
+        _store.AddBatch(new BatchDto { Id = Guid.NewGuid(), Code = "123456", ProductId = 1, ProductName = "Tomatensoep", Storage = StorageType.Chilled, PreparedAt = DateTime.Now.AddDays(-1), UseBy = DateTime.Today.AddDays(2).AddMinutes(1439), LabelCount = 1 });
+        var printed = 0;
+        _app.GetRequiredService<SimulatorLabelPrinter>().LabelPrinted += label => { printed++; label.Dispose(); };
+        var page = _ui.Render<Reprint>();
+
+        await page.Find(".row-item button.btn").ClickAsync(new MouseEventArgs());
+
+        Assert.Equal(1, printed);
+        Assert.Single(_store.History);
+        Assert.Equal("Opnieuw geprint · 123456", _app.GetRequiredService<ToastService>().Message);
+    }
+
+    [Fact]
+    public async Task The_settings_page_stores_the_label_height_prints_a_test_label_at_it_and_finds_no_update()
+    {
+        SetCatalog();
+        var height = 0;
+        _app.GetRequiredService<SimulatorLabelPrinter>().LabelPrinted += label => { height = label.Height; label.Dispose(); };
+        var page = _ui.Render<ScaleSettingsPage>();
+
+        page.FindAll(".stepper button").Last().Click();
+        await page.FindAll("button").Single(b => b.TextContent.Contains("Testetiket")).ClickAsync(new MouseEventArgs());
+
+        Assert.Equal(280, height);
+        Assert.Contains("\"labelHeight\": 280", File.ReadAllText(Path.Combine(_dataDir, "settings.json")));
+        await page.FindAll("button").Single(b => b.TextContent.Contains("Zoek updates")).ClickAsync(new MouseEventArgs());
+        Assert.Equal("Je hebt de nieuwste versie", _app.GetRequiredService<ToastService>().Message);
     }
 
     public void Dispose()
