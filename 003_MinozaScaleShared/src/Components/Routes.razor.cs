@@ -138,6 +138,9 @@ public class Routes : ComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
+        // The pages read the settings row when they initialise (and on a first start it does not
+        // exist yet): nothing is shown until it is loaded or created.
+        if (WeightService == null) return;
         builder.OpenComponent<CascadingValue<DeviceSettings>>(0);
         builder.AddAttribute(1, "Value", DeviceSettings);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(content =>

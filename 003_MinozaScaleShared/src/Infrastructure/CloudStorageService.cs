@@ -6,12 +6,20 @@ namespace Minoza.Scale.Shared.Infrastructure
 {
     public class CloudStorageService : ICloudStorageService
     {
-        private readonly StorageClient storageClient;
+        // Created on first use: StorageClient.Create() throws without cloud credentials.
+        private readonly Lazy<StorageClient> lazyClient = new(CreateClient);
+        private StorageClient storageClient => lazyClient.Value;
 
-        public CloudStorageService()
-        {
-            this.storageClient = StorageClient.Create();
-        }
+        /// <summary>
+        /// Setting MINOZA_STORAGE_URL (e.g. http://127.0.0.1:5090/storage/v1/): another store with the same JSON API,
+        /// reached without credentials. Without it: Google Cloud Storage with the machine's credentials.
+        /// </summary>
+        public const string StorageUrlVariable = "MINOZA_STORAGE_URL";
+
+        private static StorageClient CreateClient() =>
+            Environment.GetEnvironmentVariable(StorageUrlVariable) is { Length: > 0 } baseUri
+                ? new StorageClientBuilder { BaseUri = baseUri, UnauthenticatedAccess = true }.Build()
+                : StorageClient.Create();
         
         public async Task<string> UploadFileAsync(Stream stream, string bucketName, string fileNameForStorage)
         {

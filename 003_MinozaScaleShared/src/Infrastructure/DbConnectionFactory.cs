@@ -10,14 +10,18 @@ namespace Minoza.Scale.Shared.Infrastructure
     public class DbConnectionFactory : IDbConnectionFactory
     {
         // One shared SQLite database for the whole device.
-        private const string LocalDatabasePath = @"C:/ScaleApp/data.db";
+        // Each connection is a setting (environment variable) with the code's value as default.
+        private readonly string LocalDatabasePath = Setting("SHOP_DB_PATH", @"C:/ScaleApp/data.db");
         private static readonly object SchemaLock = new();
-        private static volatile bool _schemaCreated;
+        private static readonly HashSet<string> SchemaCreated = new();
 
         public DbConnectionFactory()
         {
-        
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LocalDatabasePath))!);
         }
+
+        private static string Setting(string name, string codeValue) =>
+            Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : codeValue;
 
         /// <summary>
         /// Connection to the butcher database.
@@ -26,7 +30,7 @@ namespace Minoza.Scale.Shared.Infrastructure
         /// </summary>
         public MySqlContext CreateButcherConnection()
         {
-            const string connectionString = "server=db.scale-data.example;port=25060;database=minoza;user=scale_user;password=<password>;SslMode=VerifyFull";
+            var connectionString = Setting("SLAGERIJ_DB", "server=db.scale-data.example;port=25060;database=minoza;user=scale_user;password=<password>;SslMode=VerifyFull");
             return new MySqlContext(connectionString);
         }      
         
@@ -38,7 +42,7 @@ namespace Minoza.Scale.Shared.Infrastructure
         /// </summary>
         public async Task<MySqlConnection> CreateTelsaFenConnectionAsync()
         {
-            const string connectionString = "server=203.0.113.10;database=caspos;user=office_user;password=<password>";
+            var connectionString = Setting("TELSAFEN_DB", "server=203.0.113.10;database=caspos;user=office_user;password=<password>");
             return await Task.FromResult(new MySqlConnection(connectionString));
         }
         
@@ -50,7 +54,7 @@ namespace Minoza.Scale.Shared.Infrastructure
         /// </summary>
         public async Task<MySqlConnection> CreateScaleManagerConnectionAsync()
         {
-            const string connectionString = "server=db.scale-data.example;port=25060;database=scales;user=scale_user;password=<password>;SslMode=VerifyFull";
+            var connectionString = Setting("SCALEMANAGER_DB", "server=db.scale-data.example;port=25060;database=scales;user=scale_user;password=<password>;SslMode=VerifyFull");
             return await Task.FromResult(new MySqlConnection(connectionString));
         }
 
@@ -67,13 +71,11 @@ namespace Minoza.Scale.Shared.Infrastructure
             return new SQLiteConnection(LocalDatabasePath);
         }
 
-        private static void EnsureSchema()
+        private void EnsureSchema()
         {
-            if (_schemaCreated) return;
-
             lock (SchemaLock)
             {
-                if (_schemaCreated) return;
+                if (SchemaCreated.Contains(LocalDatabasePath)) return;
 
                 using var schemaDb = new SQLiteConnection(LocalDatabasePath);
                 schemaDb.CreateTable<Department>();
@@ -86,7 +88,7 @@ namespace Minoza.Scale.Shared.Infrastructure
                 schemaDb.CreateTable<Appointment>();
                 schemaDb.CreateTable<Device>();
 
-                _schemaCreated = true;
+                SchemaCreated.Add(LocalDatabasePath);
             }
         }
     }

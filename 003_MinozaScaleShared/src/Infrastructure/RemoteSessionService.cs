@@ -10,8 +10,9 @@ namespace Minoza.Scale.Shared.Infrastructure;
 /// </summary>
 public class RemoteSessionService
 {
-    // Loopback relay endpoints are not accepted.
-    private const bool AllowLoopbackRelay = false;
+    // Loopback relay endpoints (ws://127.0.0.1:...) are accepted only with the setting
+    // MINOZA_REMOTE_ALLOW_LOOPBACK=1, for a local relay in tests.
+    private static readonly bool AllowLoopbackRelay = Environment.GetEnvironmentVariable("MINOZA_REMOTE_ALLOW_LOOPBACK") == "1";
     private readonly AgentConnection _agent;
     private readonly object _lock = new();
     private CancellationTokenSource? _current;

@@ -64,7 +64,9 @@ public class Main : ComponentBase, IDisposable
         };
 
         ProductDataService.OnChange += _productDataChanged;
-        
+        // A display opened after the operator chose a product shows that product at once.
+        ProductData = ProductDataService.ProductData;
+
         await GetPromotions();
         IsLoading = false;
         StateHasChanged();
@@ -112,12 +114,18 @@ public class Main : ComponentBase, IDisposable
         });
     }
 
+    /// <summary>Setting MINOZA_PROMOTIONS_URL: where the promotion images are published (the bucket's public URL).</summary>
+    private static readonly string PromotionsUrl =
+        Environment.GetEnvironmentVariable("MINOZA_PROMOTIONS_URL") is { Length: > 0 } url
+            ? (url.EndsWith('/') ? url : url + "/")
+            : "https://storage.googleapis.com/example-scale-promotions/";
+
     private string GetImagePath(ScalePromotion promotion)
     {
         try
         {
             return
-                $"https://storage.googleapis.com/example-scale-promotions/minoza/{promotion.DepartmentId}/{promotion.FileName}" ??
+                $"{PromotionsUrl}minoza/{promotion.DepartmentId}/{promotion.FileName}" ??
                 string.Empty;
         }
         catch

@@ -271,14 +271,15 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
             
             db.SaveTransactionPoint();
 
-            WriteLog("Trigger settings changed");
-            // Fires before Commit, while the transaction on this connection is still open.
-            _settingsChangeService.TriggerSettingsChange();
             WriteLog("Syc is done");
             
             // Only this Commit makes the deletions and inserts above permanent.
             db.Commit();
             db.Close();
+
+            // Fires after Commit, so the screens reload the synced data.
+            WriteLog("Trigger settings changed");
+            _settingsChangeService.TriggerSettingsChange();
            
             return Unit.Value;
         }
@@ -341,7 +342,7 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
         {
             // The file name uses month-day-year, while each entry is stamped day-month-year with
             // hundredths of a second.
-            var path = $"C:\\Logs\\Log-{DateTime.Today.ToString("MM-dd-yyyy")}.txt";
+            var path = Path.Combine(SyncTelsaFenHandler.LogDirectory, $"Log-{DateTime.Today.ToString("MM-dd-yyyy")}.txt");
 
             var log     = strLog;
             var logFile = new FileInfo(path);

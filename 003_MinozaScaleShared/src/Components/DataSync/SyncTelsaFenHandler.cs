@@ -262,14 +262,14 @@ namespace Minoza.Scale.Shared.Components.DataSync
                 }
 
                 con.SaveTransactionPoint();
-                WriteLog("Trigger settings changed");
-                // Listeners are notified just before Commit.
-                _settingsChangeService.TriggerSettingsChange();
-
                 WriteLog("Syc is done");
                 // Commit makes every stage permanent together.
                 con.Commit();
                 con.Close();
+
+                // Listeners are notified after Commit, so the screens reload the synced data.
+                WriteLog("Trigger settings changed");
+                _settingsChangeService.TriggerSettingsChange();
                 return Unit.Value;
             }
             catch (Exception)
@@ -332,12 +332,16 @@ namespace Minoza.Scale.Shared.Components.DataSync
         /// the folder when it is missing; any error is swallowed, so logging can never abort a
         /// sync.
         /// </summary>
+        /// <summary>Setting MINOZA_LOG_DIR: the folder of the daily sync logs.</summary>
+        internal static string LogDirectory =>
+            Environment.GetEnvironmentVariable("MINOZA_LOG_DIR") is { Length: > 0 } dir ? dir : @"C:\Logs";
+
         public static void WriteLog(string strLog)
         {
             try
             {
                 string date = DateTime.Today.ToString("MM-dd-yyyy");
-                string path = @"C:\Logs\Log-" + date + ".txt";
+                string path = Path.Combine(LogDirectory, "Log-" + date + ".txt");
 
                 FileInfo fileInfo = new FileInfo(path);
                 DirectoryInfo newDirectoryInfo = new DirectoryInfo(fileInfo.DirectoryName);

@@ -84,7 +84,10 @@ public class Selection : ComponentBase, IDisposable
 
         Groups = productData.Groups;
         Products = productData.Products;
+        // The group shown before the sync, else the first one (there were none before a first sync).
+        SelectedGroup = Groups.FirstOrDefault(i => i.Id == SelectedGroup?.Id) ?? Groups.FirstOrDefault();
 
+        HandleGroupChangePage(groupPageNumber, true);
         HandleProductChangePage(productPageNumber, true);
     }
 

@@ -1,4 +1,5 @@
 using Minoza.Scale.Agent.Client;
+using Minoza.Scale.Shared.Components.Update;
 using Minoza.Scale.Shared.Infrastructure.Devices;
 
 namespace Minoza.Scale.Shared.Components.Layout;
@@ -21,9 +22,9 @@ public class GetAppStatusHandler : IRequestHandler<GetAppStatus, AppStatus>
             AppName = device.AppName,
             AppVersion = device.AppVersion,
             Architecture = device.Architecture,
-            UpdateUrl = Environment.Is64BitProcess
+            UpdateUrl = UpdateFeed.Url(Environment.Is64BitProcess
                 ? "https://updates.vendor-updates.example/scale_x64/"
-                : "https://updates.vendor-updates.example/scale/",
+                : "https://updates.vendor-updates.example/scale/"),
             ExePath = Environment.ProcessPath ?? string.Empty,
             DepartmentName = device.DepartmentName,
             DepartmentId = device.DepartmentId,

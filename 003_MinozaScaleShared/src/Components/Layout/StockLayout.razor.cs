@@ -1,7 +1,7 @@
 /*
  * Frame of the butcher pages (orders, stock, production, recipes) inside the main layout: a header
  * with the back link and the title that the page set in PageStateService, the buttons to the
- * butcher screens, and the page body below.
+ * butcher screens, and the page body below; the barcode scanner input takes the scans on every butcher page.
  */
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Infrastructure.Butcher;
@@ -92,6 +92,9 @@ public class StockLayout : LayoutComponentBase, IDisposable
         builder.AddAttribute(20, "class", "page-body");
         builder.AddContent(21, Body);
         builder.CloseElement();
+
+        builder.OpenComponent<BarcodeScanner>(22);
+        builder.CloseComponent();
 
         builder.CloseElement();
     }

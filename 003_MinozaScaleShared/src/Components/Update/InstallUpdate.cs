@@ -18,7 +18,7 @@ public class InstallUpdateHandler : IRequestHandler<InstallUpdate>
         var url = "https://updates.vendor.example/scale/";
         if (Environment.Is64BitProcess) url = "https://updates.vendor.example/scale_x64/";
 
-        var mgr = new UpdateManager(url);
+        var mgr = new UpdateManager(UpdateFeed.Url(url));
 
         await mgr.DownloadUpdatesAsync(request.UpdateInfo);
         mgr.ApplyUpdatesAndRestart(request.UpdateInfo.TargetFullRelease);

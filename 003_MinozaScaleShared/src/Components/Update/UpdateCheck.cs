@@ -8,6 +8,18 @@ using Velopack;
 
 namespace Minoza.Scale.Shared.Components.Update;
 
+/// <summary>
+/// Setting MINOZA_UPDATE_URL: the Velopack feed for checks, installs and the agent. Without it each place keeps the
+/// feed the code names.
+/// </summary>
+public static class UpdateFeed
+{
+    public const string Variable = "MINOZA_UPDATE_URL";
+
+    public static string Url(string codeValue) =>
+        Environment.GetEnvironmentVariable(Variable) is { Length: > 0 } url ? url : codeValue;
+}
+
 public record CheckForUpdates : IRequest<UpdateInfo>;
 public record GetCurrentVersion : IRequest<string>;
 
@@ -21,7 +33,7 @@ public class CheckForUpdatesHandler : IRequestHandler<CheckForUpdates, UpdateInf
             repository = "https://updates.example/scale_x64/";
         }
         // Checks against the feed chosen above; a null result means no newer release is available.
-        var mgr = new UpdateManager(repository);
+        var mgr = new UpdateManager(UpdateFeed.Url(repository));
         var updateInfo = await mgr.CheckForUpdatesAsync();
         
         if (updateInfo is null) return null;
@@ -43,7 +55,7 @@ public class GetCurrentVersionHandler : IRequestHandler<GetCurrentVersion, strin
 
         try
         {
-            var mgr = new UpdateManager(repository);
+            var mgr = new UpdateManager(UpdateFeed.Url(repository));
             // A null CurrentVersion gives "Ontwikkelversie", and any exception while creating the
             // manager or reading the version gives "Onbekend".
             return mgr.CurrentVersion?.ToString() ?? "Ontwikkelversie";

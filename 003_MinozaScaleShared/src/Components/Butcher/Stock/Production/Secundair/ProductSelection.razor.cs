@@ -11,6 +11,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair;
 [Route("/butcher/stock/secundair/{batchId}/products")]
 public partial class ProductSelection
 {
+    [Parameter] public string BatchId { get; set; }
     [CascadingParameter] public IModalService Modal { get; set; }
     [Inject] private NavigationManager NavManager { get; set; }
     [Inject] private IMediator Mediator { get; set; }
