@@ -75,6 +75,7 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         cut.FindAll("button.product-item").First(b => b.TextContent.Contains("Kipfilet")).Click();
         cut.WaitForAssertion(() => Assert.Contains("7,48", cut.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal("Kipfilet", Services.GetRequiredService<ProductDataService>().ProductData.Product.Name);
+        cut.WaitForAssertion(() => Assert.Contains("readout weight stable", cut.Markup), TimeSpan.FromSeconds(10));
         cut.WaitForAssertion(() => cut.FindAll("button.print").Single(b => !b.HasAttribute("disabled")).Click(), TimeSpan.FromSeconds(10));
 
         cut.WaitForAssertion(() => Assert.Contains("data:image/png;base64,", cut.Markup), TimeSpan.FromSeconds(30));
@@ -90,8 +91,11 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         foreach (var key in "KAA")
             cut.FindAll("button").First(b => b.TextContent.Trim() == key.ToString()).Click();
 
-        cut.WaitForAssertion(() => Assert.Contains("Goudse", cut.Markup, StringComparison.OrdinalIgnoreCase));
-        Assert.DoesNotContain("Kipfilet", cut.Markup, StringComparison.OrdinalIgnoreCase);
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Contains("Goudse", cut.Markup, StringComparison.OrdinalIgnoreCase);
+            Assert.DoesNotContain("Kipfilet", cut.Markup, StringComparison.OrdinalIgnoreCase);
+        });
     }
 
     [Fact]
