@@ -11,9 +11,9 @@ public class InternetService: IInternetService, IDisposable
 	private Timer? _timer;
 	private bool? _isConnected;
 	private int _checking; // interlocked: at most one Probe at a time
-	// Settings SHOP_PROBE_HOST / SHOP_PROBE_PORT, the code's values as default.
-	private static readonly string ProbeHost = Environment.GetEnvironmentVariable("SHOP_PROBE_HOST") is { Length: > 0 } host ? host : "api.connectivity-check.example";
-	private static readonly int ProbePort = int.TryParse(Environment.GetEnvironmentVariable("SHOP_PROBE_PORT"), out var port) ? port : 443;
+	// Settings SHOP_PROBE_HOST / SHOP_PROBE_PORT, the code's values as default; read at each probe.
+	private static string ProbeHost => Environment.GetEnvironmentVariable("SHOP_PROBE_HOST") is { Length: > 0 } host ? host : "api.connectivity-check.example";
+	private static int ProbePort => int.TryParse(Environment.GetEnvironmentVariable("SHOP_PROBE_PORT"), out var port) ? port : 443;
 
 	/// <summary>Raised from the background thread only when the state actually flips.</summary>
 	public event Action<bool>? ConnectionChanged;

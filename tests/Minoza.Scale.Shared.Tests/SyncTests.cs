@@ -1,0 +1,59 @@
+// Job S7: the sync from the back office (stubs/BackOffice, in-process on loopback) into the local SQLite db and the
+// image folder, through the composition root's handler.
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using Minoza.Scale.Data;
+using Minoza.Scale.Shared.Components.DataSync;
+using Minoza.Scale.Shared.Infrastructure;
+
+namespace Minoza.Scale.Shared.Tests;
+
+[Collection("SHOP_DB_PATH")]
+public class SyncTests
+{
+    [Fact]
+    public async Task Sync_fills_the_local_db_and_the_image_folder_from_the_paired_back_office()
+    {
+        var dir = Directory.CreateTempSubdirectory("shop-sync-").FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "appdata")); // GetFolderPath gives "" for a missing folder
+        await using var backOffice = BackOfficeApp.Create(["--urls", "http://127.0.0.1:0"], Path.Combine(dir, "backoffice"));
+        await backOffice.StartAsync();
+        var url = new Uri(backOffice.Urls.First() + "/");
+        var settings = new Dictionary<string, string?>
+        {
+            ["SHOP_DB_PATH"] = Path.Combine(dir, "data.db"),
+            ["XDG_DATA_HOME"] = Path.Combine(dir, "appdata"), // LocalApplicationData: the pairing token and the images
+            ["MINOZA_LOG_DIR"] = Path.Combine(dir, "logs"),
+            ["MINOZA_BACKOFFICE_URL"] = url.ToString(),
+            ["MINOZA_STORAGE_URL"] = url + "storage/v1/",
+            ["SHOP_PROBE_HOST"] = url.Host,
+            ["SHOP_PROBE_PORT"] = url.Port.ToString(),
+        };
+        var previous = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+        foreach (var (name, value) in settings) Environment.SetEnvironmentVariable(name, value);
+        try
+        {
+            await using var app = new ServiceCollection().AddScaleShared(new LoadcellSimulatorOptions()).BuildServiceProvider();
+            var client = app.GetRequiredService<ITelsaFenClient>();
+            var device = Environment.MachineName; // as TelsaFenPairing
+            await client.RegisterAsync(new DeviceRegistrationRequest { DeviceId = device, DeviceName = device });
+            using var http = new HttpClient();
+            (await http.PostAsync(new Uri(url, $"admin/devices/{device}/approve"), null)).EnsureSuccessStatusCode();
+            await client.PollAsync(new DeviceRegistrationPollRequest { DeviceId = device });
+
+            await app.GetRequiredService<IMediator>().Send(new SyncTelsaFen());
+
+            using var db = app.GetRequiredService<IDbConnectionFactory>().GetLocalDb();
+            Assert.Equal("Slagerij", db.Table<Department>().Single().Name);
+            Assert.Equal(["Gevogelte", "Rund"], db.Table<ProductGroup>().OrderBy(g => g.Name).ToList().Select(g => g.Name));
+            Assert.Equal(["Biefstuk", "Kipburger", "Kipfilet", "Rundergehakt"], db.Table<Product>().OrderBy(p => p.Name).ToList().Select(p => p.Name));
+            var label = db.Table<Label>().Single();
+            Assert.Equal(8, db.Table<LabelItem>().Count(i => i.LabelId == label.Id));
+            Assert.True(File.Exists(Path.Combine(dir, "appdata", "scale", "images", "minoza", "kipfilet.png")));
+        }
+        finally
+        {
+            foreach (var (name, value) in previous) Environment.SetEnvironmentVariable(name, value);
+        }
+    }
+}
