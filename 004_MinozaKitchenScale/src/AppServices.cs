@@ -10,7 +10,8 @@ namespace Minoza.Kitchen.Scale;
 
 public static class AppServices
 {
-    public static ServiceProvider Build()
+    // lifetime: the start's own; without one the WinForms window's (AppLifetime).
+    public static ServiceProvider Build(IAppLifetime? lifetime = null)
     {
         var config = AppConfig.Load();
         Directory.CreateDirectory(config.DataDirectory);
@@ -34,7 +35,10 @@ public static class AppServices
         services.AddSingleton<LabelPrintService>();
         services.AddSingleton<KitchenSession>();
         services.AddSingleton<UpdateService>();
-        services.AddSingleton<IAppLifetime, AppLifetime>();
+        if (lifetime is null)
+            services.AddSingleton<IAppLifetime, AppLifetime>();
+        else
+            services.AddSingleton(lifetime);
         services.AddSingleton<ToastService>();
         services.AddSingleton<ScaleAgentService>();
         return services.BuildServiceProvider(true);

@@ -1,7 +1,8 @@
 // Stands in for the kitchen scale's WinForms start (Program.Main and MainWindow.OnShown), which needs Windows:
 // it builds the program's services as MainWindow does, starts the weight service, sync and agent link, and shows
 // Routes in a browser through stubs/WebViewHost. POST /simulator/plate?kg=1.234[&unstable=true] does what the
-// simulator window does to the simulator loadcell.
+// simulator window does to the simulator loadcell. Exit (settings page, agent) stops the host and ends the process;
+// Restart ends it with exit code 3 and asks for a new start.
 using System.Globalization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -9,13 +10,24 @@ using Microsoft.Extensions.DependencyInjection;
 using Minoza.Kitchen.Scale;
 using Minoza.Kitchen.Scale.Components;
 using Minoza.Kitchen.Scale.Services;
+using Minoza.Scale.Agent.Client;
 using Minoza.Scale.Hardware.Loadcell;
+using Velopack;
+
+VelopackApp.Build()
+    .OnBeforeUninstallFastCallback(_ =>
+    {
+        AgentInstaller.Uninstall();
+        StartupShortcut.Remove("Noa. keuken");
+    })
+    .Run();
 
 var dutch = CultureInfo.GetCultureInfo("nl-NL");
 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = dutch;
 CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = dutch;
 
-using var services = AppServices.Build();
+using var stop = new CancellationTokenSource();
+using var services = AppServices.Build(new HostLifetime(stop));
 var weight = services.GetRequiredService<WeightServiceFactory>().GetWeightService();
 weight.StartWeight();
 services.GetRequiredService<SyncService>().Start();
@@ -31,5 +43,17 @@ await WebViewHost.BrowserHost.RunAsync(services, wwwroot, "index.html", typeof(R
         simulator.PlateWeight = kg;
         simulator.ForceUnstable = unstable ?? false;
         return Results.Ok();
-    }));
+    }), stop.Token);
 weight.StopWeight();
+
+class HostLifetime(CancellationTokenSource stop) : IAppLifetime
+{
+    public void Exit() => stop.Cancel();
+
+    public void Restart()
+    {
+        Console.WriteLine("Herstarten: start het programma opnieuw.");
+        Environment.ExitCode = 3;
+        stop.Cancel();
+    }
+}

@@ -124,7 +124,8 @@ public sealed class KitchenServerTests : IAsyncLifetime
         agent.Start();
         Environment.SetEnvironmentVariable(AgentMessage.PortVariable, ((IPEndPoint)agent.LocalEndpoint).Port.ToString());
         var lifetime = new RecordingLifetime();
-        using var service = new ScaleAgentService(Settings, _app.GetRequiredService<UpdateService>(), lifetime);
+        await using var app = AppServices.Build(lifetime); // as the start hands in its lifetime
+        var service = app.GetRequiredService<ScaleAgentService>();
         _ui.Services.AddSingleton(service);
         service.Start();
         using var client = await agent.AcceptTcpClientAsync().WaitAsync(Wait);
