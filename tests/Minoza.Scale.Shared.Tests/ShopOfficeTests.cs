@@ -25,7 +25,7 @@ public class ShopOfficeTests
     }
 
     [Fact]
-    public async Task A_job_published_for_this_scale_runs_its_action()
+    public async Task A_job_published_for_this_scale_runs_its_action_after_the_window_that_started_it_is_gone()
     {
         Environment.SetEnvironmentVariable("MINOZA_DEVICE_ID", "test-" + Guid.NewGuid().ToString("N")); // no other app's queue
         var lifetime = new Lifetime();
@@ -33,10 +33,12 @@ public class ShopOfficeTests
         services.AddLogging();
         services.AddMediatR(typeof(Routes).Assembly);
         services.AddSingleton<IAppLifetimeService>(lifetime);
+        services.AddSingleton<ScaleJobSubscriberService>();
         RabbitHutch.AddEasyNetQ(services, ScaleJobSubscriberService.ConnectionString);
         await using var provider = services.BuildServiceProvider();
 
-        await new ScaleJobSubscriberService().StartAsync(provider);
+        using (var window = provider.CreateScope()) // Routes starts it with its window's provider
+            await provider.GetRequiredService<ScaleJobSubscriberService>().StartAsync(window.ServiceProvider);
         await provider.GetRequiredService<IBus>().PubSub.PublishAsync(
             new ScaleJob(ScaleJobType.RestartApp), ScaleJobSubscriberService.DeviceId);
 

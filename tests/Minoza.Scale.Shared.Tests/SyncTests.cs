@@ -1,8 +1,10 @@
 // Job S7: the sync from the back office (stubs/BackOffice, in-process on loopback) into the local SQLite db and the
-// image folder, through the composition root's handler.
+// image folder, through the composition root's handler, and at start when "Data synchroniseren bij opstarten" is on.
+using Bunit;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using Minoza.Scale.Data;
+using Minoza.Scale.Shared.Components;
 using Minoza.Scale.Shared.Components.DataSync;
 using Minoza.Scale.Shared.Infrastructure;
 
@@ -11,8 +13,10 @@ namespace Minoza.Scale.Shared.Tests;
 [Collection("SHOP_DB_PATH")]
 public class SyncTests
 {
-    [Fact]
-    public async Task Sync_fills_the_local_db_and_the_image_folder_from_the_paired_back_office()
+    private static readonly string[] BackOfficeProducts = ["Biefstuk", "Kipburger", "Kipfilet", "Rundergehakt"];
+
+    // A back office in-process, the settings pointing at it, and this scale paired with it (as TelsaFenPairing).
+    private static async Task WithPairedBackOfficeAsync(Func<string, IServiceCollection, Task> test)
     {
         var dir = Directory.CreateTempSubdirectory("shop-sync-").FullName;
         Directory.CreateDirectory(Path.Combine(dir, "appdata")); // GetFolderPath gives "" for a missing folder
@@ -33,27 +37,52 @@ public class SyncTests
         foreach (var (name, value) in settings) Environment.SetEnvironmentVariable(name, value);
         try
         {
-            await using var app = new ServiceCollection().AddScaleShared(new LoadcellSimulatorOptions()).BuildServiceProvider();
-            var client = app.GetRequiredService<ITelsaFenClient>();
-            var device = Environment.MachineName; // as TelsaFenPairing
-            await client.RegisterAsync(new DeviceRegistrationRequest { DeviceId = device, DeviceName = device });
-            using var http = new HttpClient();
-            (await http.PostAsync(new Uri(url, $"admin/devices/{device}/approve"), null)).EnsureSuccessStatusCode();
-            await client.PollAsync(new DeviceRegistrationPollRequest { DeviceId = device });
-
-            await app.GetRequiredService<IMediator>().Send(new SyncTelsaFen());
-
-            using var db = app.GetRequiredService<IDbConnectionFactory>().GetLocalDb();
-            Assert.Equal("Slagerij", db.Table<Department>().Single().Name);
-            Assert.Equal(["Gevogelte", "Rund"], db.Table<ProductGroup>().OrderBy(g => g.Name).ToList().Select(g => g.Name));
-            Assert.Equal(["Biefstuk", "Kipburger", "Kipfilet", "Rundergehakt"], db.Table<Product>().OrderBy(p => p.Name).ToList().Select(p => p.Name));
-            var label = db.Table<Label>().Single();
-            Assert.Equal(8, db.Table<LabelItem>().Count(i => i.LabelId == label.Id));
-            Assert.True(File.Exists(Path.Combine(dir, "appdata", "scale", "images", "minoza", "kipfilet.png")));
+            var services = new ServiceCollection().AddScaleShared(new LoadcellSimulatorOptions { Enabled = true });
+            await using (var app = services.BuildServiceProvider())
+            {
+                var client = app.GetRequiredService<ITelsaFenClient>();
+                var device = ScaleJobSubscriberService.DeviceId; // as TelsaFenPairing
+                await client.RegisterAsync(new DeviceRegistrationRequest { DeviceId = device, DeviceName = device });
+                using var http = new HttpClient();
+                (await http.PostAsync(new Uri(url, $"admin/devices/{device}/approve"), null)).EnsureSuccessStatusCode();
+                await client.PollAsync(new DeviceRegistrationPollRequest { DeviceId = device });
+            }
+            await test(dir, services);
         }
         finally
         {
             foreach (var (name, value) in previous) Environment.SetEnvironmentVariable(name, value);
         }
     }
+
+    [Fact]
+    public Task Sync_fills_the_local_db_and_the_image_folder_from_the_paired_back_office() =>
+        WithPairedBackOfficeAsync(async (dir, services) =>
+        {
+            await using var app = services.BuildServiceProvider();
+            await app.GetRequiredService<IMediator>().Send(new SyncTelsaFen());
+
+            using var db = app.GetRequiredService<IDbConnectionFactory>().GetLocalDb();
+            Assert.Equal("Slagerij", db.Table<Department>().Single().Name);
+            Assert.Equal(["Gevogelte", "Rund"], db.Table<ProductGroup>().OrderBy(g => g.Name).ToList().Select(g => g.Name));
+            Assert.Equal(BackOfficeProducts, db.Table<Product>().OrderBy(p => p.Name).ToList().Select(p => p.Name));
+            var label = db.Table<Label>().Single();
+            Assert.Equal(8, db.Table<LabelItem>().Count(i => i.LabelId == label.Id));
+            Assert.True(File.Exists(Path.Combine(dir, "appdata", "scale", "images", "minoza", "kipfilet.png")));
+        });
+
+    [Fact]
+    public Task A_start_syncs_the_data_when_sync_at_startup_is_on() =>
+        WithPairedBackOfficeAsync(async (_, services) =>
+        {
+            await using var ctx = new BunitContext();
+            foreach (var service in services) ctx.Services.Add(service);
+            ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+
+            ctx.Render<Routes>(); // a new settings row has SyncDataByStartup on
+
+            using var db = ctx.Services.GetRequiredService<IDbConnectionFactory>().GetLocalDb();
+            for (var end = DateTime.UtcNow.AddSeconds(20); db.Table<Product>().Count() < BackOfficeProducts.Length; await Task.Delay(100))
+                Assert.True(DateTime.UtcNow < end, "no sync at start");
+        });
 }

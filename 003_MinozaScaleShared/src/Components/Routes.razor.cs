@@ -1,7 +1,7 @@
 /*
  * Root component of the app, plus the request that supplies device settings. On initialization it
  * loads the stored DeviceSettings through MediatR, starts the weight service and the connection
- * check, and starts the job subscriber on a background task. Dispose stops the weight service and
+ * check, syncs the data when SyncDataByStartup is on, and starts the job subscriber on a background task. Dispose stops the weight service and
  * the connection check. The render tree cascades the settings to every page and wraps routing in
  * an error boundary and the modal host. It always shows an alert area after the routed page and a
  * remote-session banner outside the boundary; the boundary reference captured during render is
@@ -10,6 +10,7 @@
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using Minoza.Scale.Data;
+using Minoza.Scale.Shared.Components.DataSync;
 using Minoza.Scale.Shared.Components.Layout;
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Infrastructure;
@@ -104,6 +105,14 @@ public class Routes : ComponentBase, IDisposable
         WeightService = WeightFactory!.GetWeightService();
         WeightService.StartWeight(IsDebug);
         InternetService.CheckConnection();   
+        // "Data synchroniseren bij opstarten": the sync of the sync icon in MainLayout, in the background; the
+        // pages refresh on the settings change it triggers, and a failed sync leaves the local data as it was.
+        if (DeviceSettings.SyncDataByStartup)
+        {
+            _ = Task.Run(() => DeviceSettings.DataSource == DataSource.Local
+                ? Mediator.Send(new SyncScaleManager())
+                : Mediator.Send(new SyncTelsaFen()));
+        }
         // Fire-and-forget: initialization does not wait for the subscriber, and any exception it
         // throws is swallowed, so it cannot fault the component.
         _ = Task.Run(async () =>

@@ -2,7 +2,8 @@
  * Subscribes the scale to the jobs that the office sends. Routes starts it once per window, so a
  * second start does nothing. The jobs come over RabbitMQ (EasyNetQ, connection string setting
  * MINOZA_RABBITMQ, default host=localhost): a job published with this scale's device id as topic,
- * or with topic "all" for every scale, runs through the app's own requests and services.
+ * or with topic "all" for every scale, runs through the app's own requests and services, in a scope
+ * of its own from the root provider (so after any number of window reloads); EasyNetQ logs a job that fails.
  */
 using EasyNetQ;
 using Minoza.Scale.Data;
@@ -30,10 +31,16 @@ public class ScaleJobSubscriberService
     public const string ConnectionVariable = "MINOZA_RABBITMQ";
     public const string AllScalesTopic = "all";
 
+    private readonly IServiceScopeFactory _scopeFactory;
     private int _started;
 
+    public ScaleJobSubscriberService(IServiceScopeFactory scopeFactory)
+    {
+        _scopeFactory = scopeFactory;
+    }
+
     /// <summary>
-    /// The scale's id towards the office, as the TelsaFen pairing uses it (the machine name); setting
+    /// The scale's id towards the office, its job topic and TelsaFen pairing id (the machine name); setting
     /// MINOZA_DEVICE_ID gives another, e.g. for a second scale program on the same machine.
     /// </summary>
     public static string DeviceId =>
@@ -52,13 +59,13 @@ public class ScaleJobSubscriberService
 
         var bus = serviceProvider.GetRequiredService<IBus>();
         await bus.PubSub.SubscribeAsync<ScaleJob>("scale-" + DeviceId,
-            job => RunAsync(serviceProvider, job),
+            (job, _) => RunAsync(job),
             configuration => configuration.WithTopic(DeviceId).WithTopic(AllScalesTopic));
     }
 
-    private static async Task RunAsync(IServiceProvider serviceProvider, ScaleJob job)
+    private async Task RunAsync(ScaleJob job)
     {
-        using var scope = serviceProvider.CreateScope();
+        using var scope = _scopeFactory.CreateScope();
         var services = scope.ServiceProvider;
         var mediator = services.GetRequiredService<IMediator>();
         switch (job.Type)

@@ -17,15 +17,16 @@ public class GetDepartmentsHandler(IDbConnectionFactory dbConnectionFactory) : I
     }
 }
 
-/// <summary>Stores the edited settings row (the one GetDeviceSettings loaded).</summary>
+/// <summary>Stores the edited settings row (the one GetDeviceSettings loaded) and tells the listeners.</summary>
 public record UpdateDeviceSettings(DeviceSettings DeviceSettings) : IRequest;
 
-public class UpdateDeviceSettingsHandler(IDbConnectionFactory dbConnectionFactory) : IRequestHandler<UpdateDeviceSettings>
+public class UpdateDeviceSettingsHandler(IDbConnectionFactory dbConnectionFactory, SettingsChangeService settingsChangeService) : IRequestHandler<UpdateDeviceSettings>
 {
     public async Task<Unit> Handle(UpdateDeviceSettings request, CancellationToken cancellationToken)
     {
         var db = await dbConnectionFactory.GetLocalDbAsync();
         await db.UpdateAsync(request.DeviceSettings);
+        settingsChangeService.TriggerSettingsChange();
         return Unit.Value;
     }
 }

@@ -1,9 +1,10 @@
 /*
- * Pairs this scale with the TelsaFen back office: "Koppelen" registers the device (machine name)
+ * Pairs this scale with the TelsaFen back office: "Koppelen" registers the device (its device id)
  * and then polls every 5 seconds until the back office approves it (a 409 answer means: not yet).
  * The client keeps the token the back office hands out; the sync uses it from then on.
  */
 using Minoza.Scale.Shared.Components.ScaleSettings.Controls;
+using Minoza.Scale.Shared.Infrastructure;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 
@@ -16,7 +17,7 @@ public class TelsaFenPairing : ComponentBase, IDisposable
     [Inject] private ITelsaFenClient TelsaFenClient { get; set; } = null!;
 
     private readonly CancellationTokenSource _cancellation = new();
-    private string DeviceId { get; } = Environment.MachineName;
+    private string DeviceId { get; } = ScaleJobSubscriberService.DeviceId;
     private string Status { get; set; } = "Niet gekoppeld vanaf dit scherm";
     private bool IsPairing { get; set; }
 
