@@ -1,7 +1,7 @@
 /*
  * Root component of the app, plus the request that supplies device settings. On initialization it
  * loads the stored DeviceSettings through MediatR, starts the weight service and the connection
- * check, syncs the data when SyncDataByStartup is on, and starts the job subscriber on a background task. Dispose stops the weight service and
+ * check, and starts the job subscriber on a background task. Dispose stops the weight service and
  * the connection check. The render tree cascades the settings to every page and wraps routing in
  * an error boundary and the modal host. It always shows an alert area after the routed page and a
  * remote-session banner outside the boundary; the boundary reference captured during render is
