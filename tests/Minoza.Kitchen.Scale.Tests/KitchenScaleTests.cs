@@ -1,5 +1,6 @@
 using System.Globalization;
 using Bunit;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,6 +12,7 @@ using Minoza.Kitchen.Scale.Services;
 using Minoza.Scale.Hardware;
 using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Hardware.Printer;
+using SixLabors.ImageSharp;
 
 namespace Minoza.Kitchen.Scale.Tests;
 
@@ -85,6 +87,29 @@ public sealed class KitchenScaleTests : IDisposable
     }
 
     [Fact]
+    public async Task A_later_copy_that_fails_still_keeps_the_batch_of_the_labels_printed_before_it()
+    {
+        SetCatalog();
+        var printer = new LabelPrintService(new RollRunsOutPrinter(1), _app.GetRequiredService<IPrinterSettingsService>(), _store,
+            _app.GetRequiredService<ScaleSettingsStore>(), _app.GetRequiredService<SyncService>(), NullLogger<LabelPrintService>.Instance);
+        var soup = Soup();
+
+        var result = await printer.PrintAsync(new LabelRequest { Product = soup, ShelfLife = soup.ShelfLives[0], Copies = 3 });
+
+        Assert.Equal(PrinterStatus.EndOfRoll, result.Status);
+        Assert.Equal(1, Assert.Single(_store.History).LabelCount);
+        Assert.Single(_store.PeekOutbox());
+    }
+
+    private sealed class RollRunsOutPrinter(int labels) : ILabelPrinter
+    {
+        private int _left = labels;
+        public PrinterStatus Print(Image label) => _left-- > 0 ? PrinterStatus.Success : PrinterStatus.EndOfRoll;
+        public PrinterStatus Feed() => PrinterStatus.Normal;
+        public PrinterStatus Calibrate() => PrinterStatus.Normal;
+    }
+
+    [Fact]
     public void A_batch_used_up_on_the_expiring_page_leaves_the_open_batches()
     {
         _store.AddBatch(new BatchDto { Id = Guid.NewGuid(), Code = "100001", ProductId = 1, ProductName = "Tomatensoep", UseBy = DateTime.Now.AddHours(2) });
@@ -127,6 +152,16 @@ public sealed class KitchenScaleTests : IDisposable
         _simulator.PlateWeight = 0.805m;
 
         page.WaitForAssertion(() => Assert.Contains("Goed zo!", page.Find(".weight-panel .status").TextContent), Wait);
+    }
+
+    [Fact]
+    public void An_instruction_timer_of_an_hour_or_more_shows_its_hours()
+    {
+        SetCatalog(c => c.Recipes.Add(new RecipeDto { Id = 8, Name = "Brood", YieldQuantity = 1, YieldUnit = QuantityUnit.Piece, Steps = { new RecipeStepDto { Instruction = "Bakken", TimerMinutes = 90 } } }));
+
+        var page = _ui.Render<RecipeRun>(p => p.Add(c => c.RecipeId, 8));
+
+        Assert.Contains("1:30:00", page.Markup);
     }
 
     [Fact]

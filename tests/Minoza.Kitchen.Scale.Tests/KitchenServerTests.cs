@@ -118,6 +118,21 @@ public sealed class KitchenServerTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_reply_that_is_no_catalog_leaves_the_scale_offline_and_the_sync_running()
+    {
+        await using var bad = WebApplication.Create(["--urls", "http://127.0.0.1:0"]);
+        bad.MapGet("/api/scale/catalog", () => "geen catalogus");
+        await bad.StartAsync();
+        Settings.Current.ServerUrl = bad.Urls.First();
+        Settings.Current.ApiKey = "sleutel";
+        var sync = _app.GetRequiredService<SyncService>();
+
+        await sync.SyncNowAsync();
+
+        Assert.Equal(SyncState.Offline, sync.State);
+    }
+
+    [Fact]
     public async Task The_agent_link_sends_status_shows_the_remote_session_and_passes_on_stop_and_exit()
     {
         using var agent = new TcpListener(IPAddress.Loopback, 0);

@@ -85,7 +85,7 @@ public class LabelPrintService
     {
         var batch = CreateBatch(request);
         var status = await PrintBatchAsync(batch, request.ShelfLife.Unit, request.Copies);
-        if (status != PrinterStatus.Success) return new PrintResult(status, null);
+        if (status != PrinterStatus.Success && batch.LabelCount == request.Copies) return new PrintResult(status, null);
 
         _store.AddBatch(batch);
         _sync.TriggerSync();
@@ -135,7 +135,12 @@ public class LabelPrintService
                     for (var i = 0; i < Math.Max(1, copies); i++)
                     {
                         var copy = PrintWithRetry(label);
-                        if (copy != PrinterStatus.Success) return copy;
+                        if (copy != PrinterStatus.Success)
+                        {
+                            // De eerdere exemplaren zijn geprint: de batch telt die en wordt toch vastgelegd.
+                            if (i > 0) batch.LabelCount = i;
+                            return copy;
+                        }
                     }
                 }
                 finally

@@ -86,7 +86,7 @@ public class SyncService : IDisposable
         {
             SetState(SyncState.Unauthorized, ex.Message);
         }
-        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or InvalidOperationException)
+        catch (Exception ex)
         {
             _logger.LogWarning(ex, "Sync failed");
             SetState(SyncState.Offline, ex.Message);

@@ -337,7 +337,8 @@ public class RecipeRun : LiveComponent
             builder.AddMarkupContent(126, "<i class=\"fa fa-stopwatch\" style=\"font-size: 2.4rem; color: var(--brown)\"></i>\n");
             builder.OpenElement(127, "div");
             builder.AddAttribute(128, "style", "font-size: 2.6rem; font-weight: 700; font-variant-numeric: tabular-nums; flex: 1");
-            builder.AddContent(129, (left ?? TimeSpan.FromMinutes(minutes)).ToString(@"mm\:ss"));
+            var time = left ?? TimeSpan.FromMinutes(minutes);
+            builder.AddContent(129, time.ToString(time.TotalHours >= 1 ? @"h\:mm\:ss" : @"mm\:ss"));
             builder.CloseElement();
 
             if (left is null)

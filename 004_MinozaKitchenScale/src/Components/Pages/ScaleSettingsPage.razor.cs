@@ -203,7 +203,15 @@ public partial class ScaleSettingsPage : ComponentBase, IDisposable
         var info = _update!;
         _update = null;
         Toast.Show("Update wordt gedownload…", ToastKind.Info, 60);
-        await Updates.InstallAndRestartAsync(info);
+        try
+        {
+            await Updates.InstallAndRestartAsync(info);
+        }
+        catch (Exception ex)
+        {
+            _update = info;
+            Toast.Show("Update installeren mislukt: " + ex.Message, ToastKind.Error, 4);
+        }
     }
 
     public void Dispose()
