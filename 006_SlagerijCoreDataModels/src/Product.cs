@@ -25,7 +25,7 @@ namespace Slagerij.Core.Data.Models
         public bool InWeegsysteem { get; set; }
         public string ProductieNaam { get; set; }
         public decimal ConsumentPrijs { get; set; }
-        public decimal ConsumentPrijsIncBtw => ConsumentPrijs * (Btw == null ? 9 : Btw.Berekening);
+        public decimal ConsumentPrijsIncBtw => ConsumentPrijs * (Btw == null ? 1.09M : Btw.Berekening);
         public decimal HorecaPrijs { get; set; }
         public bool OpWebsite { get; set; }
         public bool OpHorecaSite { get; set; }

@@ -24,7 +24,14 @@ public sealed class MySqlContextTests : IDisposable
 
         Assert.Equal(["20200628151712_initial", "20200701000000_AddBulkShipments"], _db.Database.GetAppliedMigrations());
         Assert.Equal(["0%", "21%", "9%"], _db.Btw.Select(i => i.Naam).OrderBy(i => i).ToList());
+        Assert.All(_db.Btw.ToList(), btw => Assert.Equal(btw.Id, _db.Grootboeken.Single(i => i.Nummer == btw.Grootboek).BtwId));
         Assert.Empty(_db.VerzendBulks.Include(i => i.VerzendLabels).ToList());
+    }
+
+    [Fact]
+    public void A_product_whose_vat_rate_is_not_loaded_adds_nine_percent()
+    {
+        Assert.Equal(10.90m, new Product { ConsumentPrijs = 10m }.ConsumentPrijsIncBtw);
     }
 
     [Fact]

@@ -13,7 +13,7 @@ namespace Slagerij.Core.Data
                     Id = 1,
                     Naam = "9%",
                     Berekening = 1.09M,
-                    Grootboek = 1955,
+                    Grootboek = 1950,
                     Percentage = 9,
                     IsActive = true
                 },
@@ -22,7 +22,7 @@ namespace Slagerij.Core.Data
                     Id = 2,
                     Naam = "21%",
                     Berekening = 1.21M,
-                    Grootboek = 1950,
+                    Grootboek = 1955,
                     Percentage = 21,
                     IsActive = true
                 },

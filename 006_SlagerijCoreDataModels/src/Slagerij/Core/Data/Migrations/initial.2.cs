@@ -344,7 +344,7 @@ namespace Slagerij.Core.Data.Migrations
                         {
                             Id = 1,
                             Berekening = 1.09m,
-                            Grootboek = 1955,
+                            Grootboek = 1950,
                             IsActive = true,
                             Naam = "9%",
                             Percentage = 9
@@ -353,7 +353,7 @@ namespace Slagerij.Core.Data.Migrations
                         {
                             Id = 2,
                             Berekening = 1.21m,
-                            Grootboek = 1950,
+                            Grootboek = 1955,
                             IsActive = true,
                             Naam = "21%",
                             Percentage = 21

@@ -1118,8 +1118,8 @@ namespace Slagerij.Core.Data.Migrations
                 columns: new[] { "Id", "Berekening", "Grootboek", "IsActive", "Naam", "Percentage" },
                 values: new object[,]
                 {
-                    { 1, 1.09m, 1955, true, "9%", 9 },
-                    { 2, 1.21m, 1950, true, "21%", 21 },
+                    { 1, 1.09m, 1950, true, "9%", 9 },
+                    { 2, 1.21m, 1955, true, "21%", 21 },
                     { 3, 0m, 1953, true, "0%", 0 }
                 });
 
