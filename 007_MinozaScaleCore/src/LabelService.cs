@@ -53,6 +53,7 @@ public class LabelService
                         var logo = SixLabors.ImageSharp.Image.Load(AppContext.BaseDirectory + "/Assets/logo.bmp");
                         logo.Mutate(x => x.Resize(labelItem.Width, labelItem.Height));
                         surface.Mutate(x => x.DrawImage(logo, new Point(cl(labelItem.Left), cm(labelItem.Top)), new GraphicsOptions()));
+                        logo.Dispose();
                         break;
 
                     case ItemType.Rectangle:
@@ -96,7 +97,7 @@ public class LabelService
                         {
                             var alternativeItem = label.Items.FirstOrDefault(i => i.Id == labelItem.AlternativeLabelItem);
                             if (alternativeItem != null)
-                                surface.Mutate(x => x.DrawText(alternativeItem.Content!, font, Color.Black, new PointF(cl(alternativeItem.Left), cm(alternativeItem.Top))));
+                                surface.Mutate(x => x.DrawText(alternativeItem.Content!, family.CreateFont(alternativeItem.FontSize, (FontStyle)labelItem.FontStyle), Color.Black, new PointF(cl(alternativeItem.Left), cm(alternativeItem.Top))));
                         }
                         else
                         {
@@ -127,8 +128,9 @@ public class LabelService
                     image.Mutate(x => x.DrawImage(layer, new Point(0, 0), 1f));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new InvalidOperationException($"Label item {labelItem.Id} ({labelItem.Type}) could not be drawn: {ex.Message}", ex);
             }
 #pragma warning restore CA1031 // Do not catch general exception types
         }
@@ -164,7 +166,7 @@ public class LabelService
             }
         };
 
-        var barcodeImg = barcodeWriter.Write(labelItem.Content!);
+        using var barcodeImg = barcodeWriter.Write(labelItem.Content!);
 
         canvas.Mutate(x => x.DrawImage(barcodeImg, origin, new GraphicsOptions()));
 

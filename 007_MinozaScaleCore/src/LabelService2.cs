@@ -34,6 +34,7 @@ public class LabelService2
                                 labelItem.Height);
                             image.Composite(image2, SetLeftOffset(labelItem.Left), SetTopOffset(labelItem.Top),
                                 CompositeOperator.Over);
+                            image2.Dispose();
                             break;
                         case ItemType.Rectangle:
                             image.Rectangle(SetLeftOffset(labelItem.Left), SetTopOffset(labelItem.Top),
@@ -55,12 +56,13 @@ public class LabelService2
                             else
                             {
                                 // Die größe zum Drucken wird überschritten
-                                LabelItem alternativeLabelItem =
-                                    label.Items.FirstOrDefault(i => i.Id == labelItem.AlternativeLabelItem)!;
-                                drawables.FontPointSize(labelItem.FontSize)
-                                    .Text((double)SetLeftOffset(alternativeLabelItem.Left),
-                                        (double)SetTopOffset(alternativeLabelItem.Top),
-                                        alternativeLabelItem.Content);
+                                LabelItem? alternativeLabelItem =
+                                    label.Items.FirstOrDefault(i => i.Id == labelItem.AlternativeLabelItem);
+                                if (alternativeLabelItem != null)
+                                    drawables.FontPointSize(alternativeLabelItem.FontSize)
+                                        .Text((double)SetLeftOffset(alternativeLabelItem.Left),
+                                            (double)SetTopOffset(alternativeLabelItem.Top),
+                                            alternativeLabelItem.Content);
                             }
                             break;
                         case ItemType.Barcode:
@@ -73,9 +75,9 @@ public class LabelService2
                             break;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    throw new InvalidOperationException($"Label item {labelItem.Id} ({labelItem.Type}) could not be drawn: {ex.Message}", ex);
                 }
         }
 

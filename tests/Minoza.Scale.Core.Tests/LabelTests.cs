@@ -61,6 +61,16 @@ public class LabelTests
         Assert.Equal(0, DarkPixels(image, new Rectangle(0, 140, 400, 100)));
     }
 
+    [Fact]
+    public void GenerateLabel_reports_an_item_it_cannot_draw()
+    {
+        var barcode = new LabelItem { Id = 3, Type = ItemType.Code11, Content = "[PRODUCT_NAME]", Font = "Arial", FontSize = 16, Width = 300, Height = 200, IsMainItem = true };
+
+        var error = Assert.Throws<InvalidOperationException>(() => Render(barcode));
+
+        Assert.Contains("Label item 3", error.Message);
+    }
+
     [Theory]
     [InlineData(ItemType.Code11, "[PRODUCT_EAN]", BarcodeFormat.EAN_13, "2512340012349")]
     [InlineData(ItemType.Code128Barcode, "[PRODUCTION_BATCH]", BarcodeFormat.CODE_128, "B2024-17")]
