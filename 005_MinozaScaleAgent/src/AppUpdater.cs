@@ -59,7 +59,15 @@ public class AppUpdater(AppController _app, ILogger<AppUpdater> _logger)
             })!;
 
             using var applyTimeout = new CancellationTokenSource(TimeSpan.FromMinutes(10));
-            await apply.WaitForExitAsync(applyTimeout.Token);
+            try
+            {
+                await apply.WaitForExitAsync(applyTimeout.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                apply.Kill(true); // Update.exe hangs: stop it, and the old version starts again below
+                await apply.WaitForExitAsync();
+            }
 
             if (apply.ExitCode == 0)
             {
