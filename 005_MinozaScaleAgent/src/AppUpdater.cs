@@ -65,7 +65,7 @@ public class AppUpdater(AppController _app, ILogger<AppUpdater> _logger)
             }
             catch (OperationCanceledException)
             {
-                apply.Kill(true); // Update.exe hangs: stop it, and the old version starts again below
+                apply.Kill(true); // Update.exe hangs: stop it; the scale app is started again below
                 await apply.WaitForExitAsync();
             }
 
