@@ -82,6 +82,59 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_failing_print_reports_its_failure()
+    {
+        using (var db = _db.GetLocalDb()) // a label, but no settings row for its offsets yet
+            db.Insert(new Label { Id = 1, Width = 432, Height = 200 });
+
+        await Assert.ThrowsAnyAsync<Exception>(() => Services.GetRequiredService<IMediator>().Send(
+            new PrintLabelRequest { LabelId = 1, Product = new Product { Name = "Kipfilet" }, Weight = 0.5m }));
+    }
+
+    [Fact]
+    public async Task A_department_change_shows_the_groups_of_the_new_department()
+    {
+        Seed();
+        using (var db = _db.GetLocalDb())
+        {
+            for (var id = 2; id <= 5; id++)
+                db.Insert(new ProductGroup { Id = id, DepartmentId = 1, Name = "Groep " + id, Order = id });
+            db.Insert(new Department { Id = 2, Name = "Kaas" });
+            db.Insert(new ProductGroup { Id = 6, DepartmentId = 2, Name = "Zuivel", Order = 1 });
+        }
+        var cut = Render<Routes>();
+        cut.WaitForAssertion(() => Assert.Contains("Kipfilet", cut.Markup), TimeSpan.FromSeconds(10));
+        cut.FindAll(".group-page-selector").Last().Click(); // the second page of groups
+        cut.WaitForAssertion(() => Assert.Contains("Groep 5", cut.Markup));
+
+        var mediator = Services.GetRequiredService<IMediator>();
+        var settings = await mediator.Send(new GetDeviceSettings());
+        settings.ScaleDepartment = 2;
+        await mediator.Send(new UpdateDeviceSettings(settings));
+
+        cut.WaitForAssertion(() => Assert.Contains("Zuivel", cut.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public void The_settings_screen_opens_with_the_pin_of_its_setting()
+    {
+        Environment.SetEnvironmentVariable("SHOP_SETTINGS_PIN", "1234");
+        try
+        {
+            var cut = Render<Components.Settings.Settings>();
+            foreach (var key in "1234")
+                cut.FindAll("button.key").First(b => b.TextContent.Trim() == key.ToString()).Click();
+            cut.Find("button.enter").Click();
+
+            cut.WaitForAssertion(() => Assert.Contains("settings-nav", cut.Markup));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SHOP_SETTINGS_PIN", null);
+        }
+    }
+
+    [Fact]
     public void Search_filters_the_products_by_the_typed_text()
     {
         Seed();

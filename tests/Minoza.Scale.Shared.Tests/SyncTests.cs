@@ -1,5 +1,6 @@
 // Job S7: the sync from the back office (stubs/BackOffice, in-process on loopback) into the local SQLite db and the
 // image folder, through the composition root's handler, and at start when "Data synchroniseren bij opstarten" is on.
+using System.Text.Json.Nodes;
 using Bunit;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
@@ -69,6 +70,49 @@ public class SyncTests
             var label = db.Table<Label>().Single();
             Assert.Equal(8, db.Table<LabelItem>().Count(i => i.LabelId == label.Id));
             Assert.True(File.Exists(Path.Combine(dir, "appdata", "scale", "images", "minoza", "kipfilet.png")));
+        });
+
+    // The back office's articles with one more, whose group the back office does not have.
+    private sealed class ArticleWithoutGroup() : DelegatingHandler(new HttpClientHandler())
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var response = await base.SendAsync(request, cancellationToken);
+            if (request.RequestUri!.AbsolutePath.EndsWith("api/scale/articles"))
+            {
+                var articles = JsonNode.Parse(await response.Content.ReadAsStringAsync(cancellationToken))!.AsArray();
+                articles.Add(new JsonObject { ["externalId"] = 104, ["description"] = "Runderrollade", ["departmentId"] = 1, ["productGroupId"] = 99, ["plu"] = 103, ["unit"] = "KG" });
+                response.Content = new StringContent(articles.ToJsonString());
+            }
+            return response;
+        }
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public Task An_article_of_an_unknown_group_is_synced_without_a_group(bool scaleManager) =>
+        WithPairedBackOfficeAsync(async (_, services) =>
+        {
+            services.AddSingleton<ITelsaFenClient>(_ => new TelsaFenClient(new HttpClient(new ArticleWithoutGroup())));
+            await using var app = services.BuildServiceProvider();
+            await app.GetRequiredService<IMediator>().Send(scaleManager ? new SyncScaleManager() : (object)new SyncTelsaFen());
+
+            using var db = app.GetRequiredService<IDbConnectionFactory>().GetLocalDb();
+            Assert.Equal(0, db.Table<Product>().Single(p => p.Name == "Runderrollade").ProductGroupId);
+            Assert.Equal(BackOfficeProducts.Length + 1, db.Table<Product>().Count());
+        });
+
+    [Fact]
+    public Task A_downloaded_file_is_read_from_its_start() =>
+        WithPairedBackOfficeAsync(async (_, _) =>
+        {
+            using var file = await new CloudStorageService().DownloadFileAsync("telsafen-scale-images", "minoza/kipfilet.png");
+
+            using var read = new MemoryStream();
+            await file.CopyToAsync(read);
+            Assert.NotEqual(0, read.Length);
+            Assert.Equal(file.Length, read.Length);
         });
 
     [Fact]

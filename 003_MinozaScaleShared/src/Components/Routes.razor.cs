@@ -19,6 +19,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 
 namespace Minoza.Scale.Shared.Components;
 
@@ -97,6 +98,9 @@ public class Routes : ComponentBase, IDisposable
     [Inject] 
     private IServiceProvider ServiceProvider { get; set; }
 
+    [Inject]
+    private ILogger<Routes> Logger { get; set; } = null!;
+
     protected override async Task OnInitializedAsync()
     {
         // Awaited before the weight service starts, so the settings are loaded or created first.
@@ -114,7 +118,7 @@ public class Routes : ComponentBase, IDisposable
                 : Mediator.Send(new SyncTelsaFen()));
         }
         // Fire-and-forget: initialization does not wait for the subscriber, and any exception it
-        // throws is swallowed, so it cannot fault the component.
+        // throws is logged, so it cannot fault the component.
         _ = Task.Run(async () =>
         {
             try
@@ -123,7 +127,7 @@ public class Routes : ComponentBase, IDisposable
             }
             catch (Exception e)
             {
-                // Ignored
+                Logger.LogError(e, "The office job subscriber did not start; no office jobs are received");
             }
         });
     }

@@ -33,6 +33,7 @@ namespace Minoza.Scale.Shared.Infrastructure
         {
             var memoryStream = new MemoryStream();
             await this.storageClient.DownloadObjectAsync(bucketName, fileNameForStorage, memoryStream);
+            memoryStream.Position = 0;
             return memoryStream;
         }
 

@@ -82,7 +82,7 @@ namespace Minoza.Scale.Shared.Infrastructure
             catch(Exception e)
             {
                 Console.WriteLine(e.StackTrace);
-                return Unit.Value;
+                throw;
             }
 
         }

@@ -184,7 +184,8 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
             foreach (var article in articles)
             {
                 // Linear search over the in-memory list, matching on the group Id, which was set
-                // from the group's ExternalId.
+                // from the group's ExternalId; an article whose group is not among them is stored
+                // without a group (ProductGroupId 0).
                 var productGroup = productGroups.FirstOrDefault(i => i.Id == article.ProductGroupId);
                 // DepartmentId falls back to 0 when the article has none; Unit compares against
                 // the exact string "KG", so "KG" maps to kilogram while "kg" or any other value
@@ -196,7 +197,7 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
                     Price                       = article.SellingPrice,
                     DepartmentId                = article.DepartmentId ?? 0,
                     IsActive                    = true,
-                    ProductGroupId              = productGroup.Id,
+                    ProductGroupId              = productGroup?.Id ?? 0,
                     ProductGroup                = productGroup,
                     PluCode                     = (int) article.Plu,
                     LabelId                     = article.ScaleLabelId,
@@ -256,11 +257,11 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
                 try
                 {
                     // The bucket object is keyed by department, e.g. department 3 and file
-                    // promo.png give minoza/3/promo.png, but the local copy is stored by file
-                    // name only.
+                    // promo.png give minoza/3/promo.png, and the local copy is kept by department
+                    // too (3/promo.png), so two departments' files of the same name both stay.
                     string fileName = $"minoza/{promotion.DepartmentId}/{promotion.FileName}";
                     var memoryStream = await _cloudStorageService.DownloadFileAsync("telsafen-scale-promotions", fileName);
-                    File.WriteAllBytes(MakePromotionsPath(promotion.FileName), memoryStream.ToArray());
+                    File.WriteAllBytes(MakePromotionsPath($"{promotion.DepartmentId}/{promotion.FileName}"), memoryStream.ToArray());
                     WriteLog($"New promotion created and downloaded {promotion.ExternalId} - {promotion.FileName}");
                 }
                 catch
@@ -294,8 +295,8 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
     }
     
     /// <summary>
-    /// Creates the promotions folder if needed and returns the file's path inside it, throwing
-    /// IOException when the file name would resolve elsewhere.
+    /// Creates the promotions folder (and the file's subfolder) if needed and returns the file's
+    /// path inside it, throwing IOException when the file name would resolve elsewhere.
     /// </summary>
     private static string MakePromotionsPath(string fileName)
     {
@@ -303,6 +304,7 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
         System.IO.Directory.CreateDirectory(appData + "/scale/promotions");
         var path = appData + "/scale/promotions/" + fileName;
         EnsureInsideFolder(appData + "/scale/promotions", path);
+        System.IO.Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         return path;
     }
 

@@ -179,7 +179,8 @@ namespace Minoza.Scale.Shared.Components.DataSync
                 var localGroups = con.Table<ProductGroup>().ToList();
                 foreach (var article in articleCollection)
                 {
-                    // The match is on Id, which holds the remote group ExternalId.
+                    // The match is on Id, which holds the remote group ExternalId; an article whose
+                    // group is not among them is stored without a group (ProductGroupId 0).
                     var articleGroup = localGroups.FirstOrDefault(i => i.Id == article.ProductGroupId);
                     // A missing DepartmentId is stored as 0. Unit becomes KG only for the exact,
                     // case-sensitive string "KG", so "kg", null or any other value maps to PCS.
@@ -191,7 +192,7 @@ namespace Minoza.Scale.Shared.Components.DataSync
                         Price = article.SellingPrice,
                         DepartmentId = article.DepartmentId ?? 0,
                         IsActive = true,
-                        ProductGroupId = articleGroup.Id,
+                        ProductGroupId = articleGroup?.Id ?? 0,
                         ProductGroup = articleGroup,
                         PluCode = (int)article.Plu,
                         LabelId = article.ScaleLabelId,
@@ -248,11 +249,11 @@ namespace Minoza.Scale.Shared.Components.DataSync
                         });
 
                         // Remote objects are grouped by department, so department 3 with file
-                        // promo.png gives minoza/3/promo.png, while the local copy is stored by
-                        // file name alone in one promotions folder.
+                        // promo.png gives minoza/3/promo.png, and the local copy is grouped by
+                        // department too (3/promo.png in the promotions folder).
                         var fullFileName = $"minoza/{promotion.DepartmentId}/{promotion.FileName}";
                         var image = await _cloudStorageService.DownloadFileAsync("telsafen-scale-promotions", fullFileName);
-                        System.IO.File.WriteAllBytes(MakePromotionsPath(promotion.FileName), image.ToArray());
+                        System.IO.File.WriteAllBytes(MakePromotionsPath($"{promotion.DepartmentId}/{promotion.FileName}"), image.ToArray());
                         WriteLog($"New promotion created and downloaded {promotion.ExternalId} - {promotion.FileName}");
                     }
                     catch
@@ -284,8 +285,8 @@ namespace Minoza.Scale.Shared.Components.DataSync
 
         /// <summary>
         /// Builds the local promotion file path after creating the folder, and throws when the name
-        /// escapes it. For example, promo.png gives
-        /// {LocalApplicationData}/scale/promotions/promo.png.
+        /// escapes it; the file's subfolder is created too. For example, 3/promo.png gives
+        /// {LocalApplicationData}/scale/promotions/3/promo.png.
         /// </summary>
         private static string MakePromotionsPath(string fileName)
         {
@@ -293,6 +294,7 @@ namespace Minoza.Scale.Shared.Components.DataSync
             Directory.CreateDirectory(directory + "/scale/promotions");
             string path = directory + "/scale/promotions/" + fileName;
             EnsureInsideDirectory(directory + "/scale/promotions", path);
+            Directory.CreateDirectory(Path.GetDirectoryName(path)!);
             return path;
         }
 

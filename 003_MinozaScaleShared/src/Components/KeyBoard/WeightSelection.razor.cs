@@ -351,7 +351,7 @@ public class WeightSelection : ComponentBase, IDisposable
 
         builder.OpenComponent<TouchButton>(63);
         builder.AddAttribute(64, "Class", "touch-btn gold block print");
-        builder.AddAttribute(65, "Enabled", Product == null || isPrinting);
+        builder.AddAttribute(65, "Disabled", Product == null || isPrinting);
         builder.AddAttribute(66, "OnClick", EventCallback.Factory.Create(this, Print));
         builder.AddAttribute(67, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(68, "<i class=\"fa fa-print\"></i><span>Etiket printen</span>")));
         builder.CloseComponent();

@@ -84,8 +84,15 @@ public class Selection : ComponentBase, IDisposable
 
         Groups = productData.Groups;
         Products = productData.Products;
-        // The group shown before the sync, else the first one (there were none before a first sync).
+        // The group shown before the sync, else the first one (there were none before a first sync); with
+        // another group the first pages are shown, as the old ones may lie past the new groups' end.
+        var previousGroup = SelectedGroup;
         SelectedGroup = Groups.FirstOrDefault(i => i.Id == SelectedGroup?.Id) ?? Groups.FirstOrDefault();
+        if (SelectedGroup?.Id != previousGroup?.Id)
+        {
+            groupPageNumber = 1;
+            productPageNumber = 1;
+        }
 
         HandleGroupChangePage(groupPageNumber, true);
         HandleProductChangePage(productPageNumber, true);

@@ -28,7 +28,11 @@ public static class ProductImageCache
     public static Task<string> GetAsync(string imagePath)
     {
         if (string.IsNullOrEmpty(imagePath)) return Task.FromResult(string.Empty);
-        return _cache.GetOrAdd(imagePath, path => Task.Run(() => Load(path)));
+        var task = _cache.GetOrAdd(imagePath, path => Task.Run(() => Load(path)));
+        // A load can fail before GetOrAdd has stored its task, where Load's TryRemove finds nothing;
+        // its empty result is dropped here once stored, so a later call loads again.
+        _ = task.ContinueWith(t => t.Result.Length == 0 && _cache.TryRemove(new KeyValuePair<string, Task<string>>(imagePath, t)));
+        return task;
     }
 
     private static string Load(string imagePath)

@@ -181,7 +181,7 @@ public class SelfServiceScreen : ComponentBase, IDisposable
 
         builder.OpenComponent<TouchButton>(28);
         builder.AddAttribute(29, "Class", "touch-btn gold block print");
-        builder.AddAttribute(30, "Enabled", SelectedProduct == null);
+        builder.AddAttribute(30, "Disabled", SelectedProduct == null);
         builder.AddAttribute(31, "OnClick", EventCallback.Factory.Create(this, Print));
         builder.AddAttribute(32, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(33, "<i class=\"fa fa-print\"></i><span>Etiket printen</span>")));
         builder.CloseComponent();

@@ -59,6 +59,8 @@ public class Settings : ComponentBase
     /// </summary>
     private SettingsSectionKey activeSection;
     private bool wrongPin;
+    /// <summary>Setting SHOP_SETTINGS_PIN: the settings PIN, the code's 8022705 as default.</summary>
+    private static int SettingsPin => int.TryParse(Environment.GetEnvironmentVariable("SHOP_SETTINGS_PIN"), out var pin) ? pin : 8022705;
     /// <summary>
     /// Copied from the shared service on initialization and after a correct PIN; it is not read
     /// again on later renders.
@@ -90,9 +92,9 @@ public class Settings : ComponentBase
 
     private void CheckAutorization(KeypadEventArgs args)
     {
-        // The entered code is compared against one fixed value. On a match the expiration is set
+        // The entered code is compared against the PIN setting. On a match the expiration is set
         // and authorization is read back from the service, not assumed.
-        if (args.Code == 8022705)
+        if (args.Code == SettingsPin)
         {
             AuthorizeStateService.SetExpirationDate();
             IsAuthorized = AuthorizeStateService.IsAuthorized;

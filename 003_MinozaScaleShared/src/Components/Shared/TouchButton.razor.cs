@@ -1,7 +1,7 @@
 /*
  * Renders a button whose OnClick callback fires on touchstart when DeviceSettings.IsDrarevex()
  * returns true, and on click otherwise. DeviceSettings comes from a cascading value, with a fresh
- * instance when none is supplied. The Enabled parameter is written to the disabled attribute, so
+ * instance when none is supplied. The Disabled parameter is written to the disabled attribute, so
  * passing true disables the button. ChildContent is rendered inside it.
  */
 using MediatR;
@@ -19,7 +19,7 @@ namespace Minoza.Scale.Shared.Components.Shared;
         [CascadingParameter] public DeviceSettings DeviceSettings { get; set; } = new DeviceSettings();
         
         [Parameter] public EventCallback<Action> Action { get; set; }
-        [Parameter] public bool Enabled { get; set; }
+        [Parameter] public bool Disabled { get; set; }
         [Parameter] public EventCallback OnClick { get; set; }
 
         protected virtual Task InvokeOnClickAsync() => OnClick.InvokeAsync();
@@ -44,7 +44,7 @@ namespace Minoza.Scale.Shared.Components.Shared;
                 // touchstart fires as soon as the screen is touched, without waiting for the
                 // finger to lift.
                 builder.AddAttribute(2, "ontouchstart", EventCallback.Factory.Create<TouchEventArgs>(this, OnClick));
-                builder.AddAttribute(3, "disabled", Enabled);
+                builder.AddAttribute(3, "disabled", Disabled);
                 builder.AddContent(4, ChildContent);
                 builder.CloseElement();
                 return;
@@ -53,7 +53,7 @@ namespace Minoza.Scale.Shared.Components.Shared;
             builder.OpenElement(5, "button");
             builder.AddAttribute(6, "class", Class);
             builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
-            builder.AddAttribute(8, "disabled", Enabled);
+            builder.AddAttribute(8, "disabled", Disabled);
             builder.AddContent(9, ChildContent);
             builder.CloseElement();
         }

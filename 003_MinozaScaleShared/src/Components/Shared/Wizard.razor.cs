@@ -81,7 +81,7 @@ public class Wizard : ComponentBase
 
             _currentIndex = startIdx >= 0 ? startIdx : Math.Clamp(StartAt, 0, _steps.Count - 1);
             var startStepId = _steps.ElementAtOrDefault(_currentIndex)?.stepId;
-            if(CurrentStep != _currentIndex || CurrentStepId == startStepId)
+            if(CurrentStep != _currentIndex || CurrentStepId != (startStepId ?? 0))
                 await SetTwoWayBinding(_currentIndex);
             
             StateHasChanged();

@@ -109,7 +109,7 @@ public class CheckForUpdateModal : ComponentBase
             builder.AddAttribute(19, "OnClick", EventCallback.Factory.Create(this, ModalInstance.CloseAsync));
             // TouchButton writes this value to the disabled attribute, so the button is disabled
             // while IsUpdating is true.
-            builder.AddAttribute(20, "Enabled", IsUpdating);
+            builder.AddAttribute(20, "Disabled", IsUpdating);
             builder.AddAttribute(21, "ChildContent", (RenderFragment)(content =>
             {
                 content.AddMarkupContent(22, "<span>Later</span>");
@@ -121,7 +121,7 @@ public class CheckForUpdateModal : ComponentBase
             builder.OpenComponent<TouchButton>(24);
             builder.AddAttribute(25, "Class", "touch-btn gold");
             builder.AddAttribute(26, "OnClick", EventCallback.Factory.Create(this, ApplyUpdate));
-            builder.AddAttribute(27, "Enabled", IsUpdating);
+            builder.AddAttribute(27, "Disabled", IsUpdating);
             builder.AddAttribute(28, "ChildContent", (RenderFragment)(content =>
             {
                 content.OpenElement(29, "i");

@@ -43,7 +43,7 @@ internal static class SettingsRender
     {
         builder.OpenComponent<Shared.TouchButton>(0);
         builder.AddAttribute(1, "Class", "touch-btn");
-        builder.AddAttribute(2, "Enabled", disabled);
+        builder.AddAttribute(2, "Disabled", disabled);
         builder.AddAttribute(3, "OnClick", EventCallback.Factory.Create(receiver, onClick));
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(b => b.AddMarkupContent(5, $"<i class=\"{icon}\"></i><span>{text}</span>")));
         builder.CloseComponent();
