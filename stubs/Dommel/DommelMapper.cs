@@ -82,6 +82,15 @@ public static class DommelMapper
         return await connection.ExecuteAsync(sql, parameters) > 0;
     }
 
+    /// <summary>Deletes every entity matching <paramref name="predicate"/>; the number of rows deleted.</summary>
+    public static Task<int> DeleteMultipleAsync<TEntity>(this IDbConnection connection,
+        Expression<Func<TEntity, bool>> predicate) where TEntity : class
+    {
+        var map = EntityMap.For(typeof(TEntity));
+        var (where, parameters) = SqlExpression.Translate(predicate);
+        return connection.ExecuteAsync($"DELETE FROM {EntityMap.Quote(map.TableName)} WHERE {where}", parameters);
+    }
+
     private static (string Sql, DynamicParameters Parameters) BuildSelect<TEntity>(
         Expression<Func<TEntity, bool>> predicate)
     {

@@ -43,7 +43,13 @@ public sealed class ButcherDb : IDbConnectionFactory, IDisposable
     }
 
     public Task<SQLiteAsyncConnection> GetLocalDbAsync() => throw new NotSupportedException();
-    public SQLiteConnection GetLocalDb() => throw new NotSupportedException();
+    // The weight factory reads the device settings from here; an empty table gives the simulator.
+    public SQLiteConnection GetLocalDb()
+    {
+        var con = new SQLiteConnection(":memory:");
+        con.CreateTable<DeviceSettings>();
+        return con;
+    }
     public Task<MySqlConnection> CreateTelsaFenConnectionAsync() => Task.FromResult(new MySqlConnection(Server + $"database={_telsaFenDatabase};"));
     public Task<MySqlConnection> CreateScaleManagerConnectionAsync() => throw new NotSupportedException();
 }

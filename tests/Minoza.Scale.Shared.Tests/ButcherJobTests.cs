@@ -1,9 +1,14 @@
 using MediatR;
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using Blazored.Modal;
+using Minoza.Scale.Hardware.Loadcell;
+using Minoza.Scale.Hardware.Printer;
 using Minoza.Scale.Shared.Components;
+using Minoza.Scale.Shared.Infrastructure;
 using Minoza.Scale.Shared.Components.Layout;
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Infrastructure.Butcher;
@@ -107,6 +112,45 @@ public class ButcherJobTests(ButcherDb db) : IClassFixture<ButcherDb>
             Weight = 3.2m, Batch = info.Batch, Product = info.BatchProducten[0], AnimalId = animal.Id,
         }, None);
         Assert.Equal((VoorraadStatus.Aanwezig, animal.Id, DateTime.Today.AddDays(6)), (piece.Status, piece.Dier.Id, piece.Tht!.Value.Date));
+
+        // On the page the label carries the weight stored, though the piece is lifted while it is stored.
+        using var ctx = new BunitContext();
+        ctx.Services.AddMediatR(typeof(Routes).Assembly).AddSingleton(new List<PrintLabelRequest>())
+            .AddTransient(typeof(IPipelineBehavior<,>), typeof(LiftWhileStoring<,>));
+        ctx.Services.AddSingleton<IDbConnectionFactory>(db).AddSingleton(new LoadcellSimulatorOptions { Enabled = true })
+            .AddSingleton<SimulatorWeightService>().AddSingleton<WeightFactory>().AddScoped<AlertService>().AddScoped<PageStateService>();
+        ctx.Services.AddLogging().AddBlazoredModal().AddTransient<IUsbDeviceFactory, UsbDeviceFactory>().AddScoped<IPrinterService, PrinterService>();
+        var scale = ctx.Services.GetRequiredService<SimulatorWeightService>();
+        scale.PlateWeight = 2.75m;
+        scale.StartWeight(false);
+        var page = ctx.Render<Primair.PrimairProduction>(p => p.Add(i => i.Id, animal.Batch.Id));
+        page.WaitForAssertion(() => Assert.Equal((LoadcellStatus.Stable, 2.75m), (scale.GetSerialValue().LoadcellStatus, scale.GetSerialValue().Weight)), TimeSpan.FromSeconds(5));
+
+        page.WaitForElement(".sl-tile").Click();
+
+        page.WaitForAssertion(() => Assert.Equal(2.75m, Assert.Single(ctx.Services.GetRequiredService<List<PrintLabelRequest>>()).Weight), TimeSpan.FromSeconds(5));
+        scale.StopWeight();
+    }
+
+    // Lifts the piece off the scale while the stock request is awaited, and keeps the labels instead of printing them.
+    private sealed class LiftWhileStoring<TRequest, TResponse>(SimulatorWeightService scale, List<PrintLabelRequest> labels)
+        : IPipelineBehavior<TRequest, TResponse>
+    {
+        public async Task<TResponse> Handle(TRequest request, CancellationToken cancellationToken, RequestHandlerDelegate<TResponse> next)
+        {
+            if (request is PrintLabelRequest label)
+            {
+                labels.Add(label);
+                return default!;
+            }
+            var response = await next();
+            if (request is AddToStockRequest)
+            {
+                scale.PlateWeight = 0;
+                await Task.Delay(500);
+            }
+            return response;
+        }
     }
 
     [Fact]
@@ -152,6 +196,12 @@ public class ButcherJobTests(ButcherDb db) : IClassFixture<ButcherDb>
 
         await steps.Handle(new FinishProduction(run.Id), None);
         Assert.DoesNotContain((await new GetRecipesHandler(db).Handle(new GetRecipes(), None)).Productions, i => i.Id == run.Id);
+
+        // An aborted run leaves the open list without being kept as finished.
+        var aborted = await new StartProductionRequestHandler(db).Handle(new StartProductionRequest(recipe.Id, 8.8m), None);
+        await steps.Handle(new AbortProduction(aborted.Id), None);
+        Assert.Null(await new GetProductionProcessHandler(db).Handle(new GetProductionProcess(aborted.Id), None));
+        Assert.DoesNotContain((await new GetRecipesHandler(db).Handle(new GetRecipes(), None)).Productions, i => i.Id == aborted.Id);
     }
 
     [Fact]
@@ -166,5 +216,28 @@ public class ButcherJobTests(ButcherDb db) : IClassFixture<ButcherDb>
         layout.Find("input.my-input").Change("0000000005");
 
         Assert.EndsWith("/butcher/stock/secundair/0000000005", ctx.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public void The_product_search_finds_typed_text_in_any_case()
+    {
+        using var ctx = new BunitContext();
+        ctx.Services.AddMediatR(typeof(Routes).Assembly);
+        var search = ctx.Render<Components.Butcher.Stock.Search>();
+        search.Instance.Products.Add(new Product { Naam = "Runderlappen", ProductGroepen = [new() { Productgroep = new ProductGroep { Naam = "Rund" } }] });
+
+        search.Find("input").Change("lap");
+
+        Assert.Contains("Runderlappen", search.Find(".search-result").TextContent);
+    }
+
+    [Fact]
+    public void A_failing_batch_load_on_the_secondary_product_page_reaches_the_error_boundary()
+    {
+        using var ctx = new BunitContext();
+        ctx.Services.AddMediatR(typeof(Routes).Assembly); // no database: the batch handler cannot be made
+        var page = ctx.Render<ErrorBoundary>(p => p.AddChildContent<Components.Butcher.Stock.Production.Secundair.ProductSelection>());
+
+        page.WaitForAssertion(() => Assert.Contains("blazor-error-boundary", page.Markup));
     }
 }

@@ -23,6 +23,10 @@ public class RecipeAndBarcodeTests
         Assert.Equal([true, true, true, false], steps.Select(i => RecipeCalculator.IsWeightStep(i.StepType)));
         Assert.Equal([20m, 0.4m, 0.306m], steps[..3].Select(i => RecipeCalculator.TargetKg(i, 20.4m, baseKg)));
         Assert.Equal(TimeSpan.FromHours(2), RecipeCalculator.Duration(steps[3]));
+
+        // A percentage step keeps out of the base batch whatever unit it is written in.
+        steps[2].Unit = RecipeUnit.Kilogram;
+        Assert.Equal(10.2m, RecipeCalculator.BaseBatchKg(steps));
     }
 
     [Fact]

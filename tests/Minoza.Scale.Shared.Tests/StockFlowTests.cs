@@ -1,3 +1,9 @@
+using Bunit;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using Minoza.Scale.Shared.Components;
+using Minoza.Scale.Shared.Components.Shared;
+using Minoza.Scale.Shared.Infrastructure;
 using Minoza.Scale.Shared.Components.Butcher.Stock.Order.List;
 using Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip;
 using Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip.Create;
@@ -73,6 +79,27 @@ public class StockFlowTests(ButcherDb db) : IClassFixture<ButcherDb>
     }
 
     [Fact]
+    public async Task A_mix_sent_to_the_store_consumes_its_store_source_and_supersedes_the_older_store_piece()
+    {
+        int productId, sourceId, olderId;
+        using (var con = db.CreateButcherConnection())
+        {
+            var product = new Product { Naam = "Slavinken", StandaardEenheid = con.Eenheid.Find(2), Houdbaarheid = 2 };
+            var batch = new Batch { Datum = DateTime.Today, DierSoort = new DierSoort { Naam = "Varken" } };
+            var source = new Voorraad { Product = product, Batch = batch, Gewicht = 1m, Status = VoorraadStatus.InStore, MutatieTijd = DateTime.Now };
+            var older = new Voorraad { Product = product, Batch = batch, Gewicht = 0.4m, Status = VoorraadStatus.InStore, MutatieTijd = DateTime.Now };
+            con.Voorrraad.AddRange(source, older);
+            con.SaveChanges();
+            (productId, sourceId, olderId) = (product.Id, source.Id, older.Id);
+        }
+
+        await new CreateMixRequestHandler(db).Handle(new CreateMixRequest(productId, [sourceId], 0.9m, VoorraadStatus.InStore), None);
+
+        using (var con = db.CreateButcherConnection())
+            Assert.Equal([VoorraadStatus.Consumed, VoorraadStatus.Sold], new[] { sourceId, olderId }.Select(id => con.Voorrraad.Single(i => i.Id == id).Status));
+    }
+
+    [Fact]
     public async Task Packing_slip_rows_are_saved_and_a_deleted_row_stays_off_the_slip()
     {
         int customerId, productId;
@@ -99,5 +126,23 @@ public class StockFlowTests(ButcherDb db) : IClassFixture<ButcherDb>
         var reloaded = (await new GetPackingslipRequestHandler(db).Handle(new GetPackingslipRequest(id), None)).Packingslip;
         Assert.Equal([(keep.Id, 500m)], reloaded.Regels.Select(i => (i.Id, i.Aantal)));
         Assert.Contains(await new GetOpenPackingslipsRequestHandler(db).Handle(new GetOpenPackingslipsRequest(), None), i => i.Id == id);
+    }
+
+    [Fact]
+    public void The_label_button_of_a_new_row_without_a_product_prints_nothing_and_keeps_the_editor()
+    {
+        using var ctx = new BunitContext();
+        ctx.Services.AddMediatR(typeof(Routes).Assembly);
+        ctx.Services.AddSingleton<IDbConnectionFactory>(db);
+        ctx.Services.AddSingleton(new LoadcellSimulatorOptions { Enabled = true });
+        ctx.Services.AddSingleton<SimulatorWeightService>();
+        ctx.Services.AddSingleton<WeightFactory>();
+        ctx.Services.AddScoped<AlertService>();
+        ctx.Services.AddScoped<ScanService>();
+        var editor = ctx.Render<EditRowModal>();
+
+        editor.Find("button.print").Click();
+
+        Assert.Contains("Kies product", editor.Markup);
     }
 }

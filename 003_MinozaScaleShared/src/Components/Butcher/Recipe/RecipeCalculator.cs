@@ -16,12 +16,12 @@ public static class RecipeCalculator
 
     /// <summary>
     /// The base (unscaled) weight of a production: sum of all weight-based step quantities in kg.
-    /// Steps measured in percent are excluded, as their quantity is relative to the batch.
+    /// Percentage steps and steps measured in percent are excluded, as their quantity is relative to the batch.
     /// </summary>
     public static decimal BaseBatchKg(IEnumerable<Data.RecipeStep> steps)
     {
         return steps
-            .Where(s => IsWeightStep(s.StepType) && s.Unit != Data.RecipeUnit.Percent)
+            .Where(s => s.StepType == Data.StepType.Weight && s.Unit != Data.RecipeUnit.Percent)
             .Sum(s => ToKg(s.Quantity, s.Unit));
     }
 

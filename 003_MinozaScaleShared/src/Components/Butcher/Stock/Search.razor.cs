@@ -41,7 +41,7 @@ public class Search : ComponentBase
 
     private void OnSearch()
     {
-        SearchItems = Products.Where(i => i.Naam.ToUpper().Contains(SearchString)).Take(4).ToList();
+        SearchItems = Products.Where(i => i.Naam.ToUpper().Contains(SearchString.ToUpper())).Take(4).ToList();
     }
 
     private void OnKeyClick(string key)
@@ -90,7 +90,7 @@ public class Search : ComponentBase
         builder.AddAttribute(8, "placeholder", "Zoek op naam of nummer");
         builder.AddAttribute(9, "autofocus");
         builder.AddAttribute(10, "value", BindConverter.FormatValue(SearchString));
-        builder.AddAttribute(11, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => SearchString = value, SearchString));
+        builder.AddAttribute(11, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => { SearchString = value; OnSearch(); }, SearchString));
         builder.SetUpdatesAttributeName("value");
         builder.CloseElement();
         builder.CloseElement();

@@ -309,7 +309,7 @@ public class ProductionDetails : ComponentBase, IDisposable
             return;
         }
 
-        await Mediator.Send(new FinishProduction(Id));
+        await Mediator.Send(new AbortProduction(Id));
         NavManager.NavigateTo("/recipe/list", forceLoad: false, replace: false);
     }
 

@@ -24,6 +24,10 @@ public record FinishProduction(
     int RecipeProductionId
 ) : IRequest<Unit>;
 
+public record AbortProduction(
+    int RecipeProductionId
+) : IRequest<Unit>;
+
 public class SetActiveProductionStepHandler : IRequestHandler<SetActiveProductionStep, Unit>
 {
     private readonly IDbConnectionFactory _dbConnectionFactory;
@@ -68,7 +72,7 @@ public class UpdateRecipeProductionStepHandler : IRequestHandler<UpdateRecipePro
     }
 }
 
-public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Unit>, IRequestHandler<ReopenProductionStep, Unit>, IRequestHandler<ResetRecipeTimer, Unit>, IRequestHandler<FinishProduction, Unit>, IRequestHandler<Sections.SetRecipeTimer, Unit>
+public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Unit>, IRequestHandler<ReopenProductionStep, Unit>, IRequestHandler<ResetRecipeTimer, Unit>, IRequestHandler<FinishProduction, Unit>, IRequestHandler<AbortProduction, Unit>, IRequestHandler<Sections.SetRecipeTimer, Unit>
 {
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
@@ -126,6 +130,16 @@ public class ProductionStepHandlers : IRequestHandler<CompleteProductionStep, Un
                 await con.UpdateAsync(rp);
             }
         }
+        return Unit.Value;
+    }
+
+    // An aborted run is not kept as finished: it is removed with its steps.
+    public async Task<Unit> Handle(AbortProduction request, CancellationToken cancellationToken)
+    {
+        using var con = await _dbConnectionFactory.CreateTelsaFenConnectionAsync();
+
+        await con.DeleteMultipleAsync<RecipeProductionStep>(s => s.RecipeProductionId == request.RecipeProductionId);
+        await con.DeleteMultipleAsync<RecipeProduction>(rp => rp.Id == request.RecipeProductionId);
         return Unit.Value;
     }
 

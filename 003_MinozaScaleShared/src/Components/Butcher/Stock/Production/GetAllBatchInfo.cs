@@ -68,7 +68,7 @@ public class GetAllBatchInfoHandler : IRequestHandler<GetAllBatchInfo, GetAllBat
 			totaalGewichtWarm += dier.GewichtWarm;
 		}
 
-		decimal verlies = totaalGewichtKoud - totaalGewichtWarm;
+		decimal verlies = totaalGewichtWarm - totaalGewichtKoud;
 
 
 		var producten = await con.Product

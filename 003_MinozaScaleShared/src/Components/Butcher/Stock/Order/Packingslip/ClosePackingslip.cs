@@ -139,7 +139,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
             }
 
             // The total is the sum of exactly the line amounts printed above.
-            printText += $"Totaalbedrag {EscPos.euroSing}{total:##.##}\n\r";
+            printText += $"Totaalbedrag {EscPos.euroSing}{total:F2}\n\r";
 
             printText += EscPos.enBold;
             printText += EscPos.center;

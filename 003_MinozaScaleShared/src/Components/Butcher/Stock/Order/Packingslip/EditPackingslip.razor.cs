@@ -105,7 +105,8 @@ public partial class EditPackingslip : ComponentBase
             {
                 Packingslip.Regels.Add(editPackingslipResult.PackingslipRow);
                 await Mediator.Send(new UpdatePackingslipRequest() { PackingSlip = Packingslip, Complete = false });
-                HandleChangePage((Packingslip.Regels.Count + PageSize - 1) / PageSize, false);
+                PagesCount = (Packingslip.Regels.Count + PageSize - 1) / PageSize;
+                HandleChangePage(PagesCount, false);
             }
         }
     }

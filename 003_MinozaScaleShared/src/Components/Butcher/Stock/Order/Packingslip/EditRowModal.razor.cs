@@ -247,6 +247,12 @@ public class EditRowModal : ComponentBase, IDisposable
 
     private async Task PrinLabels()
     {
+        if (PakbonRegel.Product is null)
+        {
+            BeepService.ErrorBeep();
+            return;
+        }
+
         BeepService.KeyBeep();
 
         LabelRequest.LabelId = 7;
@@ -272,7 +278,7 @@ public class EditRowModal : ComponentBase, IDisposable
         await Task.Factory.StartNew(async () =>
         {
             await Mediator.Send(LabelRequest);
-        });
+        }).Unwrap();
     }
 
     private void SearchProduct()

@@ -88,7 +88,7 @@ public class OrderProductSearch : ComponentBase
 
     private void HandleChangePage(int p, bool useBeep = true)
     {
-        if (p < 1 || p > PagesCount)
+        if (p < 1 || p > (PagesCount ?? 1))
         {
             BeepService.ErrorBeep();
             return;

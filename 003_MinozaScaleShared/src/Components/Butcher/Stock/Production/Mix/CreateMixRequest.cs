@@ -80,7 +80,7 @@ public class CreateMixRequestHandler : IRequestHandler<CreateMixRequest, Voorraa
         // whatever was already there.
         if (request.Target == VoorraadStatus.InStore)
         {
-            var others = await con.Voorrraad.Where(i => i.Status == VoorraadStatus.InStore && i.Product.Id == product.Id).ToListAsync(cancellationToken);
+            var others = await con.Voorrraad.Where(i => i.Status == VoorraadStatus.InStore && i.Product.Id == product.Id && !request.SourceIds.Contains(i.Id)).ToListAsync(cancellationToken);
             foreach (var other in others)
             {
                 other.Status = VoorraadStatus.Sold;

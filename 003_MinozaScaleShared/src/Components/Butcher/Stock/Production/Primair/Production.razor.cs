@@ -106,7 +106,7 @@ public class PrimairProduction : ComponentBase, IDisposable
 
         var printerReqest = new Minoza.Scale.Shared.Infrastructure.PrintLabelRequest()
         {
-            Weight = WeightData.Weight,
+            Weight = stockResult.Gewicht,
             Product = new Minoza.Scale.Data.Product
             {
                 Name = product.Naam,
@@ -118,7 +118,7 @@ public class PrimairProduction : ComponentBase, IDisposable
             LabelId = 7
         };
 
-        await Task.Factory.StartNew(async () => { await Mediator.Send(printerReqest); });
+        await Task.Factory.StartNew(async () => { await Mediator.Send(printerReqest); }).Unwrap();
     }
 
     private async void OnWeightChanged()

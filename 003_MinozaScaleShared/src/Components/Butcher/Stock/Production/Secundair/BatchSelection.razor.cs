@@ -29,13 +29,13 @@ public partial class BatchSelection
     private int groupPageSize = 6;
     private int groupPageNumber = 1;
 
-    protected override async void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         IsLoading = true;
         var resp = (await Mediator.Send(new GetBatches()));
         Batches = resp.Batches.ToList();
         Sorts = resp.DierSoorten.ToList();
-        SelectedSort = Sorts.First();
+        SelectedSort = Sorts.FirstOrDefault();
         HandleProductChangePage(1);
         HandleGroupChangePage(1);
         IsLoading = false;
@@ -87,7 +87,7 @@ public partial class BatchSelection
          .Skip((productPageNumber - 1) * productPageSize)
          .Take(productPageSize)
          .ToArray();
-        BachtPages = (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() / productPageSize) + 1;
+        BachtPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
         StateHasChanged();
     }
     private void HandleGroupChangePage(int p)

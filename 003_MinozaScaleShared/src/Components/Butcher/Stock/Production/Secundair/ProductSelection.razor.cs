@@ -35,7 +35,7 @@ public partial class ProductSelection
     public DierSoort SelectedSort { get; set; }
 
 
-    protected override async void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         IsLoading = true;
         var response = await Mediator.Send(new GetBatches());
@@ -43,7 +43,7 @@ public partial class ProductSelection
         Batches = response.Batches.ToList();
         Sorts = response.DierSoorten.ToList();
 
-        SelectedSort = Sorts.First();
+        SelectedSort = Sorts.FirstOrDefault();
 
         HandleProductChangePage(1);
         HandleGroupChangePage(1);
