@@ -38,11 +38,15 @@ public class DrarevexLoadcell
 
             // Attach the signature
             int res2 = MettlerLoadcellWrapper.Direct_DeviceAuthenticationDataResponse(loadcellHandle, ref aData);
+            AuthenticationHelper.FreeSignature(aData);
             Console.WriteLine("Auth response: " + res2.ToString());
         }
         catch (Exception ex)
         {
             Console.WriteLine(ex.StackTrace);
+            // A half-opened cell is freed and the error handed to the service, which then does not poll.
+            Close();
+            throw;
         }
     }
 
@@ -78,6 +82,7 @@ public class DrarevexLoadcell
 
             result.Weight = weightData[12];
             result.Tare = weightData[8] - weightData[12];
+            result.Unit = Unit;
         }
         catch (AccessViolationException ex)
         {

@@ -15,6 +15,9 @@ public class DrarevexWeightService : WeightService
 
     private System.Timers.Timer _timer = new System.Timers.Timer();
 
+    // Held by each read and by the close, so the cell is never closed or cleared during a read
+    private readonly object _readLock = new();
+
     public DrarevexWeightService(ILogger<DrarevexWeightService> logger)
     {
         _logger = logger;
@@ -49,6 +52,8 @@ public class DrarevexWeightService : WeightService
             _logger.LogError(ex, "Something go wrong when open Drarevex loadcell");
             Console.WriteLine(ex.StackTrace);
             Console.WriteLine(ex.InnerException);
+            // Not running, so a later start tries again
+            _drarevexLoadcell = null;
 
         }
     }
@@ -61,8 +66,11 @@ public class DrarevexWeightService : WeightService
             _timer.Stop();
             _timer.Dispose();
 
-            _drarevexLoadcell.Close();
-            _drarevexLoadcell = null;
+            lock (_readLock)
+            {
+                _drarevexLoadcell?.Close();
+                _drarevexLoadcell = null;
+            }
         }
         catch (Exception ex)
         {
@@ -92,7 +100,13 @@ public class DrarevexWeightService : WeightService
     {
         try
         {
-            DrarevexWeightResult loadcellResult = _drarevexLoadcell.GetWeight();
+            DrarevexWeightResult loadcellResult;
+            lock (_readLock)
+            {
+                // Stopped while this tick waited
+                if (_drarevexLoadcell == null) return;
+                loadcellResult = _drarevexLoadcell.GetWeight();
+            }
 
             WeightData.Weight = (decimal)loadcellResult.Weight / 1000;
             WeightData.NettWeight = loadcellResult.Weight;

@@ -78,12 +78,23 @@ namespace Minoza.Scale.Shared
                     {
                         var status = PrinterStatus.RemoveLabel;
 
-                        while (status is not PrinterStatus.Normal && !source.IsCancellationRequested)
+                        // Only a label still waiting to be taken is sent again; end of roll and
+                        // errors end the print and are reported.
+                        while (status is PrinterStatus.RemoveLabel && !source.IsCancellationRequested)
                         {
                             status = PrintLabel(label);
                         }
 
-                        PrintedCount++;
+                        if (status is PrinterStatus.EndOfRoll or PrinterStatus.Error)
+                        {
+                            modalReference?.Close();
+                            return status;
+                        }
+
+                        if (status is PrinterStatus.Normal)
+                        {
+                            PrintedCount++;
+                        }
 
                         if (source.IsCancellationRequested)
                         {
@@ -188,7 +199,7 @@ namespace Minoza.Scale.Shared
                             print.Write(new byte[] { 3, 27, 190 }, timeOut, out transferredPrinter);
                             printReader.Read(printerBuff, timeOut, out transferredPrinter);
 
-                            var digits = label.Height.ToString().Select(digit => int.Parse(digit.ToString())).ToArray();
+                            var digits = label.Height.ToString("000").Select(digit => int.Parse(digit.ToString())).ToArray();
                             int labelHeightPart1 = 48 + digits[0];
                             int labelHeightPart2 = 48 + digits[1];
                             int labelHeightPart3 = 48 + digits[2];
@@ -205,6 +216,8 @@ namespace Minoza.Scale.Shared
                                 if (errorCode is ErrorCode.Device_Busy)
                                 {
                                     print.Reset();
+                                    // The chunk did not go out; sending the rest would print a corrupted label
+                                    throw new IOException("Label printer busy, a part of the label was not sent");
                                 }
                             }
 

@@ -43,7 +43,7 @@ namespace Minoza.Scale.Shared
             if (value == 0)
             {
                 byte[] command1 = { 0x2, 0x1b, 0x4d, (byte)intCommand };
-                byte[] command2 = { 0x2, 0x1b, 0xc9, 0x31 };
+                byte[] command2 = { 0x3, 0x1b, 0xc9, 0x31 };
                 return SetSetting(new[] { command1, command2 });
             }
             else
@@ -80,14 +80,14 @@ namespace Minoza.Scale.Shared
 
                 Console.WriteLine(Encoding.Default.GetString(command));
 
-                SetSetting(new[] { command });
+                return SetSetting(new[] { command });
             }
             catch (Exception exc)
             {
                 Console.WriteLine(exc.Message);
             }
 
-            return true;
+            return false;
         }
 
 
@@ -123,8 +123,8 @@ namespace Minoza.Scale.Shared
                     int transferredPrinter;
                     byte[] printerBuff = new byte[1024];
                     int timeOut = 500;
-                    var printer = usbDevicePrinter.OpenEndpointWriter(WriteEndpointID.Ep02, EndpointType.Bulk);
-                    UsbEndpointReader printReader = usbDevicePrinter.OpenEndpointReader(ReadEndpointID.Ep02);
+                    using var printer = usbDevicePrinter.OpenEndpointWriter(WriteEndpointID.Ep02, EndpointType.Bulk);
+                    using UsbEndpointReader printReader = usbDevicePrinter.OpenEndpointReader(ReadEndpointID.Ep02);
 
                     printer.Write(new byte[] { 1, 27, 108, 49 }, timeOut, out transferredPrinter);
                     printReader.Read(printerBuff, timeOut, out transferredPrinter);

@@ -2,10 +2,11 @@
  * Polls a scale over a fixed serial port every 20 ms after a successful start, and turns each
  * reply line into weight, tare and status on the shared WeightData. StartWeight opens the port,
  * loads the JIDA driver, opens a board, unlocks through it and sends the init bytes, then starts
- * two timers. StopWeight takes all of this down under the same lock. The poll timer runs one read
- * at a time and re-arms itself, while a second timer repeats the unlock every 30 seconds. Repeated
- * timeouts, unexpected lines and unlock results are logged only when they change, so the log does
- * not grow with every poll.
+ * two timers; when a step after opening the port fails, it stops again, so a later start retries.
+ * StopWeight takes all of this down under the same lock. The poll timer runs one read at a time
+ * and re-arms itself, while a second timer repeats the unlock every 30 seconds. Repeated timeouts,
+ * unexpected lines and unlock results are logged only when they change, so the log does not grow
+ * with every poll.
  */
 using Minoza.Scale.Hardware.Board;
 using Minoza.Scale.Hardware.Loadcell;
@@ -26,7 +27,7 @@ public class UcWeightService : WeightService
 
     private readonly ILogger<WeightService> _logger;
     /// <summary>
-    /// Null when stopped or after a failed open; IsRunning and ReadWeight both depend on it being
+    /// Null when stopped or after a failed start; IsRunning and ReadWeight both depend on it being
     /// open.
     /// </summary>
     private SerialPort? _serialPort;
@@ -52,6 +53,11 @@ public class UcWeightService : WeightService
     /// it.
     /// </summary>
     private readonly object _lock = new();
+    /// <summary>
+    /// Held by a poll from its purge to its reply and by a zero or tare write, so neither cuts into
+    /// the other.
+    /// </summary>
+    private readonly object _portLock = new();
 
     /// <summary>
     /// Matches signed integers or decimals; a reply is accepted only when it holds exactly three
@@ -145,6 +151,7 @@ public class UcWeightService : WeightService
                 {
                     _logger.LogError("JIDA driver not available, the loadcell will not report weights");
                     _log.Error("JIDA-driver niet beschikbaar, de loadcell geeft geen gewicht");
+                    StopWeight();
                     return;
                 }
                 // Recorded so StopWeight uninitializes the driver only after it was initialized
@@ -152,12 +159,13 @@ public class UcWeightService : WeightService
                 _jidaInitialized = true;
 
                 // Open yields a board number and name as a pair; when it returns null the
-                // positional pattern fails and start ends here.
+                // positional pattern fails and start stops again here.
                 if (JidaBoardLocator.Open(DeviceSettings.JidaBoardName, _log) is not (var boardNumber, var boardName))
                 {
                     _logger.LogError(
                         "No JIDA board found (configured: {Board}), the loadcell will not report weights",
                         string.IsNullOrWhiteSpace(DeviceSettings.JidaBoardName) ? "automatic" : DeviceSettings.JidaBoardName);
+                    StopWeight();
                     return;
                 }
                 BoardName = boardName;
@@ -189,11 +197,13 @@ public class UcWeightService : WeightService
             {
                 _logger.LogError(ex, "jida.dll not available");
                 _log.Error($"jida.dll niet beschikbaar: {ex.Message}");
+                StopWeight();
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Could not start the UC loadcell");
                 _log.Error($"Loadcell starten mislukt: {ex.Message}");
+                StopWeight();
             }
         }
     }
@@ -265,13 +275,18 @@ public class UcWeightService : WeightService
 
     /// <summary>
     /// Does nothing when the port is null (not started, stopped or in debug mode); send errors are
-    /// logged and never reach the caller.
+    /// logged and never reach the caller. Never sent while a poll runs.
     /// </summary>
     private void Write(byte[] command)
     {
         try
         {
-            _serialPort?.Write(command, 0, command.Length);
+            // Flushed before the lock is released, so the next poll's purge cannot drop it
+            lock (_portLock)
+            {
+                _serialPort?.Write(command, 0, command.Length);
+                _serialPort?.BaseStream.Flush();
+            }
         }
         catch (Exception ex)
         {
@@ -382,15 +397,19 @@ public class UcWeightService : WeightService
 
         try
         {
-            // Both buffers are emptied first so that a late reply to an earlier poll is not read
-            // as the answer to this request.
-            port.DiscardOutBuffer();
-            port.DiscardInBuffer();
-            port.Write(ReadCommand, 0, ReadCommand.Length);
+            string data;
+            lock (_portLock)
+            {
+                // Both buffers are emptied first so that a late reply to an earlier poll is not read
+                // as the answer to this request.
+                port.DiscardOutBuffer();
+                port.DiscardInBuffer();
+                port.Write(ReadCommand, 0, ReadCommand.Length);
 
-            // Blocks until the port's newline arrives or ReadTimeout passes, which throws
-            // TimeoutException.
-            var data = port.ReadLine();
+                // Blocks until the port's newline arrives or ReadTimeout passes, which throws
+                // TimeoutException.
+                data = port.ReadLine();
+            }
             if (_timeouts > 0)
             {
                 _log.Add($"Loadcell antwoordt weer, na {_timeouts} keer geen antwoord", LoadcellLogLevel.Info);

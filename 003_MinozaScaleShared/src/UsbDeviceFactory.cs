@@ -23,7 +23,8 @@ public class UsbDeviceFactory : IUsbDeviceFactory, IDisposable
     {
         try
         {
-            _usbDevicePrinter = UsbDevice.OpenUsbDevice(GetPrinterType());
+            _usbDevicePrinter = UsbDevice.OpenUsbDevice(GetPrinterType())
+                ?? throw new InvalidOperationException("Label printer is not connected");
             _usbDevicePrinter.Open();
             IUsbDevice wholeUsbDevice = _usbDevicePrinter as IUsbDevice;
             if (!ReferenceEquals(wholeUsbDevice, null))
@@ -37,7 +38,7 @@ public class UsbDeviceFactory : IUsbDeviceFactory, IDisposable
         catch (Exception exception)
         {
             Console.WriteLine(exception.StackTrace);
-            _usbDevicePrinter.Close();
+            _usbDevicePrinter?.Close();
             throw;
         }
 
@@ -47,7 +48,8 @@ public class UsbDeviceFactory : IUsbDeviceFactory, IDisposable
     {
         using (SQLiteConnection db = _dbConnectionFactory.GetLocalDb())
         {
-            var scaleType = db.Table<DeviceSettings>().FirstOrDefault().ScaleType;
+            // Without a settings row the default printer below is used
+            var scaleType = db.Table<DeviceSettings>().FirstOrDefault()?.ScaleType;
 
 
             switch (scaleType)

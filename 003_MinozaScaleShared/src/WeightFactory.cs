@@ -28,9 +28,9 @@ public class WeightFactory
     public WeightService GetWeightService()
     {
         using var liteDbConnection = _dbConnectionFactory.GetLocalDb();
-        // Only the first row counts; it is null when the table is empty, and the simulator branch
-        // then falls back to a new DeviceSettings.
-        var settings = liteDbConnection.Table<DeviceSettings>().FirstOrDefault();
+        // Only the first row counts; when the table is empty a new DeviceSettings stands in, whose
+        // default type picks the simulator below.
+        var settings = liteDbConnection.Table<DeviceSettings>().FirstOrDefault() ?? new DeviceSettings();
 
         // Met de simulator ingeschakeld wordt het ingestelde type genegeerd
         if (_serviceProvider.GetService<LoadcellSimulatorOptions>()?.Enabled == true)

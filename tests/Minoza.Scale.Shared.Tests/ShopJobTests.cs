@@ -1,8 +1,11 @@
 using System.Globalization;
 using Bunit;
+using LibUsbDotNet;
+using LibUsbDotNet.Main;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Minoza.Scale.Data;
 using Minoza.Scale.Shared;
 using Minoza.Scale.Shared.Components;
@@ -11,6 +14,9 @@ using Minoza.Scale.Shared.Components.Labeling;
 using Minoza.Scale.Shared.Components.ScaleSettings;
 using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Infrastructure;
+using Minoza.Scale.Shared.Utils;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 
 namespace Minoza.Scale.Shared.Tests;
 
@@ -197,5 +203,80 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
             cut.Find("input").Change("1234567890");
         Assert.Equal(["1234567890"], claimed);
         Assert.EndsWith("/butcher/stock/clearance/123456789012345678", navigation.Uri);
+    }
+    [Fact]
+    public void Without_a_settings_row_the_printer_is_reported_missing_and_an_offset_is_not_applied()
+    {
+        Assert.Throws<InvalidOperationException>(() => Services.GetRequiredService<Minoza.Scale.Hardware.Printer.IUsbDeviceFactory>().OpenUsbDevice());
+        Assert.False(Services.GetRequiredService<IPrinterSettingsService>().SetOffset(12));
+    }
+
+    [Fact]
+    public void A_Drarevex_loadcell_whose_driver_does_not_open_reports_no_weights()
+    {
+        var loadcell = Services.GetRequiredService<DrarevexWeightService>();
+        var changes = 0;
+        loadcell.OnChange += () => changes++;
+
+        // the reading ticks every 120 ms once started; the first may take a moment in a fresh process
+        loadcell.StartWeight(false);
+        Thread.Sleep(1500);
+        loadcell.StopWeight();
+
+        Assert.Equal(0, changes);
+    }
+
+    // A printer on the test bench: keeps every write, answers it with the write result chosen by its number and
+    // each read with the given status bytes.
+    private sealed class BenchPrinter(Func<int, ErrorCode> writeResult, byte[] answer) : UsbDevice, Minoza.Scale.Hardware.Printer.IUsbDeviceFactory
+    {
+        public readonly List<byte[]> Written = [];
+        private readonly Func<int, ErrorCode> _writeResult = writeResult;
+        private readonly byte[] _answer = answer;
+        public UsbDevice? OpenUsbDevice() => this;
+        public override bool Open() => true;
+        public override bool Close() => true;
+        public override UsbEndpointWriter OpenEndpointWriter(WriteEndpointID id, EndpointType type) => new Writer(this);
+        public override UsbEndpointReader OpenEndpointReader(ReadEndpointID id) => new Reader(this);
+
+        private sealed class Writer(BenchPrinter usb) : UsbEndpointWriter
+        {
+            public override bool Reset() => true;
+            public override bool Abort() => true;
+            public override ErrorCode Write(byte[] buffer, int timeout, out int transferLength)
+            {
+                usb.Written.Add(buffer);
+                transferLength = buffer.Length;
+                return usb._writeResult(usb.Written.Count);
+            }
+        }
+
+        private sealed class Reader(BenchPrinter usb) : UsbEndpointReader
+        {
+            public override bool Reset() => true;
+            public override bool Abort() => true;
+            public override ErrorCode Read(byte[] buffer, int timeout, out int transferLength)
+            {
+                usb._answer.CopyTo(buffer, 0);
+                transferLength = usb._answer.Length;
+                return ErrorCode.None;
+            }
+        }
+    }
+
+    [Fact]
+    public async Task The_label_printer_reports_a_busy_chunk_and_an_empty_roll_instead_of_printing_on()
+    {
+        using var label = new Image<Rgba32>(432, 272);
+        // four commands, then the label's 14688 bytes in four chunks, of which the first finds the printer busy
+        var busy = new BenchPrinter(n => n == 5 ? ErrorCode.Device_Busy : ErrorCode.None, []);
+        Assert.Equal(PrinterUtils.PrinterStatus.Error, new PrinterService(NullLogger<PrinterService>.Instance, null!, null!, busy).PrintLabel(label));
+        Assert.Equal(5, busy.Written.Count);
+
+        var endOfRoll = new BenchPrinter(_ => ErrorCode.None, [0x31, 0x15, 0xBE]);
+        var printer = new PrinterService(NullLogger<PrinterService>.Instance, null!, null!, endOfRoll);
+        await printer.PrintLabelListAsync([label, label]).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(0, printer.PrintedCount);
+        Assert.Equal(8, endOfRoll.Written.Count);
     }
 }

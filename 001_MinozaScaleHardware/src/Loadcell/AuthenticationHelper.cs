@@ -33,10 +33,10 @@ public static class AuthenticationHelper
 
         unsafe //required to obtain the pointer
         {
-            fixed (byte* ptr = appVersionBytes)
-            {
-                authData.app_version_bytes = ptr;
-            }
+            // Copied to unmanaged memory, which does not move, because native code reads it after this
+            // method returns; FreeSignature releases it.
+            authData.app_version_bytes = (byte*)Marshal.AllocHGlobal(appVersionBytes.Length);
+            Marshal.Copy(appVersionBytes, 0, (IntPtr)authData.app_version_bytes, appVersionBytes.Length);
         }
 
         var certificate =
@@ -45,10 +45,8 @@ public static class AuthenticationHelper
         var cert = certificate.Export(X509ContentType.Cert);
         unsafe
         {
-            fixed (byte* ptr = cert)
-            {
-                authData.cert = ptr;
-            }
+            authData.cert = (byte*)Marshal.AllocHGlobal(cert.Length);
+            Marshal.Copy(cert, 0, (IntPtr)authData.cert, cert.Length);
         }
 
         authData.cert_length = Convert.ToUInt64(cert.Length);
@@ -65,15 +63,21 @@ public static class AuthenticationHelper
         unsafe
         {
             // required to obtain the pointer
-            fixed (byte* ptr = rsasignature)
-            {
-                authData.signature = ptr;
-            }
+            authData.signature = (byte*)Marshal.AllocHGlobal(rsasignature.Length);
+            Marshal.Copy(rsasignature, 0, (IntPtr)authData.signature, rsasignature.Length);
         }
 
         authData.signature_length = Convert.ToUInt64(rsasignature.Length);
 
         return authData;
+    }
+
+    /// <summary>Releases the unmanaged copies that CreateSignature made, once native code has read them.</summary>
+    public static unsafe void FreeSignature(AuthenticationData authData)
+    {
+        Marshal.FreeHGlobal((IntPtr)authData.app_version_bytes);
+        Marshal.FreeHGlobal((IntPtr)authData.cert);
+        Marshal.FreeHGlobal((IntPtr)authData.signature);
     }
 
     private static byte[] AddByteToArray(byte[] bArray, byte newByte)

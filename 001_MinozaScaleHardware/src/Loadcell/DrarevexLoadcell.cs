@@ -38,6 +38,7 @@ public class DrarevexLoadcell
 
             var authResponseCode =
                 MettlerLoadcellWrapper.Direct_DeviceAuthenticationDataResponse(loadcellHandle, ref authRequest);
+            AuthenticationHelper.FreeSignature(authRequest);
 
             //Verify successful authentication for MasterData Bi-Directional
             Console.WriteLine("Auth response: " + authResponseCode);
@@ -45,6 +46,9 @@ public class DrarevexLoadcell
         catch (Exception e)
         {
             Console.WriteLine(e.StackTrace);
+            // A half-opened cell is freed and the error handed to the service, which then does not poll.
+            Close();
+            throw;
         }
     }
 
@@ -103,6 +107,7 @@ public class DrarevexLoadcell
             //weigth
             weightResult.Weight = aiAvailableInfo[12];
             weightResult.Tare = aiAvailableInfo[8] - aiAvailableInfo[12];
+            weightResult.Unit = Unit;
         }
         catch (AccessViolationException e)
         {

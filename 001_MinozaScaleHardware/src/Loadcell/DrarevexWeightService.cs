@@ -1,9 +1,10 @@
 /*
  * Reads the Drarevex loadcell on a one-shot 120 ms timer that re-arms itself after each read, so
  * reads never overlap. StartWeight opens the cell and starts the timer, and StopWeight disposes
- * the timer before closing the cell. Each tick copies the cell's reading into the shared
- * WeightData and raises OnChange when the base class says a notification is due. Null and tare are
- * passed straight to the cell and show up in the next tick's reading.
+ * the timer before closing the cell, which waits for a read in progress. Each tick copies the
+ * cell's reading into the shared WeightData and raises OnChange when the base class says a
+ * notification is due. Null and tare are passed straight to the cell and show up in the next
+ * tick's reading.
  */
 using Microsoft.Extensions.Logging;
 
@@ -16,6 +17,9 @@ public class DrarevexWeightService : WeightService
     private System.Timers.Timer? _timer = null;
 
     private DrarevexLoadcell? _drarevexLoadcell;
+
+    /// <summary>Held by each read and by the close, so the cell is never closed during a read.</summary>
+    private readonly object _readLock = new();
 
     public DrarevexWeightService(ILogger<DrarevexWeightService> logger)
         => _logger = logger;
@@ -46,6 +50,8 @@ public class DrarevexWeightService : WeightService
         catch (Exception ex)
         {
             _logger.LogError(ex, "Could not open the Drarevex loadcell");
+            // Not running, so a later start tries again.
+            _drarevexLoadcell = null;
         }
     }
 
@@ -54,12 +60,15 @@ public class DrarevexWeightService : WeightService
         try
         {
             // The timer is disposed first so that no new tick starts reading from a cell that is
-            // being closed.
+            // being closed; a tick already reading holds the lock until its read is done.
             _timer?.Dispose();
             _timer = null;
 
-            _drarevexLoadcell?.Close();
-            _drarevexLoadcell = null;
+            lock (_readLock)
+            {
+                _drarevexLoadcell?.Close();
+                _drarevexLoadcell = null;
+            }
         }
         catch (Exception ex)
         {
@@ -77,15 +86,19 @@ public class DrarevexWeightService : WeightService
     {
         try
         {
-            // The local copy keeps the tick from dereferencing a field that a concurrent
-            // StopWeight has just set to null.
-            var loadcell = _drarevexLoadcell;
-            if (loadcell == null)
+            DrarevexWeightResult result;
+            lock (_readLock)
             {
-                return;
-            }
+                // Under the lock StopWeight cannot close the cell or clear the field until the read
+                // is done; a tick after StopWeight finds the field null.
+                var loadcell = _drarevexLoadcell;
+                if (loadcell == null)
+                {
+                    return;
+                }
 
-            var result = loadcell.GetWeight();
+                result = loadcell.GetWeight();
+            }
             // Weight and tare are divided by 1000 for Weight and Tarra, so 1250 becomes 1.25,
             // while NettWeight keeps the raw integer 1250.
             WeightData.Weight = result.Weight / 1000m;

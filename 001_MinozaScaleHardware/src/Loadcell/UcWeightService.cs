@@ -2,9 +2,10 @@
  * Reads a UC loadcell over a serial port by polling: 20 ms after each read ends it sends a read
  * command, reads one answer line and parses status, weight and tarra into WeightData. StartWeight
  * opens the port, then the JIDA board, sends the init command, and starts the poll timer plus a 30
- * s timer that reopens the board communication. When the JIDA board is unavailable it returns
- * after opening the port, so no polling starts. Zero and tare are single writes on the same port.
- * StopWeight disposes both timers before closing the port and uninitializing JIDA.
+ * s timer that reopens the board communication. When the JIDA board is unavailable or the start
+ * fails after the port opened, it closes the port again, so a later StartWeight retries. Zero and
+ * tare are single writes on the same port, never sent during a poll. StopWeight disposes both
+ * timers before closing the port and uninitializing JIDA.
  */
 using Microsoft.Extensions.Logging;
 using Minoza.Scale.Hardware.Board;
@@ -51,6 +52,9 @@ public class UcWeightService : WeightService
     private System.Timers.Timer? _jidaTimer = null;
     private UcLoadcell? _ucLoadcell;
 
+    /// <summary>Held by a poll from its purge to its answer and by a zero or tare write.</summary>
+    private readonly object _portLock = new();
+
     public UcWeightService(ILogger<UcWeightService> logger, ScaleHardwareOptions options)
     {
         _logger = logger;
@@ -86,10 +90,12 @@ public class UcWeightService : WeightService
 
             _serialPort.Open();
 
-            // Returning here leaves the port open but starts no timers, so nothing is ever read.
+            // Without the board nothing can be read, so the port is closed again and a later call
+            // retries.
             if (!JidaWrapper.JidaDllInitialize() || !JidaWrapper.JidaDllIsAvailable())
             {
                 _logger.LogError("JIDA board not available, the loadcell will not report weights");
+                _serialPort.Close();
                 return;
             }
 
@@ -118,6 +124,7 @@ public class UcWeightService : WeightService
         catch (Exception ex)
         {
             _logger.LogError(ex, "Could not open the UC loadcell on {Port}", _options.UcSerialPort);
+            _serialPort?.Close();
         }
     }
 
@@ -155,8 +162,8 @@ public class UcWeightService : WeightService
     }
 
     /// <summary>
-    /// Sent on the same port as the polls; the cell's answer is not read here, and the next poll
-    /// discards it.
+    /// Sent on the same port as the polls, but never while a poll runs, and flushed to the port before
+    /// a poll can purge it; the cell's answer is not read here, and the next poll discards it.
     /// </summary>
     public override void SetNull()
         => Write(ZeroCommand);
@@ -170,7 +177,11 @@ public class UcWeightService : WeightService
         {
             // Does nothing when the port was never opened; write failures, including a 500 ms
             // timeout, are only logged.
-            _serialPort?.Write(command, 0, command.Length);
+            lock (_portLock)
+            {
+                _serialPort?.Write(command, 0, command.Length);
+                _serialPort?.BaseStream.Flush();
+            }
         }
         catch (Exception ex)
         {
@@ -209,15 +220,19 @@ public class UcWeightService : WeightService
 
         try
         {
-            // Clearing both buffers first drops stale bytes, such as answers to zero or tare, so
-            // the line read next answers this request.
-            port.DiscardOutBuffer();
-            port.DiscardInBuffer();
-            port.Write(ReadCommand, 0, ReadCommand.Length);
+            string data;
+            lock (_portLock)
+            {
+                // Clearing both buffers first drops stale bytes, such as answers to zero or tare, so
+                // the line read next answers this request.
+                port.DiscardOutBuffer();
+                port.DiscardInBuffer();
+                port.Write(ReadCommand, 0, ReadCommand.Length);
 
-            // Blocks until a newline arrives or throws TimeoutException after 500 ms, which is
-            // logged as a warning below.
-            var data = port.ReadLine();
+                // Blocks until a newline arrives or throws TimeoutException after 500 ms, which is
+                // logged as a warning below.
+                data = port.ReadLine();
+            }
 
             // The status is updated even when the numbers below don't parse.
             WeightData.LoadcellStatus = ParseStatus(data);

@@ -55,7 +55,12 @@ public class EvoLabelPrinter : ILabelPrinter
                     var ec = writer.Write(chunk, 150, out _);
                     reader.Read(buffer, 150, out _);
 
-                    if (ec == ErrorCode.IoTimedOut) writer.Reset();
+                    // The rest of the label is not sent without a timed-out chunk, which would print it corrupted.
+                    if (ec == ErrorCode.IoTimedOut)
+                    {
+                        writer.Reset();
+                        return PrinterStatus.Error;
+                    }
                 }
 
                 return GetPrinterStatus(buffer);

@@ -53,7 +53,7 @@ public class PrinterSettingsService : IPrinterSettingsService
         {
             byte[] command2 =
             [
-                2,
+                3,
                 (byte)'\x1b',
                 0xc9,
                 0x31
@@ -98,14 +98,14 @@ public class PrinterSettingsService : IPrinterSettingsService
             }
 
             Console.WriteLine(Encoding.Default.GetString(command));
-            SetSetting([command]);
+            return SetSetting([command]);
         }
         catch (Exception e)
         {
             Console.WriteLine(e.Message);
         }
 
-        return true;
+        return false;
     }
 
     public bool SetTakeAwaySensor(bool value)
@@ -171,8 +171,8 @@ public class PrinterSettingsService : IPrinterSettingsService
         {
             var buffer = new byte[1024];
             const int receiveTimeout = 500;
-            var writer = usbDevice.OpenEndpointWriter(WriteEndpointID.Ep02, EndpointType.Bulk);
-            var reader = usbDevice.OpenEndpointReader(ReadEndpointID.Ep02);
+            using var writer = usbDevice.OpenEndpointWriter(WriteEndpointID.Ep02, EndpointType.Bulk);
+            using var reader = usbDevice.OpenEndpointReader(ReadEndpointID.Ep02);
 
             // beginConfigurationField
             writer.Write(

@@ -8,7 +8,7 @@ namespace Minoza.Scale.Shared.Utils
         static string FS = Convert.ToString((char)28);
         static string GS = Convert.ToString((char)29);
 
-        public static string initialize = GS + "@";
+        public static string initialize = ESC + "@";
 
         public static string logo = GS + "F" + FS + "p" + '\x1' + '\x0';
         public static byte[] logo2 = new byte[] { 29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1 };

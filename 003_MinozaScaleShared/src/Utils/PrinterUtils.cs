@@ -49,7 +49,8 @@ namespace Minoza.Scale.Shared.Utils
         /// <returns></returns>
         public static byte[] Convert(Bitmap bmp)
         {
-            byte[] byteArray = new byte[bmp.Width * bmp.Height / 8];
+            // Each row starts on a new byte, so a width that is not a multiple of eight pads its last byte
+            byte[] byteArray = new byte[(bmp.Width + 7) / 8 * bmp.Height];
             int index = 0;
 
             for (int row = 0; row < bmp.Height; row++)
@@ -69,6 +70,8 @@ namespace Minoza.Scale.Shared.Utils
                     
                     index++;
                 }
+
+                index += (8 - bmp.Width % 8) % 8;
             }
 
             return byteArray;
@@ -113,7 +116,9 @@ namespace Minoza.Scale.Shared.Utils
             using (MemoryStream ms = new MemoryStream(System.Convert.FromBase64String(base64String)))
             {
                 ms.Position = 0;
-                Bitmap bmp1 = (Bitmap)Image.FromStream(ms);
+                // A copy, because an image read from a stream needs that stream for its lifetime
+                using Image image = Image.FromStream(ms);
+                Bitmap bmp1 = new Bitmap(image);
                 ms.Close();
                 return bmp1;
             }
