@@ -8,6 +8,7 @@ using Minoza.Scale.Hardware.Loadcell;
 using Minoza.Scale.Hardware.Printer;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
+using Minoza.Scale.Tests;
 
 namespace Minoza.Scale.Hardware.Tests;
 
@@ -108,46 +109,11 @@ public class HardwareTests
         Assert.False(provider.GetRequiredService<IPrinterSettingsService>().SetOffset(12));
     }
 
-    // A printer on the test bench: keeps every write and answers it with the write result chosen by its number.
-    private sealed class BenchPrinter(Func<int, ErrorCode> writeResult) : UsbDevice, IUsbDeviceFactory
-    {
-        public readonly List<byte[]> Written = [];
-        private readonly Func<int, ErrorCode> _writeResult = writeResult;
-        public UsbDevice? OpenUsbDevice() => this;
-        public override bool Open() => true;
-        public override bool Close() => true;
-        public override UsbEndpointWriter OpenEndpointWriter(WriteEndpointID id, EndpointType type) => new Writer(this);
-        public override UsbEndpointReader OpenEndpointReader(ReadEndpointID id) => new Reader();
-
-        private sealed class Writer(BenchPrinter usb) : UsbEndpointWriter
-        {
-            public override bool Reset() => true;
-            public override bool Abort() => true;
-            public override ErrorCode Write(byte[] buffer, int timeout, out int transferLength)
-            {
-                usb.Written.Add(buffer);
-                transferLength = buffer.Length;
-                return usb._writeResult(usb.Written.Count);
-            }
-        }
-
-        private sealed class Reader : UsbEndpointReader
-        {
-            public override bool Reset() => true;
-            public override bool Abort() => true;
-            public override ErrorCode Read(byte[] buffer, int timeout, out int transferLength)
-            {
-                transferLength = 0;
-                return ErrorCode.None;
-            }
-        }
-    }
-
     [Fact]
     public void Evo_printer_stops_and_reports_an_error_when_a_label_chunk_times_out()
     {
         // four commands, then the label's 14688 bytes in four chunks, of which the first times out
-        var usb = new BenchPrinter(n => n == 5 ? ErrorCode.IoTimedOut : ErrorCode.None);
+        var usb = new BenchPrinter(n => n == 5 ? ErrorCode.IoTimedOut : ErrorCode.None, []);
         var printer = new EvoLabelPrinter(NullLogger<EvoLabelPrinter>.Instance, usb);
 
         using var label = new Image<Rgba32>(432, 272);

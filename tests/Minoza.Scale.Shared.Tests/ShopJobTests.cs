@@ -10,6 +10,7 @@ using Minoza.Scale.Data;
 using Minoza.Scale.Shared;
 using Minoza.Scale.Shared.Components;
 using Minoza.Scale.Shared.Components.Appointments;
+using Minoza.Scale.Tests;
 using Minoza.Scale.Shared.Components.Labeling;
 using Minoza.Scale.Shared.Components.ScaleSettings;
 using Minoza.Scale.Shared.Components.Shared;
@@ -78,7 +79,7 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         cut.WaitForAssertion(() => Assert.Contains("Kipfilet", cut.Markup), TimeSpan.FromSeconds(10));
         Services.GetRequiredService<SimulatorWeightService>().PlateWeight = 0.5m;
 
-        cut.FindAll("button.product-item").First(b => b.TextContent.Contains("Kipfilet")).Click();
+        cut.WaitForAssertion(() => cut.FindAll("button.product-item").First(b => b.TextContent.Contains("Kipfilet")).Click(), TimeSpan.FromSeconds(10));
         cut.WaitForAssertion(() => Assert.Contains("7,48", cut.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal("Kipfilet", Services.GetRequiredService<ProductDataService>().ProductData.Product.Name);
         cut.WaitForAssertion(() => Assert.Contains("readout weight stable", cut.Markup), TimeSpan.FromSeconds(10));
@@ -110,7 +111,7 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         }
         var cut = Render<Routes>();
         cut.WaitForAssertion(() => Assert.Contains("Kipfilet", cut.Markup), TimeSpan.FromSeconds(10));
-        cut.FindAll(".group-page-selector").Last().Click(); // the second page of groups
+        cut.WaitForAssertion(() => cut.FindAll(".group-page-selector").Last().Click()); // the second page of groups
         cut.WaitForAssertion(() => Assert.Contains("Groep 5", cut.Markup));
 
         var mediator = Services.GetRequiredService<IMediator>();
@@ -148,7 +149,7 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         cut.WaitForElement("button");
 
         foreach (var key in "KAA")
-            cut.FindAll("button").First(b => b.TextContent.Trim() == key.ToString()).Click();
+            cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == key.ToString()).Click());
 
         cut.WaitForAssertion(() =>
         {
@@ -224,44 +225,6 @@ public class ShopJobTests : BunitContext, IAsyncLifetime
         loadcell.StopWeight();
 
         Assert.Equal(0, changes);
-    }
-
-    // A printer on the test bench: keeps every write, answers it with the write result chosen by its number and
-    // each read with the given status bytes.
-    private sealed class BenchPrinter(Func<int, ErrorCode> writeResult, byte[] answer) : UsbDevice, Minoza.Scale.Hardware.Printer.IUsbDeviceFactory
-    {
-        public readonly List<byte[]> Written = [];
-        private readonly Func<int, ErrorCode> _writeResult = writeResult;
-        private readonly byte[] _answer = answer;
-        public UsbDevice? OpenUsbDevice() => this;
-        public override bool Open() => true;
-        public override bool Close() => true;
-        public override UsbEndpointWriter OpenEndpointWriter(WriteEndpointID id, EndpointType type) => new Writer(this);
-        public override UsbEndpointReader OpenEndpointReader(ReadEndpointID id) => new Reader(this);
-
-        private sealed class Writer(BenchPrinter usb) : UsbEndpointWriter
-        {
-            public override bool Reset() => true;
-            public override bool Abort() => true;
-            public override ErrorCode Write(byte[] buffer, int timeout, out int transferLength)
-            {
-                usb.Written.Add(buffer);
-                transferLength = buffer.Length;
-                return usb._writeResult(usb.Written.Count);
-            }
-        }
-
-        private sealed class Reader(BenchPrinter usb) : UsbEndpointReader
-        {
-            public override bool Reset() => true;
-            public override bool Abort() => true;
-            public override ErrorCode Read(byte[] buffer, int timeout, out int transferLength)
-            {
-                usb._answer.CopyTo(buffer, 0);
-                transferLength = usb._answer.Length;
-                return ErrorCode.None;
-            }
-        }
     }
 
     [Fact]
