@@ -69,7 +69,7 @@ public class PrinterSettingsService : IPrinterSettingsService
     {
         try
         {
-            var array = intToArray(value);
+            var digits = ToDigits(value);
             var command =
                 new byte[6]
                 {
@@ -81,20 +81,20 @@ public class PrinterSettingsService : IPrinterSettingsService
                     48
                 };
 
-            if (array.Length == 3)
+            if (digits.Length == 3)
             {
-                command[3] = (byte)(48 + array[0]);
-                command[4] = (byte)(48 + array[1]);
-                command[5] = (byte)(48 + array[2]);
+                command[3] = (byte)(48 + digits[0]);
+                command[4] = (byte)(48 + digits[1]);
+                command[5] = (byte)(48 + digits[2]);
             }
-            else if (array.Length == 2)
+            else if (digits.Length == 2)
             {
-                command[4] = (byte)(48 + array[0]);
-                command[5] = (byte)(48 + array[1]);
+                command[4] = (byte)(48 + digits[0]);
+                command[5] = (byte)(48 + digits[1]);
             }
             else
             {
-                command[5] = (byte)(48 + array[0]);
+                command[5] = (byte)(48 + digits[0]);
             }
 
             Console.WriteLine(Encoding.Default.GetString(command));
@@ -110,14 +110,14 @@ public class PrinterSettingsService : IPrinterSettingsService
 
     public bool SetTakeAwaySensor(bool value)
     {
-        var boo = value ? 49 : 48;
+        var valueCode = value ? 49 : 48;
 
         byte[] command1 =
         [
             2,
             (byte)'\x1b',
             (byte)'A',
-            (byte)boo
+            (byte)valueCode
         ];
 
         return SetSetting([command1]);
@@ -125,14 +125,14 @@ public class PrinterSettingsService : IPrinterSettingsService
 
     public bool SetRewindMotor(bool value)
     {
-        var boo = value ? 50 : 51;
+        var valueCode = value ? 50 : 51;
 
         byte[] command1 =
         [
             2,
             (byte)'\x1b',
             (byte)'x',
-            (byte)boo,
+            (byte)valueCode,
             48,
             48,
             48,
@@ -145,14 +145,14 @@ public class PrinterSettingsService : IPrinterSettingsService
 
     public bool SetTakeawayMotor(bool value)
     {
-        var boo = value ? 53 : 54;
+        var valueCode = value ? 53 : 54;
 
         byte[] command1 =
         [
             2,
             (byte)'\x1b',
             (byte)'x',
-            (byte)boo,
+            (byte)valueCode,
             48,
             48,
             48,
@@ -194,10 +194,10 @@ public class PrinterSettingsService : IPrinterSettingsService
             }
 
             // endConfigurationField
-            var message = (byte)(2 + commands.Length);
+            var lastCommandId = (byte)(2 + commands.Length);
             writer.Write(
                 [
-                    message,
+                    lastCommandId,
                     (byte)'\x1b',
                     (byte)'l',
                     48
@@ -284,7 +284,7 @@ public class PrinterSettingsService : IPrinterSettingsService
         }
         catch (Exception e)
         {
-            Console.WriteLine(e.StackTrace.ToString());
+            Console.WriteLine(e.StackTrace);
             writer.Reset();
             writer.Abort();
             writer.Dispose();
@@ -295,7 +295,7 @@ public class PrinterSettingsService : IPrinterSettingsService
         }
     }
 
-    private static int[] intToArray(int num)
+    private static int[] ToDigits(int num)
     {
         var list = new List<int>();
 
