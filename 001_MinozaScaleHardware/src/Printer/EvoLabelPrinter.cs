@@ -43,20 +43,20 @@ public class EvoLabelPrinter : ILabelPrinter
                 Send(writer, reader, [3, (byte)'\x1b', (byte)'\xbe'], buffer, 150);
 
                 // beginGraphicField<setDot>
-                var stringsetDot = rotated.Height.ToString("000");
+                var heightDigits = rotated.Height.ToString("000");
                 Send(writer, reader,
-                    [0x04, 0x1b, 0x57, 0x34, 0x33, 0x32, 0x30, (byte)stringsetDot[0], (byte)stringsetDot[1], (byte)stringsetDot[2]], buffer,
+                    [0x04, 0x1b, 0x57, 0x34, 0x33, 0x32, 0x30, (byte)heightDigits[0], (byte)heightDigits[1], (byte)heightDigits[2]], buffer,
                     150);
 
                 // sendBuffer<setByte>
                 for (var i = 0; i < data.Length; i += ChunkSize)
                 {
                     var chunk = data[i..Math.Min(i + ChunkSize, data.Length)].ToArray();
-                    var ec = writer.Write(chunk, 150, out _);
+                    var errorCode = writer.Write(chunk, 150, out _);
                     reader.Read(buffer, 150, out _);
 
                     // The rest of the label is not sent without a timed-out chunk, which would print it corrupted.
-                    if (ec == ErrorCode.IoTimedOut)
+                    if (errorCode == ErrorCode.IoTimedOut)
                     {
                         writer.Reset();
                         return PrinterStatus.Error;
@@ -94,8 +94,8 @@ public class EvoLabelPrinter : ILabelPrinter
                 [7, (byte)'\x1b', (byte)'{'],
                 [8, (byte)'\x1b', (byte)'Z'],
                 [9, (byte)'\x1b', (byte)'S'],
-                [(byte)16, (byte)27, (byte)90],
-                [(byte)17, (byte)27, (byte)65, (byte)49]
+                [16, 27, 90],
+                [17, 27, 65, 49]
             ];
             foreach (var cmd in commands) Send(writer, reader, cmd, buffer, 500);
             return PrinterStatus.Normal;
