@@ -18,7 +18,7 @@ public abstract class WeightService
     private LoadcellStatus _lastStatus;
     private DateTime _lastNotify = DateTime.MinValue;
 
-    public abstract event System.Action? OnChange;
+    public abstract event Action? OnChange;
 
     public abstract void StartWeight();
     public abstract void StopWeight();
