@@ -101,26 +101,26 @@ public static class SessionLauncher
     {
         var sessionId = WTSGetActiveConsoleSessionId();
 
-        if (sessionId == NoSession || !WTSQueryUserToken(sessionId, out var session))
+        if (sessionId == NoSession || !WTSQueryUserToken(sessionId, out var userToken))
         {
             throw new InvalidOperationException("No user is logged on at the scale.");
         }
 
-        var linkedSession = nint.Zero;
+        var linkedToken = nint.Zero;
         var primaryToken = nint.Zero;
         var environment = nint.Zero;
 
         try
         {
-            var tokenForChild = session;
+            var tokenForChild = userToken;
 
             // Over UAC the user's token only runs filtered programs without the scale app's manifest
             // requirements; swap to the unfiltered half of the split token when there is one.
-            if (GetTokenInformation(session, TokenElevationType, out int elevationType, sizeof(int), out _)
+            if (GetTokenInformation(userToken, TokenElevationType, out int elevationType, sizeof(int), out _)
                 && elevationType == TokenElevationTypeLimited
-                && GetTokenInformation(session, TokenLinkedToken, out linkedSession, nint.Size, out _))
+                && GetTokenInformation(userToken, TokenLinkedToken, out linkedToken, nint.Size, out _))
             {
-                tokenForChild = linkedSession;
+                tokenForChild = linkedToken;
             }
 
             if (!DuplicateTokenEx(tokenForChild, MaximumAllowed, nint.Zero, SecurityImpersonation,
@@ -157,8 +157,8 @@ public static class SessionLauncher
         {
             if (environment != nint.Zero) DestroyEnvironmentBlock(environment);
             if (primaryToken != nint.Zero) CloseHandle(primaryToken);
-            if (linkedSession != nint.Zero) CloseHandle(linkedSession);
-            CloseHandle(session);
+            if (linkedToken != nint.Zero) CloseHandle(linkedToken);
+            CloseHandle(userToken);
         }
     }
 }
