@@ -68,7 +68,4 @@ public enum WeighProgress
     TooLittle,
     OnTarget,
     TooMuch,
-
-    /// <summary>Same as <see cref="TooMuch"/>.</summary>
-    Over = TooMuch,
 }

@@ -5,7 +5,4 @@ public enum ShelfLifeUnit
 {
     Hours,
     Days,
-
-    /// <summary>Same as <see cref="Days"/>.</summary>
-    Day = Days,
 }

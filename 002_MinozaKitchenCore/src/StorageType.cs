@@ -11,11 +11,4 @@ public enum StorageType
     Ambient,
     Thawed,
     HotHolding,
-
-    /// <summary>Same as <see cref="Chilled"/>.</summary>
-    Refrigerated = Chilled,
-    /// <summary>Same as <see cref="Chilled"/>.</summary>
-    Cooled = Chilled,
-    /// <summary>Same as <see cref="Frozen"/>.</summary>
-    Vriezer = Frozen,
 }

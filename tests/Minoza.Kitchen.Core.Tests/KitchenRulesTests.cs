@@ -21,7 +21,7 @@ public class KitchenRulesTests
     {
         Assert.Equal(WeighProgress.TooLittle, RecipeScaler.Progress(500, 489));
         Assert.Equal(WeighProgress.OnTarget, RecipeScaler.Progress(500, 510));
-        Assert.Equal(WeighProgress.Over, RecipeScaler.Progress(500, 511));
+        Assert.Equal(WeighProgress.TooMuch, RecipeScaler.Progress(500, 511));
         Assert.Equal(WeighProgress.OnTarget, RecipeScaler.Progress(50, 52));
         Assert.Equal(WeighProgress.TooMuch, RecipeScaler.Progress(50, 53));
     }
@@ -31,7 +31,7 @@ public class KitchenRulesTests
     {
         var prepared = new DateTime(2026, 4, 27, 10, 15, 0);
 
-        var days = ShelfLife.CalculateUseBy(prepared, 1, ShelfLifeUnit.Day);
+        var days = ShelfLife.CalculateUseBy(prepared, 1, ShelfLifeUnit.Days);
         var hours = ShelfLife.CalculateUseBy(prepared, 12, ShelfLifeUnit.Hours);
 
         Assert.Equal(new DateTime(2026, 4, 28, 23, 59, 0), days);
@@ -46,8 +46,8 @@ public class KitchenRulesTests
     {
         Assert.Equal("Gluten, Melk, Selderij", (Allergens.Celery | Allergens.Milk | Allergens.Gluten).ToDutchList());
         Assert.Equal(14, AllergenInfo.All.Count);
-        Assert.Equal("Bewaren bij -18 °C", StorageType.Vriezer.LabelText());
-        Assert.Equal("Koeling", StorageType.Cooled.DutchName());
+        Assert.Equal("Bewaren bij -18 °C", StorageType.Frozen.LabelText());
+        Assert.Equal("Koeling", StorageType.Chilled.DutchName());
         Assert.Equal("1,25 kg", QuantityUnitInfo.Format(1250, QuantityUnit.Gram));
         Assert.Equal("2 el", QuantityUnitInfo.Format(2, QuantityUnit.Tablespoon));
     }

@@ -85,7 +85,7 @@ public class Freezer : ComponentBase
     protected override void OnInitialized()
     {
         _frozen = Store.OpenBatches
-            .Where(b => b.Storage == StorageType.Vriezer)
+            .Where(b => b.Storage == StorageType.Frozen)
             .OrderBy(b => b.PreparedAt)
             .ToList();
     }

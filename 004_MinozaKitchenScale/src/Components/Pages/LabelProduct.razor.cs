@@ -54,9 +54,9 @@ public partial class LabelProduct : LiveComponent
             return;
         }
 
-        var preferred = SourceBatchId is null ? StorageType.Refrigerated : StorageType.Thawed;
+        var preferred = SourceBatchId is null ? StorageType.Chilled : StorageType.Thawed;
         _shelfLife = _product.ShelfLives.FirstOrDefault(s => s.Storage == preferred)
-                     ?? _product.ShelfLives.FirstOrDefault(s => s.Storage == StorageType.Refrigerated)
+                     ?? _product.ShelfLives.FirstOrDefault(s => s.Storage == StorageType.Chilled)
                      ?? _product.ShelfLives.FirstOrDefault(s => s.Storage != StorageType.Frozen)
                      ?? _product.ShelfLives.FirstOrDefault();
 

@@ -203,7 +203,7 @@ public class RecipeRun : LiveComponent
         builder.OpenElement(54, "div");
         builder.AddAttribute(55, "class", "stack");
 
-        var panelState = progress == WeighProgress.Over ? "error"
+        var panelState = progress == WeighProgress.TooMuch ? "error"
             : progress == WeighProgress.OnTarget ? "" : "unstable";
         builder.OpenElement(56, "div");
         builder.AddAttribute(57, "class", "weight-panel " + panelState);
@@ -221,7 +221,7 @@ public class RecipeRun : LiveComponent
         {
             builder.AddMarkupContent(70, "<i class=\"fa fa-check-circle\"></i> Goed zo!");
         }
-        else if (progress == WeighProgress.Over)
+        else if (progress == WeighProgress.TooMuch)
         {
             builder.AddContent(71, WeightGrams - target);
             builder.AddContent(72, " g te veel");
@@ -244,7 +244,7 @@ public class RecipeRun : LiveComponent
         builder.CloseElement();
         builder.AddMarkupContent(79, "\n");
 
-        var barState = progress == WeighProgress.Over ? "too-much"
+        var barState = progress == WeighProgress.TooMuch ? "too-much"
             : progress == WeighProgress.OnTarget ? "on-target" : "";
         builder.OpenElement(80, "div");
         builder.AddAttribute(81, "class", "progress " + barState);

@@ -163,7 +163,7 @@ public partial class ScaleSettingsPage : ComponentBase, IDisposable
     private async Task TestPrintAsync()
     {
         var product = Store.Catalog.Products.FirstOrDefault(p => p.ShelfLives.Count > 0)
-            ?? new ProductDto { Name = "Testetiket", ShelfLives = { new ShelfLifeDto { Storage = StorageType.Cooled, Value = 2, Unit = ShelfLifeUnit.Day } } };
+            ?? new ProductDto { Name = "Testetiket", ShelfLives = { new ShelfLifeDto { Storage = StorageType.Chilled, Value = 2, Unit = ShelfLifeUnit.Days } } };
         var batch = Printer.CreateBatch(new LabelRequest
         {
             Product = product,
