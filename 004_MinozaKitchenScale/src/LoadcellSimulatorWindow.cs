@@ -193,8 +193,8 @@ internal class LoadcellSimulatorWindow : Form
         _netLabel.Text = $"{data.Weight:0.000} kg";
         var status = data.LoadcellStatus switch
         {
-            LoadcellStatus.OK => "stabiel",
-            LoadcellStatus.NotStable => "niet stabiel",
+            LoadcellStatus.Stable => "stabiel",
+            LoadcellStatus.Unstable => "niet stabiel",
             LoadcellStatus.Overloaded => "overbelast",
             _ => "onderbelast",
         };

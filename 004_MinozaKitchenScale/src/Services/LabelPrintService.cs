@@ -24,7 +24,7 @@ public class LabelRequest
 
 public record PrintResult(PrinterStatus Status, BatchDto? Batch)
 {
-    public bool Success => Status == PrinterStatus.Success;
+    public bool Success => Status == PrinterStatus.Normal;
 }
 
 /// Print een label en legt de batch vast.
@@ -85,7 +85,7 @@ public class LabelPrintService
     {
         var batch = CreateBatch(request);
         var status = await PrintBatchAsync(batch, request.ShelfLife.Unit, request.Copies);
-        if (status != PrinterStatus.Success && batch.LabelCount == request.Copies) return new PrintResult(status, null);
+        if (status != PrinterStatus.Normal && batch.LabelCount == request.Copies) return new PrintResult(status, null);
 
         _store.AddBatch(batch);
         _sync.TriggerSync();
@@ -135,7 +135,7 @@ public class LabelPrintService
                     for (var i = 0; i < Math.Max(1, copies); i++)
                     {
                         var copy = PrintWithRetry(label);
-                        if (copy != PrinterStatus.Success)
+                        if (copy != PrinterStatus.Normal)
                         {
                             // De eerdere exemplaren zijn geprint: de batch telt die en wordt toch vastgelegd.
                             if (i > 0) batch.LabelCount = i;
@@ -149,7 +149,7 @@ public class LabelPrintService
                 }
 
                 Beep.Success();
-                return PrinterStatus.Success;
+                return PrinterStatus.Normal;
             });
         }
         finally
@@ -196,9 +196,9 @@ public class LabelPrintService
         while (true)
         {
             var status = _printer.Print(label);
-            if (status != PrinterStatus.TakeLabelError || DateTime.UtcNow > deadline)
+            if (status != PrinterStatus.RemoveLabel || DateTime.UtcNow > deadline)
             {
-                if (status != PrinterStatus.Success) Beep.Error();
+                if (status != PrinterStatus.Normal) Beep.Error();
                 return status;
             }
             Thread.Sleep(300);
@@ -210,11 +210,11 @@ public static class PrinterMessages
 {
     public static string Describe(PrinterStatus status) => status switch
     {
-        PrinterStatus.Success => "Geprint",
-        PrinterStatus.TakeLabelError => "Haal eerst het vorige etiket van de printer.",
-        PrinterStatus.PaperOutError => "De etiketrol is op. Plaats een nieuwe rol.",
-        PrinterStatus.PrinterNotFoundError => "De printer is niet gevonden. Staat hij aan?",
-        PrinterStatus.PrintCanceled => "Printen geannuleerd.",
+        PrinterStatus.Normal => "Geprint",
+        PrinterStatus.RemoveLabel => "Haal eerst het vorige etiket van de printer.",
+        PrinterStatus.EndOfRoll => "De etiketrol is op. Plaats een nieuwe rol.",
+        PrinterStatus.NotConnected => "De printer is niet gevonden. Staat hij aan?",
+        PrinterStatus.Cancelled => "Printen geannuleerd.",
         _ => "Printen is mislukt. Probeer het opnieuw."
     };
 }

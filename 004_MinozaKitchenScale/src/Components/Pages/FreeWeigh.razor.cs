@@ -32,13 +32,13 @@ public class FreeWeigh : LiveComponent
         builder.OpenElement(9, "span");
         switch (Weight.LoadcellStatus)
         {
-            case LoadcellStatus.StableReading:
+            case LoadcellStatus.Stable:
                 builder.AddMarkupContent(10, "<i class=\"fa fa-check-circle\"></i> Stabiel");
                 break;
-            case LoadcellStatus.UnstableReading:
+            case LoadcellStatus.Unstable:
                 builder.AddMarkupContent(11, "<i class=\"fa fa-wave-square\"></i> Niet stabiel");
                 break;
-            case LoadcellStatus.Overload:
+            case LoadcellStatus.Overloaded:
                 builder.AddMarkupContent(12, "<i class=\"fa fa-triangle-exclamation\"></i> Te zwaar");
                 break;
             default:
@@ -148,10 +148,10 @@ public class FreeWeigh : LiveComponent
 
     private string PanelClass => Weight.LoadcellStatus switch
     {
-        LoadcellStatus.Overload or LoadcellStatus.Underload => "error",
+        LoadcellStatus.Overloaded or LoadcellStatus.Underloaded => "error",
         _ when _target is not null && Progress == WeighProgress.OnTarget => "on-target",
         _ when _target is not null && Progress == WeighProgress.TooMuch => "error",
-        LoadcellStatus.UnstableReading => "unstable",
+        LoadcellStatus.Unstable => "unstable",
         _ => ""
     };
 

@@ -93,10 +93,10 @@ public class Reprint : ComponentBase
         try
         {
             var status = await Printer.ReprintAsync(batch);
-            Toast.Show(status == PrinterStatus.Ok
+            Toast.Show(status == PrinterStatus.Normal
                 ? "Opnieuw geprint · " + batch.Code
                 : PrinterMessages.Describe(status),
-                status == PrinterStatus.Ok ? ToastKind.Info : ToastKind.Warning,
+                status == PrinterStatus.Normal ? ToastKind.Info : ToastKind.Warning,
                 4);
         }
         finally

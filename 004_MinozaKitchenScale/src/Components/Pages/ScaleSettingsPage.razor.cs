@@ -175,7 +175,7 @@ public partial class ScaleSettingsPage : ComponentBase, IDisposable
     }
 
     private void Report(PrinterStatus status) =>
-        Toast.Show(PrinterMessages.Describe(status), status == PrinterStatus.Ok ? ToastKind.Success : ToastKind.Error, 4);
+        Toast.Show(PrinterMessages.Describe(status), status == PrinterStatus.Normal ? ToastKind.Success : ToastKind.Error, 4);
 
     private async Task CheckUpdatesAsync()
     {
