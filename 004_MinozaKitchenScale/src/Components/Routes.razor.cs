@@ -7,27 +7,27 @@ namespace Minoza.Kitchen.Scale.Components;
 
 public class Routes : ComponentBase
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<Router>(0);
-        __builder.AddAttribute(1, "AppAssembly", typeof(Routes).Assembly);
-        __builder.AddAttribute(2, "Found", (RenderFragment<RouteData>)(routeData => __builder2 =>
+        builder.OpenComponent<Router>(0);
+        builder.AddAttribute(1, "AppAssembly", typeof(Routes).Assembly);
+        builder.AddAttribute(2, "Found", (RenderFragment<RouteData>)(routeData => foundBuilder =>
         {
-            __builder2.OpenComponent<RouteView>(3);
-            __builder2.AddAttribute(4, "RouteData", routeData);
-            __builder2.AddAttribute(5, "DefaultLayout", typeof(MainLayout));
-            __builder2.CloseComponent();
+            foundBuilder.OpenComponent<RouteView>(3);
+            foundBuilder.AddAttribute(4, "RouteData", routeData);
+            foundBuilder.AddAttribute(5, "DefaultLayout", typeof(MainLayout));
+            foundBuilder.CloseComponent();
         }));
-        __builder.AddAttribute(6, "NotFound", (RenderFragment)(__builder2 =>
+        builder.AddAttribute(6, "NotFound", (RenderFragment)(notFoundBuilder =>
         {
-            __builder2.OpenComponent<LayoutView>(7);
-            __builder2.AddAttribute(8, "Layout", typeof(MainLayout));
-            __builder2.AddAttribute(9, "ChildContent", (RenderFragment)(__builder3 =>
+            notFoundBuilder.OpenComponent<LayoutView>(7);
+            notFoundBuilder.AddAttribute(8, "Layout", typeof(MainLayout));
+            notFoundBuilder.AddAttribute(9, "ChildContent", (RenderFragment)(contentBuilder =>
             {
-                __builder3.AddMarkupContent(10, "<div class=\"empty\">Deze pagina bestaat niet. <a href>Terug</a></div>");
+                contentBuilder.AddMarkupContent(10, "<div class=\"empty\">Deze pagina bestaat niet. <a href>Terug</a></div>");
             }));
-            __builder2.CloseComponent();
+            notFoundBuilder.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

@@ -20,91 +20,91 @@ public class MainLayout : LayoutComponentBase, IDisposable
 
     private bool IsHome => Navigation.ToBaseRelativePath(Navigation.Uri).Length == 0;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "shell");
-        __builder.OpenElement(2, "header");
-        __builder.AddAttribute(3, "class", "topbar");
-        __builder.OpenElement(4, "a");
-        __builder.AddAttribute(5, "href", "");
-        __builder.AddEventPreventDefaultAttribute(6, "onclick", true);
-        __builder.AddAttribute<MouseEventArgs>(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GoHome));
-        __builder.AddMarkupContent(8, "<img class=\"logo\" src=\"img/dormevo-logo.webp\" alt=\"Dormevo.\">");
-        __builder.CloseElement();
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "shell");
+        builder.OpenElement(2, "header");
+        builder.AddAttribute(3, "class", "topbar");
+        builder.OpenElement(4, "a");
+        builder.AddAttribute(5, "href", "");
+        builder.AddEventPreventDefaultAttribute(6, "onclick", true);
+        builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GoHome));
+        builder.AddMarkupContent(8, "<img class=\"logo\" src=\"img/dormevo-logo.webp\" alt=\"Dormevo.\">");
+        builder.CloseElement();
         if (!IsHome)
         {
-            __builder.OpenElement(9, "button");
-            __builder.AddAttribute(10, "class", "btn small");
-            __builder.AddAttribute<MouseEventArgs>(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GoHome));
-            __builder.AddMarkupContent(12, "<i class=\"fa fa-house\"></i> Start");
-            __builder.CloseElement();
+            builder.OpenElement(9, "button");
+            builder.AddAttribute(10, "class", "btn small");
+            builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GoHome));
+            builder.AddMarkupContent(12, "<i class=\"fa fa-house\"></i> Start");
+            builder.CloseElement();
         }
-        __builder.AddMarkupContent(13, "<div class=\"spacer\"></div>\r\n\r\n        ");
-        __builder.OpenComponent<RemoteSessionBanner>(14);
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(15, "\r\n\r\n        ");
-        __builder.OpenElement(16, "button");
-        __builder.AddAttribute(17, "class", "chip " + ((Sync.State == SyncState.Online) ? "" : "warning"));
-        __builder.AddAttribute<MouseEventArgs>(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddMarkupContent(13, "<div class=\"spacer\"></div>\r\n\r\n        ");
+        builder.OpenComponent<RemoteSessionBanner>(14);
+        builder.CloseComponent();
+        builder.AddMarkupContent(15, "\r\n\r\n        ");
+        builder.OpenElement(16, "button");
+        builder.AddAttribute(17, "class", "chip " + (Sync.State == SyncState.Online ? "" : "warning"));
+        builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             Navigation.NavigateTo("instellingen");
         }));
-        __builder.AddAttribute(19, "title", Sync.LastError);
+        builder.AddAttribute(19, "title", Sync.LastError);
         switch (Sync.State)
         {
             case SyncState.NotPaired:
-                __builder.AddMarkupContent(21, "<i class=\"fa fa-link-slash\"></i> Niet gekoppeld");
+                builder.AddMarkupContent(21, "<i class=\"fa fa-link-slash\"></i> Niet gekoppeld");
                 break;
             case SyncState.Online:
-                __builder.AddMarkupContent(20, "<i class=\"fa fa-cloud\"></i>");
+                builder.AddMarkupContent(20, "<i class=\"fa fa-cloud\"></i>");
                 break;
             default:
-                __builder.AddMarkupContent(22, "<i class=\"fa fa-cloud-arrow-up\"></i> Offline");
+                builder.AddMarkupContent(22, "<i class=\"fa fa-cloud-arrow-up\"></i> Offline");
                 break;
         }
         if (Store.PendingCount > 0)
         {
-            __builder.OpenElement(23, "span");
-            __builder.AddContent(24, Store.PendingCount);
-            __builder.CloseElement();
+            builder.OpenElement(23, "span");
+            builder.AddContent(24, Store.PendingCount);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(25, "\r\n\r\n        ");
-        __builder.OpenElement(26, "button");
-        __builder.AddAttribute(27, "class", "chip");
-        __builder.AddAttribute<MouseEventArgs>(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ChooseEmployee));
-        __builder.AddMarkupContent(29, "<i class=\"fa fa-user\"></i> ");
-        __builder.AddContent(30, (Session.Employee?.Name) ?? "Wie ben je?");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(31, "\r\n\r\n        ");
-        __builder.OpenElement(32, "div");
-        __builder.AddAttribute(33, "class", "clock");
-        __builder.AddContent(34, _now.ToString("HH:mm"));
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(35, "\r\n\r\n    ");
-        __builder.OpenElement(36, "main");
-        __builder.AddAttribute(37, "class", "page");
-        __builder.AddContent(38, Body);
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(25, "\r\n\r\n        ");
+        builder.OpenElement(26, "button");
+        builder.AddAttribute(27, "class", "chip");
+        builder.AddAttribute(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ChooseEmployee));
+        builder.AddMarkupContent(29, "<i class=\"fa fa-user\"></i> ");
+        builder.AddContent(30, Session.Employee?.Name ?? "Wie ben je?");
+        builder.CloseElement();
+        builder.AddMarkupContent(31, "\r\n\r\n        ");
+        builder.OpenElement(32, "div");
+        builder.AddAttribute(33, "class", "clock");
+        builder.AddContent(34, _now.ToString("HH:mm"));
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(35, "\r\n\r\n    ");
+        builder.OpenElement(36, "main");
+        builder.AddAttribute(37, "class", "page");
+        builder.AddContent(38, Body);
+        builder.CloseElement();
+        builder.CloseElement();
         if (Toast.Message != null)
         {
-            __builder.OpenElement(39, "div");
-            __builder.AddAttribute(40, "class", "toast " + Toast.Kind.ToString().ToLowerInvariant());
-            __builder.AddAttribute<MouseEventArgs>(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Toast.Hide));
-            __builder.OpenElement(42, "i");
-            __builder.AddAttribute(43, "class", "fa " + ((Toast.Kind == ToastKind.Error) ? "fa-circle-exclamation" : "fa-circle-check"));
-            __builder.CloseElement();
-            __builder.AddMarkupContent(44, "\r\n        ");
-            __builder.AddContent(45, Toast.Message);
-            __builder.CloseElement();
+            builder.OpenElement(39, "div");
+            builder.AddAttribute(40, "class", "toast " + Toast.Kind.ToString().ToLowerInvariant());
+            builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Toast.Hide));
+            builder.OpenElement(42, "i");
+            builder.AddAttribute(43, "class", "fa " + (Toast.Kind == ToastKind.Error ? "fa-circle-exclamation" : "fa-circle-check"));
+            builder.CloseElement();
+            builder.AddMarkupContent(44, "\r\n        ");
+            builder.AddContent(45, Toast.Message);
+            builder.CloseElement();
         }
-        __builder.OpenComponent<LabelPreviewHost>(46);
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(47, "\r\n\r\n");
-        __builder.AddMarkupContent(48, "<div id=\"blazor-error-ui\" class=\"blazor-error\">\r\n    Er ging iets mis. <a href class=\"reload\">Opnieuw laden</a></div>");
+        builder.OpenComponent<LabelPreviewHost>(46);
+        builder.CloseComponent();
+        builder.AddMarkupContent(47, "\r\n\r\n");
+        builder.AddMarkupContent(48, "<div id=\"blazor-error-ui\" class=\"blazor-error\">\r\n    Er ging iets mis. <a href class=\"reload\">Opnieuw laden</a></div>");
     }
 
     protected override void OnInitialized()
@@ -114,7 +114,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
         Store.Changed += Refresh;
         Toast.Changed += Refresh;
         Navigation.LocationChanged += OnLocationChanged;
-        _clock = new System.Threading.Timer(delegate
+        _clock = new System.Threading.Timer(_ =>
         {
             _now = DateTime.Now;
             Refresh();
@@ -139,8 +139,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
 
     private void ChooseEmployee()
     {
-        string value = Navigation.ToBaseRelativePath(Navigation.Uri);
-        Navigation.NavigateTo("medewerker?terug=" + Uri.EscapeDataString(value));
+        Navigation.NavigateTo("medewerker?terug=" + Uri.EscapeDataString(Navigation.ToBaseRelativePath(Navigation.Uri)));
     }
 
     public void Dispose()

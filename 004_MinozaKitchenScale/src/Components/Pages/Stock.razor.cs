@@ -3,7 +3,6 @@ using Minoza.Kitchen.Core.Contracts;
 using Minoza.Kitchen.Scale.Components.Shared;
 using Minoza.Kitchen.Scale.Services;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 
@@ -18,109 +17,109 @@ public class Stock : ComponentBase, IDisposable
     private StorageType? _storage;
     private readonly HashSet<(int Product, StorageType Storage)> _expanded = new();
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.AddMarkupContent(0, "<div class=\"page-title\"><h1>Voorraad</h1></div>\r\n");
-        __builder.AddMarkupContent(1, "<p class=\"muted\">Wat er volgens de registratie nog is, van alle weegschalen. Tik op een product voor de losse etiketten.</p>");
+        builder.AddMarkupContent(0, "<div class=\"page-title\"><h1>Voorraad</h1></div>\r\n");
+        builder.AddMarkupContent(1, "<p class=\"muted\">Wat er volgens de registratie nog is, van alle weegschalen. Tik op een product voor de losse etiketten.</p>");
         if (_batches.Count == 0)
         {
-            __builder.AddMarkupContent(2, "<div class=\"empty\"><i class=\"fa fa-box-open\"></i><div>Niets op voorraad volgens de registratie.</div></div>");
+            builder.AddMarkupContent(2, "<div class=\"empty\"><i class=\"fa fa-box-open\"></i><div>Niets op voorraad volgens de registratie.</div></div>");
         }
         else
         {
-            __builder.OpenElement(3, "div");
-            __builder.AddAttribute(4, "class", "tabs");
-            __builder.OpenElement(5, "button");
-            __builder.AddAttribute(6, "class", "btn " + ((!_storage.HasValue) ? "selected" : ""));
-            __builder.AddAttribute<MouseEventArgs>(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+            builder.OpenElement(3, "div");
+            builder.AddAttribute(4, "class", "tabs");
+            builder.OpenElement(5, "button");
+            builder.AddAttribute(6, "class", "btn " + (!_storage.HasValue ? "selected" : ""));
+            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
                 _storage = null;
             }));
-            __builder.AddContent(8, "Alles (");
-            __builder.AddContent(9, _batches.Count);
-            __builder.AddContent(10, ")");
-            __builder.CloseElement();
-            foreach (StorageType storage in from s in _batches.Select((BatchDto b) => b.Storage).Distinct()
+            builder.AddContent(8, "Alles (");
+            builder.AddContent(9, _batches.Count);
+            builder.AddContent(10, ")");
+            builder.CloseElement();
+            foreach (StorageType storage in from s in _batches.Select(b => b.Storage).Distinct()
                                             orderby s
                                             select s)
             {
-                __builder.OpenElement(11, "button");
-                __builder.AddAttribute(12, "class", "btn " + ((storage == _storage) ? "selected" : ""));
-                __builder.AddAttribute<MouseEventArgs>(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+                builder.OpenElement(11, "button");
+                builder.AddAttribute(12, "class", "btn " + (storage == _storage ? "selected" : ""));
+                builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                 {
                     _storage = storage;
                 }));
-                __builder.AddContent(14, StorageTypeInfo.DutchName(storage));
-                __builder.AddContent(15, " (");
-                __builder.AddContent(16, _batches.Count((BatchDto b) => b.Storage == storage));
-                __builder.AddMarkupContent(17, ")\r\n        ");
-                __builder.CloseElement();
+                builder.AddContent(14, StorageTypeInfo.DutchName(storage));
+                builder.AddContent(15, " (");
+                builder.AddContent(16, _batches.Count(b => b.Storage == storage));
+                builder.AddMarkupContent(17, ")\r\n        ");
+                builder.CloseElement();
             }
-            __builder.CloseElement();
-            __builder.AddMarkupContent(18, "\r\n\r\n");
-            __builder.OpenElement(19, "div");
-            __builder.AddAttribute(20, "class", "list");
+            builder.CloseElement();
+            builder.AddMarkupContent(18, "\r\n\r\n");
+            builder.OpenElement(19, "div");
+            builder.AddAttribute(20, "class", "list");
             foreach (StockLine line in Lines())
             {
                 bool open = _expanded.Contains(line.Key);
-                __builder.OpenElement(21, "button");
-                __builder.AddAttribute(22, "class", "row-item stock-line " + BatchRow.UrgencyClass(line.FirstUseBy));
-                __builder.AddAttribute<MouseEventArgs>(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+                builder.OpenElement(21, "button");
+                builder.AddAttribute(22, "class", "row-item stock-line " + BatchRow.UrgencyClass(line.FirstUseBy));
+                builder.AddAttribute(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                 {
                     Toggle(line.Key);
                 }));
-                __builder.OpenElement(24, "div");
-                __builder.AddAttribute(25, "class", "grow");
-                __builder.OpenElement(26, "div");
-                __builder.AddAttribute(27, "class", "name");
-                __builder.AddContent(28, line.ProductName);
-                __builder.CloseElement();
-                __builder.AddMarkupContent(29, "\r\n                ");
-                __builder.OpenElement(30, "div");
-                __builder.AddAttribute(31, "class", "muted small");
-                __builder.AddContent(32, StorageTypeInfo.DutchName(line.Storage));
-                __builder.AddMarkupContent(33, "\r\n                    · eerste TGT ");
-                __builder.AddContent(34, line.FirstUseBy.ToString("ddd dd-MM", System.Globalization.CultureInfo.CurrentCulture));
-                __builder.CloseElement();
-                __builder.CloseElement();
-                __builder.AddMarkupContent(35, "\r\n            ");
-                __builder.OpenElement(36, "div");
-                __builder.AddAttribute(37, "class", "stock-amount");
-                __builder.OpenElement(38, "div");
-                __builder.AddAttribute(39, "class", "count");
-                __builder.AddContent(40, line.Batches.Count);
-                __builder.AddMarkupContent(41, "×");
-                __builder.CloseElement();
+                builder.OpenElement(24, "div");
+                builder.AddAttribute(25, "class", "grow");
+                builder.OpenElement(26, "div");
+                builder.AddAttribute(27, "class", "name");
+                builder.AddContent(28, line.ProductName);
+                builder.CloseElement();
+                builder.AddMarkupContent(29, "\r\n                ");
+                builder.OpenElement(30, "div");
+                builder.AddAttribute(31, "class", "muted small");
+                builder.AddContent(32, StorageTypeInfo.DutchName(line.Storage));
+                builder.AddMarkupContent(33, "\r\n                    · eerste TGT ");
+                builder.AddContent(34, line.FirstUseBy.ToString("ddd dd-MM", System.Globalization.CultureInfo.CurrentCulture));
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(35, "\r\n            ");
+                builder.OpenElement(36, "div");
+                builder.AddAttribute(37, "class", "stock-amount");
+                builder.OpenElement(38, "div");
+                builder.AddAttribute(39, "class", "count");
+                builder.AddContent(40, line.Batches.Count);
+                builder.AddMarkupContent(41, "×");
+                builder.CloseElement();
                 if (line.WeightKg > 0m)
                 {
-                    __builder.OpenElement(42, "div");
-                    __builder.AddAttribute(43, "class", "muted small");
-                    __builder.AddContent(44, line.WeightKg.ToString("0.000", System.Globalization.CultureInfo.CurrentCulture));
-                    __builder.AddContent(45, " kg");
-                    __builder.CloseElement();
+                    builder.OpenElement(42, "div");
+                    builder.AddAttribute(43, "class", "muted small");
+                    builder.AddContent(44, line.WeightKg.ToString("0.000", System.Globalization.CultureInfo.CurrentCulture));
+                    builder.AddContent(45, " kg");
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
-                __builder.AddMarkupContent(46, "\r\n            ");
-                __builder.OpenElement(47, "i");
-                __builder.AddAttribute(48, "class", "fa " + (open ? "fa-chevron-up" : "fa-chevron-down") + " muted");
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(46, "\r\n            ");
+                builder.OpenElement(47, "i");
+                builder.AddAttribute(48, "class", "fa " + (open ? "fa-chevron-up" : "fa-chevron-down") + " muted");
+                builder.CloseElement();
+                builder.CloseElement();
                 if (open)
                 {
-                    __builder.OpenElement(49, "div");
-                    __builder.AddAttribute(50, "class", "list stock-batches");
+                    builder.OpenElement(49, "div");
+                    builder.AddAttribute(50, "class", "list stock-batches");
                     foreach (BatchDto batch in line.Batches)
                     {
-                        __builder.OpenComponent<BatchRow>(51);
-                        __builder.AddAttribute(52, "Batch", RuntimeHelpers.TypeCheck(batch));
-                        __builder.AddAttribute(53, "ShowProductName", RuntimeHelpers.TypeCheck(false));
-                        __builder.SetKey(batch.Id);
-                        __builder.CloseComponent();
+                        builder.OpenComponent<BatchRow>(51);
+                        builder.AddAttribute(52, "Batch", batch);
+                        builder.AddAttribute(53, "ShowProductName", false);
+                        builder.SetKey(batch.Id);
+                        builder.CloseComponent();
                     }
-                    __builder.CloseElement();
+                    builder.CloseElement();
                 }
             }
-            __builder.CloseElement();
+            builder.CloseElement();
         }
     }
 
@@ -131,8 +130,8 @@ public class Stock : ComponentBase, IDisposable
     }
 
     private IEnumerable<StockLine> Lines() => _batches
-        .Where((BatchDto b) => !_storage.HasValue || b.Storage == _storage)
-        .GroupBy((BatchDto b) => (Product: b.ProductId, b.Storage))
+        .Where(b => !_storage.HasValue || b.Storage == _storage)
+        .GroupBy(b => (Product: b.ProductId, b.Storage))
         .Select(g => new StockLine(g.Key, g.First().ProductName, g.Key.Storage, g.ToList()))
         .OrderBy(l => l.ProductName, StringComparer.CurrentCulture)
         .ThenBy(l => l.Storage);
@@ -147,13 +146,13 @@ public class Stock : ComponentBase, IDisposable
 
     private void OnStoreChanged()
     {
-        InvokeAsync(delegate
+        InvokeAsync(() =>
         {
             _batches = Store.OpenBatches.ToList();
             if (_storage.HasValue)
             {
                 StorageType storage = _storage.Value;
-                if (_batches.All((BatchDto b) => b.Storage != storage))
+                if (_batches.All(b => b.Storage != storage))
                 {
                     _storage = null;
                 }
@@ -171,6 +170,6 @@ public class Stock : ComponentBase, IDisposable
     {
         public DateTime FirstUseBy => Batches[0].UseBy;
 
-        public decimal WeightKg => Batches.Sum((BatchDto b) => b.WeightKg.GetValueOrDefault());
+        public decimal WeightKg => Batches.Sum(b => b.WeightKg.GetValueOrDefault());
     }
 }
