@@ -52,140 +52,139 @@ public partial class LabelRenderer
 
     public Image<Rgba32> Render(LabelContent content, int height = DefaultHeight, Image? logo = null)
     {
-        var l = height < CompactBelow ? Compact : Regular;
+        var layout = height < CompactBelow ? Compact : Regular;
         var image = new Image<Rgba32>(Width, height, Color.White);
         image.Mutate(ctx =>
         {
-            var y = DrawHeader(ctx, l, content, logo);
-            y = DrawPrepared(ctx, l, content, y);
-            y = DrawUseBy(ctx, l, content, y);
-            if (l.Compact)
+            var y = DrawHeader(ctx, layout, content, logo);
+            y = DrawPrepared(ctx, layout, content, y);
+            y = DrawUseBy(ctx, layout, content, y);
+            if (layout.Compact)
             {
                 // Left column: storage, allergens (both can wrap lines).
                 // Right column: the QR code with the batch code.
-                var columnWidth = Width - 2 * Margin - l.QrSize - Margin;
-                DrawCompactQrCode(ctx, l, content, height, y);
-                y = DrawStorageAndWeight(ctx, l, content, y, columnWidth);
-                DrawAllergens(ctx, l, content, y, columnWidth);
+                var columnWidth = Width - 2 * Margin - layout.QrSize - Margin;
+                DrawCompactQrCode(ctx, layout, content, height, y);
+                y = DrawStorageAndWeight(ctx, layout, content, y, columnWidth);
+                DrawAllergens(ctx, layout, content, y, columnWidth);
             }
             else
             {
-                y = DrawStorageAndWeight(ctx, l, content, y, Width - 2 * Margin);
-                y = DrawAllergens(ctx, l, content, y, Width - 2 * Margin);
-                DrawFooter(ctx, l, content, height, y);
+                y = DrawStorageAndWeight(ctx, layout, content, y, Width - 2 * Margin);
+                y = DrawAllergens(ctx, layout, content, y, Width - 2 * Margin);
+                DrawFooter(ctx, layout, content, height, y);
             }
         });
         return image;
     }
 
-    private float DrawHeader(IImageProcessingContext ctx, Layout l, LabelContent content, Image? logo)
+    private float DrawHeader(IImageProcessingContext ctx, Layout layout, LabelContent content, Image? logo)
     {
-        var nameWidth = Width - l.DayBoxWidth - 2 * Margin - 6f;
-        var x = (float)Margin;
+        var nameWidth = Width - layout.DayBoxWidth - 2 * Margin - 6f;
+        var y = (float)Margin;
         if (logo is not null)
         {
             using var resized = logo.CloneAs<Rgba32>();
-            var logoHeight = (int)(l.BusinessFont * 1.9f);
+            var logoHeight = (int)(layout.BusinessFont * 1.9f);
             resized.Mutate(li => li.Resize(new ResizeOptions { Size = new Size(140, logoHeight), Mode = ResizeMode.Max })
                 .BinaryThreshold(0.6f));
-            ctx.DrawImage(resized, new Point(Margin, (int)x), 1f);
-            x = x + logoHeight + 4;
+            ctx.DrawImage(resized, new Point(Margin, (int)y), 1f);
+            y = y + logoHeight + 4;
         }
         else if (!string.IsNullOrWhiteSpace(content.BusinessName))
         {
-            x = DrawText(ctx, content.BusinessName, Font(l.BusinessFont, FontStyle.Bold), Margin, x, nameWidth) + 2;
+            y = DrawText(ctx, content.BusinessName, Font(layout.BusinessFont, FontStyle.Bold), Margin, y, nameWidth) + 2;
         }
 
         // The name gets as much room as it needs: a second line beats
         // running into the side block or falling off the label.
-        var y = x;
-        var size = l.NameMax;
+        var size = layout.NameMax;
         Font font;
-        FontRectangle m;
+        FontRectangle measured;
         do
         {
             font = Font(size, FontStyle.Bold);
             size -= 2;
-            if (size < l.NameMin) break;
-            m = Measure(content.ProductName, font, nameWidth);
-        } while (m.Height > font.Size * 2.5f);
+            if (size < layout.NameMin) break;
+            measured = Measure(content.ProductName, font, nameWidth);
+        } while (measured.Height > font.Size * 2.5f);
 
-        x = DrawText(ctx, content.ProductName, font, Margin, y, nameWidth);
+        y = DrawText(ctx, content.ProductName, font, Margin, y, nameWidth);
 
         // Black day block on the right of the header with the use-by weekday.
-        var dayBoxHeight = MathF.Max(l.DayBoxMinHeight, x - Margin);
-        var dayBoxX = Width - Margin - l.DayBoxWidth;
-        ctx.Fill(Color.Black, new RectangularPolygon(dayBoxX, Margin, l.DayBoxWidth, dayBoxHeight));
-        DrawCentered(ctx, "TGT", Font(l.DayLabelFont, FontStyle.Bold), Color.White, dayBoxX, Margin + 4, l.DayBoxWidth);
+        var dayBoxHeight = MathF.Max(layout.DayBoxMinHeight, y - Margin);
+        var dayBoxX = Width - Margin - layout.DayBoxWidth;
+        ctx.Fill(Color.Black, new RectangularPolygon(dayBoxX, Margin, layout.DayBoxWidth, dayBoxHeight));
+        DrawCentered(ctx, "TGT", Font(layout.DayLabelFont, FontStyle.Bold), Color.White, dayBoxX, Margin + 4, layout.DayBoxWidth);
         var day = content.UseBy.ToString("ddd", ShelfLife.Dutch).ToUpperInvariant().TrimEnd('.');
-        DrawCentered(ctx, day, Font(l.DayFont, FontStyle.Bold), Color.White, dayBoxX, Margin + l.DayOffset, l.DayBoxWidth);
+        DrawCentered(ctx, day, Font(layout.DayFont, FontStyle.Bold), Color.White, dayBoxX, Margin + layout.DayOffset, layout.DayBoxWidth);
 
-        x = MathF.Max(x + (l.Compact ? 5 : 0), Margin + dayBoxHeight) + Margin / 2f;
-        ctx.Fill(Color.Black, new RectangularPolygon(Margin, x, Width - 2 * Margin, 2));
-        return x + (l.Compact ? 4 : 6);
+        y = MathF.Max(y + (layout.Compact ? 5 : 0), Margin + dayBoxHeight) + Margin / 2f;
+        ctx.Fill(Color.Black, new RectangularPolygon(Margin, y, Width - 2 * Margin, 2));
+        return y + (layout.Compact ? 4 : 6);
     }
 
-    private float DrawPrepared(IImageProcessingContext ctx, Layout l, LabelContent content, float y)
+    private float DrawPrepared(IImageProcessingContext ctx, Layout layout, LabelContent content, float y)
     {
         var prepared = "Bereid  " + content.PreparedAt.ToString("ddd dd-MM HH:mm", ShelfLife.Dutch);
-        DrawText(ctx, prepared, Font(l.PreparedFont, FontStyle.Regular), Margin, y, Width - 2 * Margin);
+        DrawText(ctx, prepared, Font(layout.PreparedFont, FontStyle.Regular), Margin, y, Width - 2 * Margin);
         if (!string.IsNullOrWhiteSpace(content.EmployeeInitials))
         {
-            var initials = Font(l.PreparedFont, FontStyle.Bold);
+            var initials = Font(layout.PreparedFont, FontStyle.Bold);
             var text = content.EmployeeInitials.ToUpperInvariant();
             var textWidth = Measure(text, initials, Width).Width;
             DrawText(ctx, text, initials, Width - Margin - textWidth, y, textWidth + 4);
         }
-        return y + l.PreparedLine;
+        return y + layout.PreparedLine;
     }
 
-    private float DrawUseBy(IImageProcessingContext ctx, Layout l, LabelContent content, float y)
+    private float DrawUseBy(IImageProcessingContext ctx, Layout layout, LabelContent content, float y)
     {
-        var height = l.UseByBox;
+        var height = layout.UseByBox;
         ctx.Draw(Color.Black, 3.0f, new RectangularPolygon(Margin + 1.5f, y + 1.5f, Width - 2 * Margin - 3, height - 3f));
-        var use = ShelfLife.FormatUseBy(content.UseBy, content.ShelfLifeUnit);
-        var labelFont = Font(l.UseByLabelFont, FontStyle.Bold);
-        var font = Font(l.UseByFont, FontStyle.Bold);
-        var colW = l.UseByLabelFont * 3.5f;
+        var useBy = ShelfLife.FormatUseBy(content.UseBy, content.ShelfLifeUnit);
+        var labelFont = Font(layout.UseByLabelFont, FontStyle.Bold);
+        var font = Font(layout.UseByFont, FontStyle.Bold);
+        var colW = layout.UseByLabelFont * 3.5f;
         DrawText(ctx, "TGT", labelFont, Margin + 10, y + (height - labelFont.Size * 1.2f) / 2f, colW);
-        DrawText(ctx, use, font, Margin + 10 + colW, y + (height - font.Size * 1.2f) / 2f, Width - 2 * Margin - colW - 16);
-        return y + height + (l.Compact ? 4 : 6);
+        DrawText(ctx, useBy, font, Margin + 10 + colW, y + (height - font.Size * 1.2f) / 2f, Width - 2 * Margin - colW - 16);
+        return y + height + (layout.Compact ? 4 : 6);
     }
 
-    private float DrawStorageAndWeight(IImageProcessingContext ctx, Layout l, LabelContent content, float y, float width)
+    private float DrawStorageAndWeight(IImageProcessingContext ctx, Layout layout, LabelContent content, float y, float width)
     {
         var weightWidth = 0f;
         if (content.WeightKg is decimal weight)
         {
-            var font = Font(l.WeightFont, FontStyle.Bold);
+            var font = Font(layout.WeightFont, FontStyle.Bold);
             var text = weight.ToString("0.000", ShelfLife.Dutch) + " kg";
             weightWidth = Measure(text, font, Width).Width;
             DrawText(ctx, text, font, Margin + width - weightWidth, y, weightWidth + 4);
         }
-        var font2 = Font(l.StorageFont, FontStyle.Regular);
-        DrawText(ctx, StorageTypeInfo.LabelText(content.Storage), font2, Margin, y + (l.WeightFont - l.StorageFont) / 2f, width - weightWidth - Margin);
-        return y + l.StorageLine;
+        var storageFont = Font(layout.StorageFont, FontStyle.Regular);
+        DrawText(ctx, StorageTypeInfo.LabelText(content.Storage), storageFont, Margin, y + (layout.WeightFont - layout.StorageFont) / 2f, width - weightWidth - Margin);
+        return y + layout.StorageLine;
     }
 
-    private float DrawAllergens(IImageProcessingContext ctx, Layout l, LabelContent content, float y, float width)
+    private float DrawAllergens(IImageProcessingContext ctx, Layout layout, LabelContent content, float y, float width)
     {
         var line = content.Allergens == Allergens.None
             ? "Allergenen: geen"
             : "Allergenen: " + AllergenInfo.ToDutchList(content.Allergens, ", ").ToUpperInvariant();
-        y = DrawText(ctx, line, Font(l.AllergenFont, FontStyle.Bold), Margin, y, width) + 2;
+        y = DrawText(ctx, line, Font(layout.AllergenFont, FontStyle.Bold), Margin, y, width) + 2;
         if (content.MayContain != Allergens.None)
         {
-            var other = "Kan sporen bevatten van: " + AllergenInfo.ToDutchList(content.MayContain, ", ").ToLowerInvariant();
-            y = DrawText(ctx, other, Font(l.MayContainFont, FontStyle.Regular), Margin, y, width) + 2;
+            var mayContain = "Kan sporen bevatten van: " + AllergenInfo.ToDutchList(content.MayContain, ", ").ToLowerInvariant();
+            y = DrawText(ctx, mayContain, Font(layout.MayContainFont, FontStyle.Regular), Margin, y, width) + 2;
         }
         return y + 2;
     }
 
     /// QR code with the batch code below it, in a column to the right
     /// of the running text.
-    private void DrawCompactQrCode(IImageProcessingContext ctx, Layout l, LabelContent content, int height, float y)
+    private void DrawCompactQrCode(IImageProcessingContext ctx, Layout layout, LabelContent content, int height, float y)
     {
-        var qrSize = l.QrSize;
+        var qrSize = layout.QrSize;
         var x = Width - Margin - qrSize;
         var codeFont = Font(13, FontStyle.Bold);
         var qrY = MathF.Min(y, height - Margin - qrSize - 16);
@@ -193,9 +192,9 @@ public partial class LabelRenderer
         DrawCentered(ctx, content.BatchCode, codeFont, Color.Black, x - 6, qrY + qrSize + 1, qrSize + 12f);
     }
 
-    private void DrawFooter(IImageProcessingContext ctx, Layout l, LabelContent content, int height, float y)
+    private void DrawFooter(IImageProcessingContext ctx, Layout layout, LabelContent content, int height, float y)
     {
-        var qrSize = l.QrSize;
+        var qrSize = layout.QrSize;
         var qrY = MathF.Max(y, height - Margin - qrSize);
         if (qrY + qrSize > height)
         {
