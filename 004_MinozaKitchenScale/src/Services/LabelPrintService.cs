@@ -58,7 +58,7 @@ public class LabelPrintService
     public BatchDto CreateBatch(LabelRequest request)
     {
         var id = Guid.NewGuid();
-        var may = request.Product.Allergens;
+        var allergens = request.Product.Allergens;
         return new BatchDto
         {
             Id = id,
@@ -73,9 +73,9 @@ public class LabelPrintService
             LabelCount = request.Copies,
             EmployeeId = request.Employee?.Id,
             EmployeeInitials = request.Employee?.Initials,
-            Allergens = may,
+            Allergens = allergens,
             // Wat sowieso op het etiket staat, hoeft er niet nog een keer bij.
-            MayContain = request.Product.MayContain & ~may,
+            MayContain = request.Product.MayContain & ~allergens,
             DeviceName = _settings.Current.DeviceName,
             SourceBatchId = request.SourceBatchId
         };
@@ -134,12 +134,12 @@ public class LabelPrintService
                 {
                     for (var i = 0; i < Math.Max(1, copies); i++)
                     {
-                        var copy = PrintWithRetry(label);
-                        if (copy != PrinterStatus.Normal)
+                        var status = PrintWithRetry(label);
+                        if (status != PrinterStatus.Normal)
                         {
                             // De eerdere exemplaren zijn geprint: de batch telt die en wordt toch vastgelegd.
                             if (i > 0) batch.LabelCount = i;
-                            return copy;
+                            return status;
                         }
                     }
                 }
@@ -165,10 +165,10 @@ public class LabelPrintService
         if (_printer is SimulatorLabelPrinter) return false;
         try
         {
-            var fitted = _printerSettings.GetAllPrinterSettings()
+            var sensorOn = _printerSettings.GetAllPrinterSettings()
                 .OfType<PrinterBoolSetting>()
                 .Any(s => s.Type == PrinterSettingType.DisplaySensor && s.ActiveValue);
-            return fitted && SetTakeAwaySensor(false);
+            return sensorOn && SetTakeAwaySensor(false);
         }
         catch (Exception ex)
         {

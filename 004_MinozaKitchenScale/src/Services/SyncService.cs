@@ -109,8 +109,8 @@ public class SyncService : IDisposable
         // Closes are sent after the batches above, so they come on a batch the server knows.
         foreach (var item in items.Where(i => i.Close is not null))
         {
-            var answered = await _api.CloseBatchAsync(item.Close!, ct);
-            if (!answered)
+            var known = await _api.CloseBatchAsync(item.Close!, ct);
+            if (!known)
                 _logger.LogWarning("Batch {BatchId} is unknown on the server, dropping its close", item.Close!.BatchId);
             _store.RemoveFromOutbox(new[] { item.Id });
         }
