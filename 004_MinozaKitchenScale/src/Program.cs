@@ -1,5 +1,6 @@
 using System.Globalization;
 using Minoza.Kitchen.Scale;
+using Minoza.Kitchen.Scale.Services;
 using Minoza.Scale.Agent.Client;
 using Velopack;
 
@@ -14,7 +15,7 @@ static class Program
             .OnBeforeUninstallFastCallback(_ =>
             {
                 AgentInstaller.Uninstall();
-                StartupShortcut.Remove("Noa. keuken");
+                StartupShortcut.Remove(ScaleAgentService.ShortcutName);
             })
             .Run();
 

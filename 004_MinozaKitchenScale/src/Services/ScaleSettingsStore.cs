@@ -1,4 +1,5 @@
 using System.Text.Json;
+using Minoza.Kitchen.Core.Labels;
 using Minoza.Scale.Hardware;
 
 namespace Minoza.Kitchen.Scale.Services;
@@ -9,7 +10,7 @@ public class ScaleSettings
     public string? ApiKey { get; set; }
     public string DeviceName { get; set; } = Environment.MachineName;
     public ScaleType ScaleType { get; set; } = ScaleType.Test;
-    public int LabelHeight { get; set; } = 272;
+    public int LabelHeight { get; set; } = LabelRenderer.DefaultHeight;
     public int SyncIntervalMinutes { get; set; } = 2;
     public bool UseSimulator { get; set; }
 
@@ -47,7 +48,7 @@ public class ScaleSettingsStore
     {
         _path = Path.Combine(config.DataDirectory, "settings.json");
         Current = JsonFile.Read<ScaleSettings>(_path) ?? new ScaleSettings { ServerUrl = config.ServerUrl };
-        if (Current.LabelHeight == OldDefaultLabelHeight) Current.LabelHeight = 272;
+        if (Current.LabelHeight == OldDefaultLabelHeight) Current.LabelHeight = LabelRenderer.DefaultHeight;
         if (string.IsNullOrEmpty(Current.ServerUrl)) Current.ServerUrl = config.ServerUrl;
     }
 

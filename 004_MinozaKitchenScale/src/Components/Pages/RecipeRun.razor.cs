@@ -143,7 +143,7 @@ public class RecipeRun : LiveComponent
             return;
         }
 
-        var allergens = _recipe!.Ingredients.Aggregate(default(Allergens), (all, i) => all | i.Allergens);
+        var allergens = _recipe!.Ingredients.Aggregate(Allergens.None, (all, i) => all | i.Allergens);
 
         builder.OpenElement(24, "div");
         builder.AddAttribute(25, "class", "grid-2");

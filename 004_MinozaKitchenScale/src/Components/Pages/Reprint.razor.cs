@@ -63,7 +63,7 @@ public class Reprint : ComponentBase
             }
             builder.AddMarkupContent(23, "                    · ");
             builder.AddContent(24, batch.Code);
-            if (batch.Status != default(BatchStatus))
+            if (batch.Status != BatchStatus.Open)
             {
                 builder.AddMarkupContent(25, " · ");
                 builder.AddContent(26, BatchStatusInfo.DutchName(batch.Status).ToLowerInvariant());
