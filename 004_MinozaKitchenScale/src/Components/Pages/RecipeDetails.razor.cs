@@ -114,7 +114,7 @@ public class RecipeDetails : ComponentBase
         builder.OpenElement(42, "div");
         builder.AddAttribute(43, "class", "list");
         builder.AddAttribute(44, "style", "margin-top: 10px");
-        foreach (RecipeIngredientDto i in _recipe.Ingredients)
+        foreach (RecipeIngredientDto ingredient in _recipe.Ingredients)
         {
             builder.OpenElement(45, "div");
             builder.AddAttribute(46, "class", "row-item");
@@ -124,29 +124,29 @@ public class RecipeDetails : ComponentBase
             builder.OpenElement(50, "div");
             builder.AddAttribute(51, "class", "name");
             builder.AddAttribute(52, "style", "font-size: 1.05rem");
-            builder.AddContent(53, i.Name);
+            builder.AddContent(53, ingredient.Name);
             builder.CloseElement();
-            if (!string.IsNullOrWhiteSpace(i.Note))
+            if (!string.IsNullOrWhiteSpace(ingredient.Note))
             {
                 builder.OpenElement(54, "div");
                 builder.AddAttribute(55, "class", "muted small");
-                builder.AddContent(56, i.Note);
+                builder.AddContent(56, ingredient.Note);
                 builder.CloseElement();
             }
-            if (i.AfterStep > 0)
+            if (ingredient.AfterStep > 0)
             {
                 builder.OpenElement(57, "div");
                 builder.AddAttribute(58, "class", "muted small");
                 builder.AddContent(59, "na stap ");
-                builder.AddContent(60, i.AfterStep);
+                builder.AddContent(60, ingredient.AfterStep);
                 builder.CloseElement();
             }
             builder.CloseElement();
             builder.AddMarkupContent(61, "\r\n                    ");
             builder.OpenElement(62, "strong");
-            builder.AddContent(63, QuantityUnitInfo.Format(RecipeScaler.Scale(i.Quantity, i.Unit, _factor), i.Unit));
+            builder.AddContent(63, QuantityUnitInfo.Format(RecipeScaler.Scale(ingredient.Quantity, ingredient.Unit, _factor), ingredient.Unit));
             builder.CloseElement();
-            if (i.Weigh)
+            if (ingredient.Weigh)
                 builder.AddMarkupContent(64, "<i class=\"fa fa-weight-scale muted\" title=\"Wordt gewogen\"></i>");
             builder.CloseElement();
         }
