@@ -429,8 +429,8 @@ public class UcWeightService : WeightService
                 // Example for a three-number line with raw weight 12345: UcGeit gives Weight
                 // 123.45 and NettWeight 123450; any other type gives Weight 12.345 and NettWeight
                 // 12345. The first number is not used.
-                var divisor = GetCalculatonPartial();
-                var factor = GetCalculatonVolution();
+                var divisor = GetWeightDivisor();
+                var factor = GetNettWeightFactor();
                 // If TryParse fails, rawWeight stays 0, so Weight and NettWeight become 0; the
                 // same holds for tare below.
                 decimal.TryParse(weightParts[1].Value, out var rawWeight);
@@ -507,7 +507,7 @@ public class UcWeightService : WeightService
     /// <summary>
     /// Divisor for raw weight and tare: 100 for UcGeit, 1000 for every other type.
     /// </summary>
-    internal int GetCalculatonPartial()
+    internal int GetWeightDivisor()
     {
         if (DeviceSettings.ScaleType == ScaleType.UcGeit)
         {
@@ -520,7 +520,7 @@ public class UcWeightService : WeightService
     /// <summary>
     /// Multiplier for raw weight into NettWeight: 10 for UcGeit, 1 for every other type.
     /// </summary>
-    internal int GetCalculatonVolution()
+    internal int GetNettWeightFactor()
     {
         if (DeviceSettings.ScaleType == ScaleType.UcGeit)
         {
