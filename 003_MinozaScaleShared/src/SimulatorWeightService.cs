@@ -111,7 +111,7 @@ public class SimulatorWeightService : WeightService
             WeightData.NettWeight = WeightData.Weight * 1000;
             WeightData.Tarra = _tare;
 
-            if (brutto > 15) WeightData.LoadcellStatus = LoadcellStatus.Overloaded;
+            if (brutto > MaxWeight) WeightData.LoadcellStatus = LoadcellStatus.Overloaded;
             else if (brutto < -0.02m) WeightData.LoadcellStatus = LoadcellStatus.Underloaded;
             else if (unstable) WeightData.LoadcellStatus = LoadcellStatus.Unstable;
             else WeightData.LoadcellStatus = LoadcellStatus.Stable;

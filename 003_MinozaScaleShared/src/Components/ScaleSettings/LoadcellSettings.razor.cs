@@ -124,7 +124,7 @@ namespace Minoza.Scale.Shared.Components.ScaleSettings
 
             string name = Uc?.BoardName;
             if (string.IsNullOrEmpty(name) || name == "?")
-                name = "UUP6";
+                name = JidaBoardLocator.DefaultBoardName;
 
             await Save(() => DeviceSettings.JidaBoardName = name);
         }
