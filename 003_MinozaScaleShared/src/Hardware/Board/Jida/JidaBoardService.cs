@@ -212,7 +212,7 @@ namespace Minoza.Scale.Shared.Hardware.Board.Jida
 
         private static IntPtr? OpenByName()
         {
-            return JidaBoardLocator.Open(null, null)?.Item1;
+            return JidaBoardLocator.Open(null, null)?.Handle;
         }
 
         /// <summary>
