@@ -118,9 +118,9 @@ namespace Minoza.Scale.Shared.Utils
                 ms.Position = 0;
                 // A copy, because an image read from a stream needs that stream for its lifetime
                 using Image image = Image.FromStream(ms);
-                Bitmap bmp1 = new Bitmap(image);
+                Bitmap bitmap = new Bitmap(image);
                 ms.Close();
-                return bmp1;
+                return bitmap;
             }
 
         }
@@ -164,10 +164,10 @@ namespace Minoza.Scale.Shared.Utils
             PossibleStatusCombinations.Add(new byte[3] { 0xc, 0x6, 0xBE }, PrinterStatus.Normal);
             
          
-            foreach (KeyValuePair<byte[], PrinterStatus> x in PossibleStatusCombinations)
+            foreach (KeyValuePair<byte[], PrinterStatus> combination in PossibleStatusCombinations)
             {
 
-                int patternLength = x.Key.Length;
+                int patternLength = combination.Key.Length;
                 int totalLength = statusArray.Length;
 
                 for (int i = 0; i <= totalLength - patternLength; i++)
@@ -175,14 +175,14 @@ namespace Minoza.Scale.Shared.Utils
                     int j = 0;
                     for (; j < patternLength; j++)
                     {
-                        if (x.Key[j] != statusArray[i + j])
+                        if (combination.Key[j] != statusArray[i + j])
                         {
                             break;
                         }
                     }
                     if (j == patternLength)
                     {
-                        return x.Value;
+                        return combination.Value;
                     }
                 }
 
