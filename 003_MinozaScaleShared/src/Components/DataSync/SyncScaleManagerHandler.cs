@@ -346,7 +346,6 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
             // hundredths of a second.
             var path = Path.Combine(SyncTelsaFenHandler.LogDirectory, $"Log-{DateTime.Today.ToString("MM-dd-yyyy")}.txt");
 
-            var log     = strLog;
             var logFile = new FileInfo(path);
             var logDir  = new DirectoryInfo(logFile.DirectoryName!);
             if (!logDir.Exists)
@@ -356,9 +355,9 @@ public class SyncScaleManagerHandler : IRequestHandler<SyncScaleManager>
 
             using (var fileStream = new FileStream(path, FileMode.Append))
             {
-                using (var log2 = new StreamWriter(fileStream))
+                using (var writer = new StreamWriter(fileStream))
                 {
-                    log2.WriteLine($"{DateTime.Now:dd-MM-yyyy HH:mm:ss:ff} - {log}");
+                    writer.WriteLine($"{DateTime.Now:dd-MM-yyyy HH:mm:ss:ff} - {strLog}");
                 }
             }
         }

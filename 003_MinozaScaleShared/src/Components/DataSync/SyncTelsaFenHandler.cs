@@ -329,15 +329,15 @@ namespace Minoza.Scale.Shared.Components.DataSync
         }
 
 
+        /// <summary>Setting MINOZA_LOG_DIR: the folder of the daily sync logs.</summary>
+        internal static string LogDirectory =>
+            Environment.GetEnvironmentVariable("MINOZA_LOG_DIR") is { Length: > 0 } dir ? dir : @"C:\Logs";
+
         /// <summary>
         /// Appends one timestamped line to a per-day file named with the MM-dd-yyyy date, creating
         /// the folder when it is missing; any error is swallowed, so logging can never abort a
         /// sync.
         /// </summary>
-        /// <summary>Setting MINOZA_LOG_DIR: the folder of the daily sync logs.</summary>
-        internal static string LogDirectory =>
-            Environment.GetEnvironmentVariable("MINOZA_LOG_DIR") is { Length: > 0 } dir ? dir : @"C:\Logs";
-
         public static void WriteLog(string strLog)
         {
             try
