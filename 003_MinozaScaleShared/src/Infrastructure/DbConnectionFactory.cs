@@ -61,8 +61,7 @@ namespace Minoza.Scale.Shared.Infrastructure
         public Task<SQLiteAsyncConnection> GetLocalDbAsync()
         {
             EnsureSchema();
-            var localDb = new SQLiteAsyncConnection(LocalDatabasePath);
-            return Task.FromResult(localDb);
+            return Task.FromResult(new SQLiteAsyncConnection(LocalDatabasePath));
         }
 
         public SQLiteConnection GetLocalDb()

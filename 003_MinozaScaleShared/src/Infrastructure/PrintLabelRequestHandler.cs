@@ -53,11 +53,9 @@ namespace Minoza.Scale.Shared.Infrastructure
                     return Unit.Value;
                 }
 
-                var labelToPrint = label;
-
                 var items = await db.Table<LabelItem>().Where(i => i.LabelId == label.Id).ToListAsync();
 
-                labelToPrint.Items = items;
+                label.Items = items;
 
                 var deviceSettings = await db
                     .Table<DeviceSettings>()
@@ -68,7 +66,7 @@ namespace Minoza.Scale.Shared.Infrastructure
                     LeftOffset = deviceSettings.LeftOffset,
                     TopOffset = deviceSettings.TopOffset
                 };
-                var labelImages = this._labelService.GenerateLabel(labelToPrint, labelData, settings, true);
+                var labelImages = this._labelService.GenerateLabel(label, labelData, settings, true);
 
                 List<Image> list = new List<Image>();
                 

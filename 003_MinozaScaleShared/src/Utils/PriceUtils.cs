@@ -8,8 +8,7 @@ namespace Minoza.Scale.Shared.Utils
         public static decimal CalculateInclusifBtw(decimal price, int btwType)
         {
             decimal exclusifBtwType = ((decimal)btwType / 100) + 1;
-            var total = price * exclusifBtwType;
-            return total;
+            return price * exclusifBtwType;
         }
 
         public static string ToTitleCase(this string s)

@@ -27,8 +27,7 @@ namespace Minoza.Scale.Shared.Components.Appointments
         {
             isLoading = true;
 
-            Appointment[] appointments = await Mediator.Send(new GetAppoiments(startDate, startDate.AddDays(DaysPerPage).AddTicks(-1)));
-            this.appointments = appointments;
+            appointments = await Mediator.Send(new GetAppoiments(startDate, startDate.AddDays(DaysPerPage).AddTicks(-1)));
             isLoading = false;
         }
 

@@ -6,14 +6,12 @@ using MediatR;
 namespace Minoza.Scale.Shared.Components.Appointments;
 
 public class GetAppoimentsHandler(
-    IDbConnectionFactory IdConnectionFactory) :
+    IDbConnectionFactory dbConnectionFactory) :
     IRequestHandler<GetAppoiments, Data.Appointment[]>
 {
     public async Task<Appointment[]> Handle(GetAppoiments request, CancellationToken cancellationToken)
     {
-        var db = await IdConnectionFactory.GetLocalDbAsync();
-        var result = await  db.Table<Appointment>().Where(i => i.Date >= request.StartDate && i.Date <= request.EndDate).ToArrayAsync();
-
-        return result;
+        var db = await dbConnectionFactory.GetLocalDbAsync();
+        return await db.Table<Appointment>().Where(i => i.Date >= request.StartDate && i.Date <= request.EndDate).ToArrayAsync();
     }
 }

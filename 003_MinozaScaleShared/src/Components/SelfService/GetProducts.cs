@@ -50,12 +50,11 @@ public class GetProductsHandler : IRequestHandler<GetProducts, GetProductRespons
         
         // The groups query completes before the products query starts, because each await finishes
         // in turn.
-        var response = new GetProductResponse()
+        return new GetProductResponse()
         {
             Groups = await groupsQuery.OrderBy(i => i.Order).ToListAsync(),
             Products = await productsQuery.ToListAsync()
         };
-        return response;
 
     }
     

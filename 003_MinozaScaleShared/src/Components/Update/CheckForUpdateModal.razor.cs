@@ -46,8 +46,7 @@ public class CheckForUpdateModal : ComponentBase
         IsLoading = true;
         try
         {
-            var updateInfo = await Mediator.Send(new CheckForUpdates());
-            UpdateInfo = updateInfo;
+            UpdateInfo = await Mediator.Send(new CheckForUpdates());
         }
         catch
         {
@@ -94,7 +93,7 @@ public class CheckForUpdateModal : ComponentBase
             builder.AddAttribute(10, "class", "modal-subtitle");
             builder.AddContent(11, "Versie ");
             // Shows the version of the target full release after the text "Versie ".
-            builder.AddContent(12, (object)UpdateInfo.TargetFullRelease.Version);
+            builder.AddContent(12, UpdateInfo.TargetFullRelease.Version);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();

@@ -34,11 +34,7 @@ public class CheckForUpdatesHandler : IRequestHandler<CheckForUpdates, UpdateInf
         }
         // Checks against the feed chosen above; a null result means no newer release is available.
         var mgr = new UpdateManager(UpdateFeed.Url(repository));
-        var updateInfo = await mgr.CheckForUpdatesAsync();
-        
-        if (updateInfo is null) return null;
-    
-        return updateInfo;
+        return await mgr.CheckForUpdatesAsync();
     
     }
 }
@@ -60,7 +56,7 @@ public class GetCurrentVersionHandler : IRequestHandler<GetCurrentVersion, strin
             // manager or reading the version gives "Onbekend".
             return mgr.CurrentVersion?.ToString() ?? "Ontwikkelversie";
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return "Onbekend";
         }
