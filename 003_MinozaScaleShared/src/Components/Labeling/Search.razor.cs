@@ -91,9 +91,9 @@ namespace Minoza.Scale.Shared.Components.Labeling
 
 
 
-        void HandleChangePage(int p, bool useBeep = true)
+        void HandleChangePage(int page, bool useBeep = true)
         {
-            if (p < 1 || p > PagesCount)
+            if (page < 1 || page > PagesCount)
             {
                 BeepService.ErrorBeep();
                 return;
@@ -102,7 +102,7 @@ namespace Minoza.Scale.Shared.Components.Labeling
             {
                 BeepService.KeyBeep();
             }
-            PageNumber = p;
+            PageNumber = page;
             PagedItems = SearchItems.Skip((PageNumber - 1) * 4).Take(4).ToArray();
             PagesCount = Math.Max(1, (SearchItems.Count + 3) / 4);
             StateHasChanged();

@@ -133,9 +133,9 @@ public class Selection : ComponentBase, IDisposable
     }
 
 
-    private void HandleProductChangePage(int p, bool isInit = false)
+    private void HandleProductChangePage(int page, bool isInit = false)
     {
-        if (p < 1 || p > ProductPages)
+        if (page < 1 || page > ProductPages)
         {
             BeepService.ErrorBeep();
             return;
@@ -144,7 +144,7 @@ public class Selection : ComponentBase, IDisposable
         if (!isInit)
             BeepService.KeyBeep();
 
-        productPageNumber = p;
+        productPageNumber = page;
 
         if (SelectedGroup != null)
         {
@@ -161,9 +161,9 @@ public class Selection : ComponentBase, IDisposable
         StateHasChanged();
     }
 
-    private void HandleGroupChangePage(int p, bool isInit = false)
+    private void HandleGroupChangePage(int page, bool isInit = false)
     {
-        if (p < 1 || p > GroupPages)
+        if (page < 1 || page > GroupPages)
         {
             BeepService.ErrorBeep();
             return;
@@ -172,7 +172,7 @@ public class Selection : ComponentBase, IDisposable
         if (!isInit)
             BeepService.KeyBeep();
 
-        groupPageNumber = p;
+        groupPageNumber = page;
 
         PagedGroups = Groups.Skip((groupPageNumber - 1) * groupPageSize)
             .Take(groupPageSize)
