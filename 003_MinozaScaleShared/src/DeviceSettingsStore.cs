@@ -15,7 +15,7 @@ public static class DeviceSettingsStore
     {
         Path = MakePath(DeviceSettingsStore.FileName);
         Data = new Dictionary<string, string>();
-        DataChanged += (a, b) => { DeviceSettingsStore.Save(); };
+        DataChanged += (sender, args) => { DeviceSettingsStore.Save(); };
         DeviceSettingsStore.Load();
     }
 

@@ -21,14 +21,14 @@ public class EmptyLayout : LayoutComponentBase
         if (firstRender)
         {
             DeviceSettings = await Mediator.Send(new GetDeviceSettings());
-            this.StateHasChanged();
+            StateHasChanged();
         }
     }
 
     protected override async Task OnInitializedAsync()
     {
         DeviceSettings = await Mediator.Send(new GetDeviceSettings());
-        this.StateHasChanged();
+        StateHasChanged();
     }
 
     private string GetClass()
