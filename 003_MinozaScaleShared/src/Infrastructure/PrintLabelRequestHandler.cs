@@ -68,13 +68,13 @@ namespace Minoza.Scale.Shared.Infrastructure
                 };
                 var labelImages = this._labelService.GenerateLabel(label, labelData, settings, true);
 
-                List<Image> list = new List<Image>();
+                List<Image> labels = new List<Image>();
                 
                 for (int i = 0; i < request.LabelQuantity; i++)
                 {
-                    list.AddRange(labelImages);
+                    labels.AddRange(labelImages);
                 }
-                await this._printerService.PrintLabelListAsync(list);
+                await this._printerService.PrintLabelListAsync(labels);
                 return Unit.Value;
             }
             catch(Exception e)

@@ -28,18 +28,18 @@ namespace Minoza.Scale.Shared.Components.Labeling
         {
             using var con = _dbConnectionFactory.CreateButcherConnection();
 
-            var res = await con.Batch.Include(i=>i.Ras).Include(i => i.Leveracier).Where(b =>con.Voorrraad.Any(v=>v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu && v.Status == VoorraadStatus.InToonbank)).OrderBy(b=>b.Datum).Take(1).ToListAsync(cancellationToken);
+            var counterBatches = await con.Batch.Include(i=>i.Ras).Include(i => i.Leveracier).Where(b =>con.Voorrraad.Any(v=>v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu && v.Status == VoorraadStatus.InToonbank)).OrderBy(b=>b.Datum).Take(1).ToListAsync(cancellationToken);
 
 
 
-            if (res.Count > 0) {
-                return new GetBatchesResponse() { Batches = res };
+            if (counterBatches.Count > 0) {
+                return new GetBatchesResponse() { Batches = counterBatches };
             }
 
             var oldestDate = DateTime.Now.Date.AddDays(-14);
 
-            var resAlt =await con.Batch.Include(i => i.Ras).Include(i => i.Leveracier).Where(b => b.Datum > oldestDate && con.Voorrraad.Any(v => v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu)).OrderByDescending(b => b.Datum).Take(1).ToListAsync(cancellationToken);
-            return new GetBatchesResponse() { Batches = resAlt };
+            var recentBatches =await con.Batch.Include(i => i.Ras).Include(i => i.Leveracier).Where(b => b.Datum > oldestDate && con.Voorrraad.Any(v => v.Batch.Id == b.Id && v.Product.StoreWorldNumber == request.Plu)).OrderByDescending(b => b.Datum).Take(1).ToListAsync(cancellationToken);
+            return new GetBatchesResponse() { Batches = recentBatches };
         }
 
 
