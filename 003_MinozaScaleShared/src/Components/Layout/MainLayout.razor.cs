@@ -61,7 +61,7 @@ public class MainLayout : LayoutComponentBase
                 await Mediator.Send(new SyncTelsaFen());
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
             // Any exception from either request ends up here, so the user gets a toast instead of
             // an unhandled error.
