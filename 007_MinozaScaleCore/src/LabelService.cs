@@ -18,12 +18,12 @@ public class LabelService
 {
     public List<SixLabors.ImageSharp.Image> GenerateLabel(Data.Label label, LabelData labelData, LabelSettings? labelSettings, bool transform)
     {
-        int cl(int left) => labelSettings == null ? left : left + labelSettings.LeftOffset;
-        int cm(int top) => labelSettings == null ? top : top + labelSettings.TopOffset;
+        int OffsetLeft(int left) => labelSettings == null ? left : left + labelSettings.LeftOffset;
+        int OffsetTop(int top) => labelSettings == null ? top : top + labelSettings.TopOffset;
 
         label = ReplaceHelper.Replac(label, labelData);
 
-        List<SixLabors.ImageSharp.Image> totalImage = new List<SixLabors.ImageSharp.Image>();
+        List<SixLabors.ImageSharp.Image> images = new List<SixLabors.ImageSharp.Image>();
 
         var image = new Image<Rgba32>(label.Width, label.Height, Color.White);
 
@@ -39,9 +39,9 @@ public class LabelService
                     family = FallbackFontFamily();
                 var font = family.CreateFont(labelItem.FontSize, (FontStyle)labelItem.FontStyle);
 
-                int openSourceRotation = ((labelItem.Rotation % 360) + 360) % 360;
+                int rotation = ((labelItem.Rotation % 360) + 360) % 360;
                 int diameter = 2 * Math.Max(label.Width, label.Height);
-                using var layer = openSourceRotation == 0
+                using var layer = rotation == 0
                     ? null
                     : new Image<Rgba32>(diameter, diameter, Color.Transparent);
 
@@ -52,31 +52,31 @@ public class LabelService
                     case ItemType.Logo:
                         var logo = SixLabors.ImageSharp.Image.Load(AppContext.BaseDirectory + "/Assets/logo.bmp");
                         logo.Mutate(x => x.Resize(labelItem.Width, labelItem.Height));
-                        surface.Mutate(x => x.DrawImage(logo, new Point(cl(labelItem.Left), cm(labelItem.Top)), new GraphicsOptions()));
+                        surface.Mutate(x => x.DrawImage(logo, new Point(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top)), new GraphicsOptions()));
                         logo.Dispose();
                         break;
 
                     case ItemType.Rectangle:
-                        var rect = new RectangularPolygon(cl(labelItem.Left), cm(labelItem.Top), labelItem.Width, labelItem.Height);
+                        var rect = new RectangularPolygon(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top), labelItem.Width, labelItem.Height);
                         var pen = Pens.Solid(Color.Black, 3f);
                         surface.Mutate(x => x.Draw(pen, rect));
                         break;
 
                     case ItemType.Line:
-                        var line = new RectangularPolygon(cl(labelItem.Left), cm(labelItem.Top), Math.Max(1, labelItem.Width), Math.Max(1, labelItem.Height));
+                        var line = new RectangularPolygon(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top), Math.Max(1, labelItem.Width), Math.Max(1, labelItem.Height));
                         surface.Mutate(x => x.Fill(Color.Black, line));
                         break;
 
                     case ItemType.Code11:
-                        GenerateBarcode(surface, BarcodeFormat.EAN_13, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
+                        GenerateBarcode(surface, BarcodeFormat.EAN_13, labelItem, font, new Point(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top)));
                         break;
 
                     case ItemType.Code128Barcode:
-                        GenerateBarcode(surface, BarcodeFormat.CODE_128, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
+                        GenerateBarcode(surface, BarcodeFormat.CODE_128, labelItem, font, new Point(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top)));
                         break;
 
                     case ItemType.QrCode:
-                        GenerateBarcode(surface, BarcodeFormat.CODABAR, labelItem, font, new Point(cl(labelItem.Left), cm(labelItem.Top)));
+                        GenerateBarcode(surface, BarcodeFormat.CODABAR, labelItem, font, new Point(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top)));
                         break;
 
                     case ItemType.Code2d:
@@ -86,39 +86,39 @@ public class LabelService
                             Options = { Margin = 0, Height = labelItem.Height, Width = labelItem.Width }
                         };
                         var qrImg = writer.Write(labelItem.Content!);
-                        surface.Mutate(x => x.DrawImage(qrImg, new Point(cl(labelItem.Left), cm(labelItem.Top)), new GraphicsOptions()));
+                        surface.Mutate(x => x.DrawImage(qrImg, new Point(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top)), new GraphicsOptions()));
                         break;
 
                     case ItemType.Text:
-                        int rowHeigt = cm(labelItem.Top);
+                        int rowTop = OffsetTop(labelItem.Top);
 
                         var detectedRows = SplitToLines(ConvertHtmlToPlainText(labelItem.Content!), labelItem.MaxChars).ToArray();
                         if (detectedRows.Length > labelItem.MaxRows)
                         {
                             var alternativeItem = label.Items.FirstOrDefault(i => i.Id == labelItem.AlternativeLabelItem);
                             if (alternativeItem != null)
-                                surface.Mutate(x => x.DrawText(alternativeItem.Content!, family.CreateFont(alternativeItem.FontSize, (FontStyle)labelItem.FontStyle), Color.Black, new PointF(cl(alternativeItem.Left), cm(alternativeItem.Top))));
+                                surface.Mutate(x => x.DrawText(alternativeItem.Content!, family.CreateFont(alternativeItem.FontSize, (FontStyle)labelItem.FontStyle), Color.Black, new PointF(OffsetLeft(alternativeItem.Left), OffsetTop(alternativeItem.Top))));
                         }
                         else
                         {
                             foreach (var row in detectedRows)
                             {
-                                surface.Mutate(x => x.DrawText(row.Value, font, Color.Black, new PointF(cl(labelItem.Left), rowHeigt)));
-                                rowHeigt += labelItem.RowHeight;
+                                surface.Mutate(x => x.DrawText(row.Value, font, Color.Black, new PointF(OffsetLeft(labelItem.Left), rowTop)));
+                                rowTop += labelItem.RowHeight;
                             }
                         }
 
                         break;
 
                     default:
-                        surface.Mutate(x => x.DrawText(labelItem.Content!, font, Color.Black, new PointF(cl(labelItem.Left), cm(labelItem.Top))));
+                        surface.Mutate(x => x.DrawText(labelItem.Content!, font, Color.Black, new PointF(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top))));
                         break;
                 }
 
                 if (layer is not null)
                 {
-                    var centerPoint = new System.Numerics.Vector2(cl(labelItem.Left), cm(labelItem.Top));
-                    var rotationMatrix = System.Numerics.Matrix3x2.CreateRotation(openSourceRotation * MathF.PI / 180f, centerPoint);
+                    var centerPoint = new System.Numerics.Vector2(OffsetLeft(labelItem.Left), OffsetTop(labelItem.Top));
+                    var rotationMatrix = System.Numerics.Matrix3x2.CreateRotation(rotation * MathF.PI / 180f, centerPoint);
                     layer.Mutate(x => x.Transform(
                         new Rectangle(0, 0, layer.Width, layer.Height),
                         rotationMatrix,
@@ -135,8 +135,8 @@ public class LabelService
 #pragma warning restore CA1031 // Do not catch general exception types
         }
 
-        totalImage.Add(image);
-        return totalImage;
+        images.Add(image);
+        return images;
     }
 
     /// <summary>
@@ -149,10 +149,10 @@ public class LabelService
         Font font,
         Point origin)
     {
-        var textJustified = TextMeasurer.MeasureSize(labelItem.Content!, new TextOptions(font));
+        var textSize = TextMeasurer.MeasureSize(labelItem.Content!, new TextOptions(font));
         int barcodeHeight = Math.Max(
             1,
-            labelItem.Height - (int)Math.Ceiling(textJustified.Height) - 2);
+            labelItem.Height - (int)Math.Ceiling(textSize.Height) - 2);
 
         var barcodeWriter = new ZXing.ImageSharp.BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
         {
