@@ -21,7 +21,7 @@ public class LabelService
         int OffsetLeft(int left) => labelSettings == null ? left : left + labelSettings.LeftOffset;
         int OffsetTop(int top) => labelSettings == null ? top : top + labelSettings.TopOffset;
 
-        label = ReplaceHelper.Replac(label, labelData);
+        label = ReplaceHelper.Replace(label, labelData);
 
         List<SixLabors.ImageSharp.Image> images = new List<SixLabors.ImageSharp.Image>();
 

@@ -12,7 +12,7 @@ public class LabelService2
     public List<MagickImage> GenerateLabel(Data.Label label, LabelData labelData, LabelSettings labelSettings,
         bool transform)
     {
-        label = ReplaceHelper.Replac(label, labelData);
+        label = ReplaceHelper.Replace(label, labelData);
 
         // Die eigentlichen Etiketten generieren.
         var images = new List<MagickImage>();

@@ -10,10 +10,8 @@ namespace Minoza.Scale.Core
 
     public static class ReplaceHelper
     {
-        public static Label Replac(Label label, LabelData labelData)
+        public static Label Replace(Label label, LabelData labelData)
         {
-            var allTags = AllTags;
-
             Label newlabel = new Label()
             { 
                 Description = label.Description,
@@ -44,10 +42,10 @@ namespace Minoza.Scale.Core
                 }).ToList()
             };
 
-            foreach (var x in allTags)
+            foreach (var tagBase in AllTags)
             {
                 //eenwaarde tag
-                if (x is ValueTag<LabelData> tag)
+                if (tagBase is ValueTag<LabelData> tag)
                 {
                     foreach (var item in newlabel.Items)
                     {
@@ -56,8 +54,8 @@ namespace Minoza.Scale.Core
 
                             if (item.Content.Contains(tag.Code))
                             {
-                                var s = tag.Source(labelData);
-                                item.Content = item.Content.Replace(tag.Code, s);
+                                var value = tag.Source(labelData);
+                                item.Content = item.Content.Replace(tag.Code, value);
                             }
                         }
                     }

@@ -43,7 +43,7 @@ public class LabelTests
     {
         var label = new Label { Items = { Text("[PRODUCT_NAME] [SCALE_WEIGHT] kg", 0), Text("EAN [PRODUCT_EAN] [PRODUCTION_BATCH]", 0) } };
 
-        var filled = ReplaceHelper.Replac(label, Data());
+        var filled = ReplaceHelper.Replace(label, Data());
 
         Assert.Equal($"Runderlappen {1.234m:F3} kg", filled.Items[0].Content);
         Assert.Equal("EAN 251234001234 B2024-17", filled.Items[1].Content);
