@@ -72,177 +72,177 @@ namespace Minoza.Scale.Core
             {
                 Description = "Product - Naam",
                 Code = "[PRODUCT_NAME]",
-                Source = new Func<LabelData,string>(i=>i.Product.Name)
+                Source = i=>i.Product.Name
             },
              new ValueTag<LabelData>()
              {
                  Description = "Product - Prijs",
                  Code = "[PRODUCT_PRICE]",
-                 Source = new Func<LabelData,string>(i=>i.Product.Price.ToString("c2"))
+                 Source = i=>i.Product.Price.ToString("c2")
              },
               new ValueTag<LabelData>()
               {
                   Description = "Product - Ingredienten",
                   Code = "[PRODUCT_INGREDIENTS]",
-                  Source = new Func<LabelData,string>(i=>i.Product.Ingredients)
+                  Source = i=>i.Product.Ingredients
               },
                new ValueTag<LabelData>()
                {
                    Description = "Product - Allergenen",
                    Code = "[PRODUCT_ALLERGENES]",
-                   Source = new Func<LabelData,string>(i=>i.Product.Allergens)
+                   Source = i=>i.Product.Allergens
                },
                  new ValueTag<LabelData>()
                  {
                      Description = "Product - THT",
                      Code = "[PRODUCT_THT]",
-                     Source = new Func<LabelData,string>(i=>i.BestDateBefore?.ToString("dd-MM-yyyy")??String.Empty)
+                     Source = i=>i.BestDateBefore?.ToString("dd-MM-yyyy")??String.Empty
                  },
                   new ValueTag<LabelData>()
                   {
                       Description = "SCALE - Datum vandaag",
                       Code = "[SCALE_DATE_TODAY]",
-                      Source = new Func<LabelData,string>(i=>i.DateToday.ToString("dd-MM-yyyy"))
+                      Source = i=>i.DateToday.ToString("dd-MM-yyyy")
                   },
                    new ValueTag<LabelData>()
                    {
                        Description = "Product - EAN",
                        Code = "[PRODUCT_EAN]",
-                       Source = new Func<LabelData,string>(i=>i.Product.GetEAN(i.TotalPrice,i.Weigth,1))
+                       Source = i=>i.Product.GetEAN(i.TotalPrice,i.Weigth,1)
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Weegschaal - Gewicht",
                        Code = "[SCALE_WEIGHT]",
-                       Source = new Func<LabelData,string>(i=>i.Weigth.ToString("F3"))
+                       Source = i=>i.Weigth.ToString("F3")
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Weegschaal - Prijs",
                        Code = "[SCALE_PRICE]",
-                       Source = new Func<LabelData,string>(i=>i.TotalPrice.ToString("C2"))
+                       Source = i=>i.TotalPrice.ToString("C2")
                    },
                    
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Number",
                        Code = "[BATCH_NUMBER]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.BatchNumber)
+                       Source = i=>i.BatchData.BatchNumber
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Date",
                        Code = "[BATCH_DATE]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.SlachtDatum)
+                       Source = i=>i.BatchData.SlachtDatum
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Ras",
                        Code = "[BATCH_RAS]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.Ras)
+                       Source = i=>i.BatchData.Ras
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - EG slagerij",
                        Code = "[BATCH_EG_SLAGERIJ]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.EGSlagerij)
+                       Source = i=>i.BatchData.EGSlagerij
                    },
                     new ValueTag<LabelData>()
                    {
                        Description = "Batch - EG slachterij",
                        Code = "[BATCH_EG_SLACHTERIJ]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.EGSlachterij)
+                       Source = i=>i.BatchData.EGSlachterij
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - EG uitnsijderij",
                        Code = "[BATCH_EG_UITSNIJDERIJ]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.EGUitnsijderij)
+                       Source = i=>i.BatchData.EGUitnsijderij
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Herkomst",
                        Code = "[BATCH_LAND_HERKOMST]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.LandVanHerkomst)
+                       Source = i=>i.BatchData.LandVanHerkomst
                    },
                     new ValueTag<LabelData>()
                    {
                        Description = "Batch - Geboren in",
                        Code = "[BATCH_LAND_GEBOREN]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.LandGeboren)
+                       Source = i=>i.BatchData.LandGeboren
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Gemest in",
                        Code = "[BATCH_LAND_GEMEST]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.LandGemest)
+                       Source = i=>i.BatchData.LandGemest
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Geslacht in",
                        Code = "[BATCH_LAND_GESLACHT]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.LandGeslacht)
+                       Source = i=>i.BatchData.LandGeslacht
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Uitgesneden in",
                        Code = "[BATCH_LAND_UITGESNEDEN]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.LandUitgesneden)
+                       Source = i=>i.BatchData.LandUitgesneden
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Batchnummer leverancier",
                        Code = "[BATCH_EXTERN_NUMMER]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.ExternBatchNummer)
+                       Source = i=>i.BatchData.ExternBatchNummer
                    },
 
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Leverancier",
                        Code = "[BATCH_LEVERANCIER]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.Leverancier)
+                       Source = i=>i.BatchData.Leverancier
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - URL",
                        Code = "[BATCH_URL]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.URL)
+                       Source = i=>i.BatchData.URL
                    },
                    new ValueTag<LabelData>()
                    {
                        Description = "Batch - Barcode",
                        Code = "[BATCH_BARCODE]",
-                       Source = new Func<LabelData,string>(i=>i.BatchData.BatchBarcode)
+                       Source = i=>i.BatchData.BatchBarcode
                    },
                     new ValueTag<LabelData>()
                     {
                         Description = "Productie - Batchnummer",
                         Code = "[PRODUCTION_BATCH]",
-                        Source = new Func<LabelData,string>(i=>i.Production.BatchNumber)
+                        Source = i=>i.Production.BatchNumber
                     },
                     new ValueTag<LabelData>()
                     {
                         Description = "Productie - Recept",
                         Code = "[PRODUCTION_NAME]",
-                        Source = new Func<LabelData,string>(i=>i.Production.Name)
+                        Source = i=>i.Production.Name
                     },
                     new ValueTag<LabelData>()
                     {
                         Description = "Productie - Datum",
                         Code = "[PRODUCTION_DATE]",
-                        Source = new Func<LabelData,string>(data=>data.Production.ProductionDate.ToString("dd-MM-yyyy"))
+                        Source = data=>data.Production.ProductionDate.ToString("dd-MM-yyyy")
                     },
                     new ValueTag<LabelData>()
                     {
                         Description = "Productie - Tijd",
                         Code = "[PRODUCTION_TIME]",
-                        Source = new Func<LabelData,string>(data=>data.Production.ProductionDate.ToString("HH:mm"))
+                        Source = data=>data.Production.ProductionDate.ToString("HH:mm")
                     },
                     new ValueTag<LabelData>()
                     {
                         Description = "Productie - Batchgewicht",
                         Code = "[PRODUCTION_WEIGHT]",
-                        Source = new Func<LabelData,string>(data=> $"{data.Production.Weight:0.000} kg")
+                        Source = data=> $"{data.Production.Weight:0.000} kg"
                     },                    
         };
     }
@@ -256,6 +256,6 @@ namespace Minoza.Scale.Core
 
     public class ValueTag<T> : TagBase
     {
-        public virtual Func<T, string> Source { get; set; } = new Func<T, string>(_ => String.Empty);
+        public virtual Func<T, string> Source { get; set; } = _ => String.Empty;
     }
 }
