@@ -21,20 +21,20 @@ public class LabelService2
         var drawables = new Drawables();
         foreach (LabelItem labelItem in label.Items.Where(i => i.IsMainItem))
         {
-            var interpreted = new Interpreter().SetVariable("data", labelData)
+            var interpreter = new Interpreter().SetVariable("data", labelData)
                 .SetVariable("kg", Unit.Kilogram);
-            if (string.IsNullOrEmpty(labelItem.Condition) || (bool)interpreted.Eval(labelItem.Condition))
+            if (string.IsNullOrEmpty(labelItem.Condition) || (bool)interpreter.Eval(labelItem.Condition))
                 try
                 {
                     switch (labelItem.Type)
                     {
                         case ItemType.Image:
-                            var image2 = new MagickImage(AppContext.BaseDirectory + "/Assets/logo.bmp",
+                            var logo = new MagickImage(AppContext.BaseDirectory + "/Assets/logo.bmp",
                                 labelItem.Width,
                                 labelItem.Height);
-                            image.Composite(image2, SetLeftOffset(labelItem.Left), SetTopOffset(labelItem.Top),
+                            image.Composite(logo, SetLeftOffset(labelItem.Left), SetTopOffset(labelItem.Top),
                                 CompositeOperator.Over);
-                            image2.Dispose();
+                            logo.Dispose();
                             break;
                         case ItemType.Rectangle:
                             image.Rectangle(SetLeftOffset(labelItem.Left), SetTopOffset(labelItem.Top),
@@ -42,14 +42,14 @@ public class LabelService2
                             break;
                         case ItemType.Text:
                             int topRow = SetTopOffset(labelItem.Top);
-                            var matchCollection = SplitText(RemoveHtmlTags(labelItem.Content), labelItem.MaxChars)
+                            var rows = SplitText(RemoveHtmlTags(labelItem.Content), labelItem.MaxChars)
                                 .ToArray();
-                            if (matchCollection.Length <= labelItem.MaxRows)
+                            if (rows.Length <= labelItem.MaxRows)
                             {
-                                foreach (Match match in matchCollection)
+                                foreach (Match match in rows)
                                 {
                                     drawables.FontPointSize(labelItem.FontSize)
-                                        .Text((double)SetLeftOffset(labelItem.Left), topRow, match.Value);
+                                        .Text(SetLeftOffset(labelItem.Left), topRow, match.Value);
                                     topRow += labelItem.RowHeight;
                                 }
                             }
@@ -60,8 +60,8 @@ public class LabelService2
                                     label.Items.FirstOrDefault(i => i.Id == labelItem.AlternativeLabelItem);
                                 if (alternativeLabelItem != null)
                                     drawables.FontPointSize(alternativeLabelItem.FontSize)
-                                        .Text((double)SetLeftOffset(alternativeLabelItem.Left),
-                                            (double)SetTopOffset(alternativeLabelItem.Top),
+                                        .Text(SetLeftOffset(alternativeLabelItem.Left),
+                                            SetTopOffset(alternativeLabelItem.Top),
                                             alternativeLabelItem.Content);
                             }
                             break;
