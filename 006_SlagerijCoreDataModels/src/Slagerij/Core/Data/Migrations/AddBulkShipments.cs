@@ -6,12 +6,8 @@ namespace Slagerij.Core.Data.Migrations
 {
     [DbContext(typeof(MySqlContext))]
     [Migration("20200701000000_AddBulkShipments")]
-    public partial class AddBulkShipments : Microsoft.EntityFrameworkCore.Migrations.Migration
+    public partial class AddBulkShipments : Migration
     {
-        public AddBulkShipments()
-        {
-        }
-
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.AddColumn<int>(
