@@ -18,11 +18,11 @@ using Minoza.Scale.Shared.Components.Shared;
 using Minoza.Scale.Shared.Components.Shared.Keyboard;
 using System.Globalization;
 
-namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance.Manualy
+namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance.Manual
 {
     [Layout(typeof(Minoza.Scale.Shared.Components.Layout.StockLayout))]
     [Route("/butcher/stock/clearance/manual")]
-    public class Manualy : ComponentBase, IDisposable
+    public class ManualClearance : ComponentBase, IDisposable
     {
         /// <summary>
         /// This value is added as an attribute to every element the component renders, so its
