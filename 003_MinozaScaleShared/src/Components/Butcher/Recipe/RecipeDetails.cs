@@ -23,7 +23,7 @@ public class RecipeDetails : ComponentBase
     private NavigationManager NavManager { get; set; }
 
     [Inject]
-    private Infrastructure.Butcher.PageStateService PageStateSerivce { get; set; }
+    private Infrastructure.Butcher.PageStateService PageStateService { get; set; }
 
     [Inject]
     private MediatR.IMediator Mediator { get; set; }
@@ -38,7 +38,7 @@ public class RecipeDetails : ComponentBase
 
         // Stores the list route under the key "Primair" in the shared page state service before
         // the recipe loads.
-        PageStateSerivce.SetProperty("Productie", "/recipe/list");
+        PageStateService.SetProperty("Productie", "/recipe/list");
 
         Recipe = await Mediator.Send(new GetRecipeDetails(Id));
 

@@ -33,7 +33,7 @@ public class RecipeSelection : ComponentBase
     private Data.Recipe[] Recipes { get; set; } = Array.Empty<Data.Recipe>();
     private RecipeProduction[] Productions { get; set; } = Array.Empty<RecipeProduction>();
 
-    [Inject] private PageStateService PageStateSerivce { get; set; }
+    [Inject] private PageStateService PageStateService { get; set; }
     [Inject] private NavigationManager NavManager { get; set; }
     [Inject] private IMediator Mediator { get; set; }
 
@@ -42,7 +42,7 @@ public class RecipeSelection : ComponentBase
         IsLoading = true;
         // Resets the shared "Productie" value to null every time this list is opened, before any
         // data is loaded.
-        PageStateSerivce.SetProperty("Productie", null);
+        PageStateService.SetProperty("Productie", null);
         // One request returns both the recipes and the running productions, so the two sides of
         // the page come from the same load.
         var result = await Mediator.Send(new GetRecipes());

@@ -24,7 +24,7 @@ public class ProductionDetails : ComponentBase, IDisposable
     [Inject] private AlertService AlertService { get; set; } = null!;
     [Inject] private WeightFactory WeightFactory { get; set; } = null!;
     [Inject] private NavigationManager NavManager { get; set; } = null!;
-    [Inject] private PageStateService PageStateSerivce { get; set; } = null!;
+    [Inject] private PageStateService PageStateService { get; set; } = null!;
     [Inject] private IMediator Mediator { get; set; } = null!;
 
     [Parameter] public int Id { get; set; }
@@ -46,7 +46,7 @@ public class ProductionDetails : ComponentBase, IDisposable
     protected override async Task OnInitializedAsync()
     {
         isLoading = true;
-        PageStateSerivce.SetProperty("Productie", "/recipe/list");
+        PageStateService.SetProperty("Productie", "/recipe/list");
         
         weightService = WeightFactory.GetWeightService();
         weightData = weightService.GetSerialValue();

@@ -21,7 +21,7 @@ public partial class StartProduction : ComponentBase
 
     [Inject] private AlertService     AlertService      { get; set; } = null!;
     [Inject] private NavigationManager NavManager       { get; set; } = null!;
-    [Inject] private PageStateService PageStateSerivce { get; set; } = null!;
+    [Inject] private PageStateService PageStateService { get; set; } = null!;
     [Inject] private IMediator        Mediator          { get; set; } = null!;
 
     private Data.Recipe? recipe;
@@ -34,7 +34,7 @@ public partial class StartProduction : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         isLoading = true;
-        PageStateSerivce.SetProperty("Productie", "/recipe/list");
+        PageStateService.SetProperty("Productie", "/recipe/list");
 
         recipe = await Mediator.Send(new GetRecipeDetails(RecipeId));
 

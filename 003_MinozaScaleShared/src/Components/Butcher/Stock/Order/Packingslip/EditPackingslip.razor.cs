@@ -20,7 +20,7 @@ public partial class EditPackingslip : ComponentBase
     private NavigationManager NavigationManager { get; set; }
 
     [Inject]
-    private PageStateService PageStateSerivce { get; set; }
+    private PageStateService PageStateService { get; set; }
 
     [Inject]
     private IMediator Mediator { get; set; }
@@ -42,7 +42,7 @@ public partial class EditPackingslip : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         _isLoading = true;
-        PageStateSerivce.SetProperty("Pakbon", "/butcher/order/list");
+        PageStateService.SetProperty("Pakbon", "/butcher/order/list");
 
         var response = await Mediator.Send(new GetPackingslipRequest(Id));
         Packingslip = response.Packingslip;

@@ -25,7 +25,7 @@ public class PrimairProduction : ComponentBase, IDisposable
     [Inject] private Minoza.Scale.Shared.Infrastructure.IDbConnectionFactory DbConnectionFactory { get; set; }
     [Inject] private AlertService AlertService { get; set; }
     [Inject] private WeightFactory WeightFactory { get; set; }
-    [Inject] private Minoza.Scale.Shared.Infrastructure.Butcher.PageStateService PageStateSerivce { get; set; }
+    [Inject] private Minoza.Scale.Shared.Infrastructure.Butcher.PageStateService PageStateService { get; set; }
     [Inject] private IPrinterService PrinterService { get; set; }
     [Inject] private IMediator Mediator { get; set; }
 
@@ -43,7 +43,7 @@ public class PrimairProduction : ComponentBase, IDisposable
         _isLoading = true;
         WeightService = WeightFactory.GetWeightService();
         WeightService.OnChange += OnWeightChanged;
-        PageStateSerivce.SetProperty("Primair", "/butcher/stock/primair");
+        PageStateService.SetProperty("Primair", "/butcher/stock/primair");
 
         var batchInfoResponse = await Mediator.Send(new GetAllBatchInfo(Id));
         BatchInfo = batchInfoResponse;

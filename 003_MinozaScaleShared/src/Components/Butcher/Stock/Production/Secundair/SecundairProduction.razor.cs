@@ -34,7 +34,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair
         private NavigationManager NavManager { get; set; }
         [CascadingParameter] public IModalService Modal { get; set; }
         [Inject] private WeightFactory WeightFactory { get; set; }
-        [Inject] private PageStateService PageStateSerivce { get; set; }
+        [Inject] private PageStateService PageStateService { get; set; }
         [Inject] private IMediator Mediator { get; set; }
         [Parameter] public int Id { get; set; }
      
@@ -62,7 +62,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair
         protected override async Task OnParametersSetAsync()
         {
             _isLoading = true;
-            PageStateSerivce.SetProperty("Secundair", "/butcher/stock/primair");
+            PageStateService.SetProperty("Secundair", "/butcher/stock/primair");
             var response = await Mediator.Send(new GetStockRequest(Id));
             Stock = response.Stock;
             ChildProducts = response.ChildProducts;
