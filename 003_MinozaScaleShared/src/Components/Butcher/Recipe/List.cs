@@ -50,13 +50,11 @@ public class GetRecipesHandler
         // array.
         foreach (Data.RecipeProduction production in productions)
         {
-            var dependeny = production;
-
             var steps = await con.SelectAsync<Data.RecipeProductionStep>(
                 s => s.RecipeProductionId == production.Id
             );
 
-            dependeny.Steps = [.. steps.OrderBy(s => s.StepOrder).ThenBy(s => s.Id)];
+            production.Steps = [.. steps.OrderBy(s => s.StepOrder).ThenBy(s => s.Id)];
         }
 
         return new GetRecipesResult

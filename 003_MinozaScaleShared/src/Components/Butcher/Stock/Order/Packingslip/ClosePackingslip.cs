@@ -58,7 +58,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
 
             await con.SaveChangesAsync();
 
-            PrintPackingslipt(request.Packingslip);
+            PrintPackingslip(request.Packingslip);
 
             return Unit.Value;
         }
@@ -68,7 +68,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
         /// date, then per line a description, an optional batch line and a price line, then the
         /// total and a centered bold footer before the cut command.
         /// </summary>
-        private void PrintPackingslipt(Pakbon pakbon)
+        private void PrintPackingslip(Pakbon pakbon)
         {
             _logger.LogInformation("Print packingslip {PackingslipId} to Espon receipt printer", pakbon.Id);
 

@@ -47,7 +47,7 @@ public class EditRowModal : ComponentBase, IDisposable
 
     public bool _isLoading { get; set; }
     public bool _useQuantityBoard { get; set; }
-    public bool _usProductSearcher { get; set; }
+    public bool _useProductSearcher { get; set; }
     public bool _useDatePicker { get; set; }
     public bool _deleteWarning { get; set; }
 
@@ -245,7 +245,7 @@ public class EditRowModal : ComponentBase, IDisposable
         }
     }
 
-    private async Task PrinLabels()
+    private async Task PrintLabels()
     {
         if (PakbonRegel.Product is null)
         {
@@ -285,7 +285,7 @@ public class EditRowModal : ComponentBase, IDisposable
     {
         BeepService.KeyBeep();
 
-        _usProductSearcher = true;
+        _useProductSearcher = true;
     }
 
     private void OpenQuantity(EditorType editor)
@@ -336,7 +336,7 @@ public class EditRowModal : ComponentBase, IDisposable
             LabelRequest.BestBeforeDate = DateTime.UtcNow.AddDays(product.Houdbaarheid);
         }
 
-        _usProductSearcher = false;
+        _useProductSearcher = false;
 
         StateHasChanged();
     }
@@ -369,7 +369,7 @@ public class EditRowModal : ComponentBase, IDisposable
             builder.CloseElement();
         }
 
-        if (_usProductSearcher)
+        if (_useProductSearcher)
         {
             builder.OpenComponent<OrderProductSearch>(13);
             builder.AddAttribute(14, "OnSelectedProduct", EventCallback.Factory.Create<Product>(this, SelectProduct));
@@ -490,7 +490,7 @@ public class EditRowModal : ComponentBase, IDisposable
 
         builder.OpenElement(77, "button");
         builder.AddAttribute(78, "class", "touch-btn gold print");
-        builder.AddAttribute(79, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PrinLabels));
+        builder.AddAttribute(79, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PrintLabels));
         builder.AddMarkupContent(80, "<i class=\"fa fa-print\"></i>");
         builder.CloseElement();
 

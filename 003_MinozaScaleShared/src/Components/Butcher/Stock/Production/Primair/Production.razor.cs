@@ -104,7 +104,7 @@ public class PrimairProduction : ComponentBase, IDisposable
             return;
         }
 
-        var printerReqest = new Minoza.Scale.Shared.Infrastructure.PrintLabelRequest()
+        var printRequest = new Minoza.Scale.Shared.Infrastructure.PrintLabelRequest()
         {
             Weight = stockResult.Gewicht,
             Product = new Minoza.Scale.Data.Product
@@ -118,7 +118,7 @@ public class PrimairProduction : ComponentBase, IDisposable
             LabelId = 7
         };
 
-        await Task.Factory.StartNew(async () => { await Mediator.Send(printerReqest); }).Unwrap();
+        await Task.Factory.StartNew(async () => { await Mediator.Send(printRequest); }).Unwrap();
     }
 
     private async void OnWeightChanged()

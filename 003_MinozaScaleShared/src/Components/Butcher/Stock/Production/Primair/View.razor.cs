@@ -19,7 +19,7 @@ public class BatchSelection : ComponentBase
     private const int productPageSize = 20;
     public List<Batch> Batches { get; set; } = new();
     public Batch[] PagedBatches { get; set; } = [];
-    public int BachtPages { get; set; } = 1;
+    public int BatchPages { get; set; } = 1;
     public DierSoort SelectedSort { get; set; }
     public List<DierSoort> Sorts { get; set; } = new();
     private int productPageNumber = 1;
@@ -59,8 +59,8 @@ public class BatchSelection : ComponentBase
         }
 
         var list = Batches.Where(i => i.DierSoort?.Id == SelectedSort?.Id).ToList();
-        BachtPages = Math.Max(1, (list.Count + productPageSize - 1) / productPageSize);
-        productPageNumber = Math.Clamp(p, 1, BachtPages);
+        BatchPages = Math.Max(1, (list.Count + productPageSize - 1) / productPageSize);
+        productPageNumber = Math.Clamp(p, 1, BatchPages);
         PagedBatches = list.Skip((productPageNumber - 1) * productPageSize).Take(productPageSize).ToArray();
     }
 
@@ -154,11 +154,11 @@ public class BatchSelection : ComponentBase
         __builder.AddContent(52, "Pagina ");
         __builder.AddContent(53, productPageNumber);
         __builder.AddContent(54, " van ");
-        __builder.AddContent(55, BachtPages);
+        __builder.AddContent(55, BatchPages);
         __builder.CloseElement();
         __builder.AddMarkupContent(56, "\n                ");
         __builder.OpenElement(57, "button");
-        __builder.AddAttribute(58, "class", "page-btn " + (productPageNumber < BachtPages ? "" : "disabled"));
+        __builder.AddAttribute(58, "class", "page-btn " + (productPageNumber < BatchPages ? "" : "disabled"));
         __builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(productPageNumber + 1, beep: true)));
         __builder.AddMarkupContent(60, "<i class=\"fa fa-chevron-right\"></i>");
         __builder.CloseElement();

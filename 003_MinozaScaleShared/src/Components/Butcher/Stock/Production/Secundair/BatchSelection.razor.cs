@@ -23,7 +23,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair;
 public partial class BatchSelection
 {
     bool IsLoading;
-    public int BachtPages { get; set; } = 1;
+    public int BatchPages { get; set; } = 1;
     private int productPageSize = 20;
     private int productPageNumber = 1;
     private int groupPageSize = 6;
@@ -87,7 +87,7 @@ public partial class BatchSelection
          .Skip((productPageNumber - 1) * productPageSize)
          .Take(productPageSize)
          .ToArray();
-        BachtPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
+        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
         StateHasChanged();
     }
     private void HandleGroupChangePage(int p)

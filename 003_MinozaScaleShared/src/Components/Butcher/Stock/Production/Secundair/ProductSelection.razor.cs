@@ -16,7 +16,7 @@ public partial class ProductSelection
     [Inject] private NavigationManager NavManager { get; set; }
     [Inject] private IMediator Mediator { get; set; }
 
-    public int BachtPages { get; set; } = 1;
+    public int BatchPages { get; set; } = 1;
     private bool IsLoading = false;
 
 
@@ -96,7 +96,7 @@ public partial class ProductSelection
         productPageNumber = p;
         PagedBatches = Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Skip((productPageNumber - 1) * productPageSize).Take(productPageSize).ToArray();
 
-        BachtPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
+        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
 
         StateHasChanged();
     }

@@ -115,10 +115,10 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Secundair
                 && WeightData.Weight > 0
                 && WeightData.Weight <= Stock.Gewicht + 0.150M;
 
-            bool isDublicateWeight = AddStockRequests.LastOrDefault() is { } last && last.Product.Id == ActiveProduct?.Id
+            bool isDuplicateWeight = AddStockRequests.LastOrDefault() is { } last && last.Product.Id == ActiveProduct?.Id
                                  && last.VoorraadStatus == status && last.Weight == WeightData.Weight;
 
-            if (AddStockRequests.Count < 12 && !isDublicateWeight && weightStable)
+            if (AddStockRequests.Count < 12 && !isDuplicateWeight && weightStable)
             {
                 AddStockRequests.Add(new SecundairStock
                 {
