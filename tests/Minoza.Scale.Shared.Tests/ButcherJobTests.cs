@@ -101,7 +101,7 @@ public class ButcherJobTests(ButcherDb db) : IClassFixture<ButcherDb>
         }), None);
         Assert.Equal(animal.Batch.Id, manual.Batch.Id);
 
-        var batches = await new Primair.GetProductsHandler(db).Handle(new Primair.GetBatches(), None);
+        var batches = await new Primair.GetBatchesHandler(db).Handle(new Primair.GetBatches(), None);
         Assert.Contains(batches.Batches, i => i.Id == animal.Batch.Id);
         var info = await new GetAllBatchInfoHandler(db).Handle(new GetAllBatchInfo(animal.Batch.Id), None);
         Assert.Equal([productId], info.BatchProducten.Select(i => i.Id));

@@ -43,7 +43,7 @@ public class StockFlowTests(ButcherDb db) : IClassFixture<ButcherDb>
         var piece = await new ReceivePieceRequestHandler(db).Handle(new ReceivePieceRequest(lineId, haasId, 2.5m), None);
 
         // Secundair: the scanned piece is found with the parts it can be cut into and its farmer.
-        var scanned = await new GetBatchInfoHandler(db).Handle(new GetStockRequest(piece.Id), None);
+        var scanned = await new GetStockRequestHandler(db).Handle(new GetStockRequest(piece.Id), None);
         var (stock, parts) = (scanned.Stock!, scanned.ChildProducts);
         Assert.Equal([tournedosId], parts.Select(i => i.Id));
         Assert.Equal("Jansen", stock.Batch.Boeren.Single().Boer.Naam);

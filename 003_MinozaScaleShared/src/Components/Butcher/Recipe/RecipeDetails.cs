@@ -36,7 +36,7 @@ public class RecipeDetails : ComponentBase
     {
         IsLoading = true;
 
-        // Stores the list route under the key "Primair" in the shared page state service before
+        // Stores the list route under the key "Productie" in the shared page state service before
         // the recipe loads.
         PageStateService.SetProperty("Productie", "/recipe/list");
 

@@ -41,13 +41,13 @@ public class SetActiveProductionStepHandler : IRequestHandler<SetActiveProductio
     {
         using var con = await _dbConnectionFactory.CreateTelsaFenConnectionAsync();
         
-        var recipeProductionStep = await con.FirstOrDefaultAsync<RecipeProduction>(rp => rp.Id == request.RecipeProductionId);
+        var recipeProduction = await con.FirstOrDefaultAsync<RecipeProduction>(rp => rp.Id == request.RecipeProductionId);
         
-        if(recipeProductionStep is null) return Unit.Value;
+        if(recipeProduction is null) return Unit.Value;
         
-        recipeProductionStep.ActiveStep = request.ActiveProductionStep;
+        recipeProduction.ActiveStep = request.ActiveProductionStep;
         
-        await con.UpdateAsync(recipeProductionStep);
+        await con.UpdateAsync(recipeProduction);
         
         return Unit.Value;
     }

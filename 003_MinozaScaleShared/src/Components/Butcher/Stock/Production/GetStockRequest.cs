@@ -23,11 +23,11 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production
         public List<Product> ChildProducts { get; set; } = new List<Product>();
     }
 
-    public class GetBatchInfoHandler : IRequestHandler<GetStockRequest, GetStockResponse>
+    public class GetStockRequestHandler : IRequestHandler<GetStockRequest, GetStockResponse>
     {
         private readonly IDbConnectionFactory _dbConnectionFactory;
         
-		public GetBatchInfoHandler(IDbConnectionFactory dbConnectionFactory)
+		public GetStockRequestHandler(IDbConnectionFactory dbConnectionFactory)
         {
             this._dbConnectionFactory = dbConnectionFactory;
         }

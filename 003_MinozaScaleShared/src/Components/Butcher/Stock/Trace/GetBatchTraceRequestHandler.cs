@@ -69,7 +69,7 @@ public class GetBatchTraceRequestHandler: IRequestHandler<GetBatchTraceRequest, 
             .Where(l => pieceIds.Contains(l.BronVoorraadId) || pieceIds.Contains(l.VoorraadId))
             .ToListAsync(cancellationToken);
 
-        IEnumerable<CounterPeriod> mixDates = pieces
+        IEnumerable<CounterPeriod> periods = pieces
             .Where(i => i.Status is VoorraadStatus.BeschikBaar or VoorraadStatus.VerkochtPakbon)
             .Select(piece => new CounterPeriod(
                 piece,
@@ -79,7 +79,7 @@ public class GetBatchTraceRequestHandler: IRequestHandler<GetBatchTraceRequest, 
                             .FirstOrDefault(),
                 piece.Status == VoorraadStatus.VerkochtPakbon ? piece.MutatieTijd : null));
 
-        var counterPeriods = mixDates.OrderBy(i => i.In ?? i.Out).ToList();
+        var counterPeriods = periods.OrderBy(i => i.In ?? i.Out).ToList();
 
         var slips = await db.PakbonRegel
             .AsNoTracking()

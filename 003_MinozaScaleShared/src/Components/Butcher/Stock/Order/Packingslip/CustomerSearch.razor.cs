@@ -75,7 +75,7 @@ public partial class CustomerSearch
         await OnSelectedCustomer.InvokeAsync();
     }
 
-    private async Task SelectProduct(Klant customer)
+    private async Task SelectCustomer(Klant customer)
     {
         await OnSelectedCustomer.InvokeAsync(customer);
         BeepService.KeyBeep();

@@ -27,7 +27,7 @@ public class GetPieceByBarcodeRequestHandler : IRequestHandler<GetPieceByBarcode
     {
         // The text must be exactly ten characters and fit an int. "0000000123" becomes Id 123,
         // while "9999999999" overflows, so it returns null without querying.
-        if (request.Barcode.Length != 10 || !int.TryParse(request.Barcode, out var barcode)) return null;
+        if (request.Barcode.Length != 10 || !int.TryParse(request.Barcode, out var pieceId)) return null;
 
         using MySqlContext con = _dbConnectionFactory.CreateButcherConnection();
 
@@ -40,6 +40,6 @@ public class GetPieceByBarcodeRequestHandler : IRequestHandler<GetPieceByBarcode
             .Include(i => i.Batch).ThenInclude(i => i.DierSoort)
             .Include(i => i.Batch).ThenInclude(i => i.Boeren)
                 .ThenInclude(i => i.Boer)
-            .SingleOrDefaultAsync(i => i.Id == barcode, cancellationToken);
+            .SingleOrDefaultAsync(i => i.Id == pieceId, cancellationToken);
     }
 }

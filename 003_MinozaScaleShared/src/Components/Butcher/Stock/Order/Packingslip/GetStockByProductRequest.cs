@@ -9,4 +9,4 @@ using Slagerij.Core.Data;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip;
 
-public record GetStockByProductRequest(Product product) : IRequest<Batch[]>;
+public record GetStockByProductRequest(Product Product) : IRequest<Batch[]>;

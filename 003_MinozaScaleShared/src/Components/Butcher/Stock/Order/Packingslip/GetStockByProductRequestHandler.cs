@@ -23,8 +23,8 @@ public class GetStockByProductRequestHandler(IDbConnectionFactory dbConnectionFa
     /// </summary>
     private static int? AnimalTypeOf(Product product)
     {
-        var pgId = product.ProductGroepen?.FirstOrDefault()?.ProductgroepId;
-        return pgId switch
+        var productGroupId = product.ProductGroepen?.FirstOrDefault()?.ProductgroepId;
+        return productGroupId switch
         {
             1 or 5 or 6 => 1,
             2 => 3,
@@ -47,7 +47,7 @@ public class GetStockByProductRequestHandler(IDbConnectionFactory dbConnectionFa
             .Include(i => i.Leveracier)
             .Where(b => con.Voorrraad.Any(v =>
                 v.Batch.Id == b.Id &&
-                v.Product.Id == request.product.Id &&
+                v.Product.Id == request.Product.Id &&
                 (v.Status == Voorraad.StatusVoorraadValues.Available ||
                  v.Status == Voorraad.StatusVoorraadValues.PartiallyFilled)))
             .OrderByDescending(b => b.Datum)
@@ -64,7 +64,7 @@ public class GetStockByProductRequestHandler(IDbConnectionFactory dbConnectionFa
         // Need more from the same animal type. Only kick in when we
         // have a known mapping. Exclude IDs we already got from the
         // primary query so we never return the same Batch twice.
-        var animalType = AnimalTypeOf(request.product);
+        var animalType = AnimalTypeOf(request.Product);
         if (animalType == null)
         {
             return batches.ToArray();

@@ -6,7 +6,7 @@ using Slagerij.Core.Data.Models;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Mix;
 
-// Produce a managie: a new piece from one or more source pieces.
+// Produce a mix: a new piece from one or more source pieces.
 // Provenance is preserved by a VoorraadHerkomst row per source; the
 // sources are consumed.
 public record CreateMixRequest(int ProductId, IReadOnlyList<int> SourceIds, decimal WeightKg, VoorraadStatus Target) : IRequest<Voorraad>;

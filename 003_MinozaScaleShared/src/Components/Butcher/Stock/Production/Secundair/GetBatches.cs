@@ -19,12 +19,12 @@ public class GetBatchResponse
 
 }
 
-public class GetProductsHandler : IRequestHandler<GetBatches, GetBatchResponse>
+public class GetBatchesHandler : IRequestHandler<GetBatches, GetBatchResponse>
 {
 
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
-    public GetProductsHandler(IDbConnectionFactory dbConnectionFactory)
+    public GetBatchesHandler(IDbConnectionFactory dbConnectionFactory)
     {
         _dbConnectionFactory = dbConnectionFactory;
     }

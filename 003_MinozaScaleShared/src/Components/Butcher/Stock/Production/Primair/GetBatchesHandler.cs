@@ -6,11 +6,11 @@ using Minoza.Scale.Shared.Infrastructure;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Primair;
 
-public class GetProductsHandler : IRequestHandler<GetBatches, GetBatchResponse>
+public class GetBatchesHandler : IRequestHandler<GetBatches, GetBatchResponse>
 {
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
-    public GetProductsHandler(IDbConnectionFactory dbConnectionFactory)
+    public GetBatchesHandler(IDbConnectionFactory dbConnectionFactory)
     {
         _dbConnectionFactory = dbConnectionFactory;
     }
