@@ -20,7 +20,7 @@ public static class PieceShelfLife
 
         if (product.Houdbaarheid > 0)
         {
-            dates.Add(DateTime.Today.AddDays((double)product.Houdbaarheid));
+            dates.Add(DateTime.Today.AddDays(product.Houdbaarheid));
         }
 
         return dates.Count > 0 ? dates.Min() : (DateTime?)null;

@@ -94,7 +94,7 @@ public class RecipeSelection : ComponentBase
             {
                 // Navigate(start production with this recipe)
                 __builder.OpenComponent<TouchElement>(12);
-                __builder.AddAttribute(13, "Class", (object)("sl-tile"));
+                __builder.AddAttribute(13, "Class", "sl-tile");
                 // Each tile's lambda captures its own foreach variable, so a tile for recipe Id 7
                 // navigates to /recipe/7/production/start.
                 __builder.AddAttribute(14, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, (System.Action)(() => Navigate($"/recipe/{recipe.Id}/production/start")))));
@@ -145,7 +145,7 @@ public class RecipeSelection : ComponentBase
                          ?? production.Steps.FirstOrDefault(s =>
                              !s.DateCompleted.HasValue);
             __builder.OpenComponent<TouchElement>(30);
-            __builder.AddAttribute(31, "Class", (object)("sl-panel production"));
+            __builder.AddAttribute(31, "Class", "sl-panel production");
             // Tapping a running production opens its details page by production Id.
             __builder.AddAttribute(32, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, (System.Action)(() => Navigate($"/production/{production.Id}/details")))));
             __builder.AddAttribute(33, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
@@ -171,9 +171,9 @@ public class RecipeSelection : ComponentBase
                 __builder2.AddAttribute(49, "b-v0jpjw1qo0");
                 // A null active step shows the ready-to-close text. Otherwise the step number is
                 // its list position plus one, so the third step reads "Stap 3: name".
-                __builder2.AddContent(50, (object)(active == null
+                __builder2.AddContent(50, active == null
                                 ? "Klaar om af te sluiten"
-                                : $"Stap {production.Steps.IndexOf(active) + 1}: {active.Name}"));
+                                : $"Stap {production.Steps.IndexOf(active) + 1}: {active.Name}");
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(51, "\r\n                        ");
                 __builder2.OpenElement(52, "div");
@@ -193,11 +193,11 @@ public class RecipeSelection : ComponentBase
                 __builder2.AddAttribute(62, "b-v0jpjw1qo0");
                 __builder2.OpenElement(63, "span");
                 __builder2.AddAttribute(64, "b-v0jpjw1qo0");
-                __builder2.AddContent(65, (object)done);
+                __builder2.AddContent(65, done);
                 __builder2.AddContent(66, "/");
                 // Uses the raw step count, not the clamped total, so a production without steps
                 // reads "0/0 stappen".
-                __builder2.AddContent(67, (object)production.Steps.Count);
+                __builder2.AddContent(67, production.Steps.Count);
                 __builder2.AddContent(68, " stappen");
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(69, "\r\n                            ");

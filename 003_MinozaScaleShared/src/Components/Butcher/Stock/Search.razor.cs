@@ -58,7 +58,7 @@ public class Search : ComponentBase
 
         if (SearchString.Length > 0)
         {
-            SearchString = SearchString.Remove((SearchString.Length - 1));
+            SearchString = SearchString.Remove(SearchString.Length - 1);
         }
 
         OnSearch();

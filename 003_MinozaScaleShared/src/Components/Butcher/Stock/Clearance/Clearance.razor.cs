@@ -40,9 +40,7 @@ public partial class Clearance : ComponentBase
     {
         _isLoading = true;
 
-        var response = await Mediator.Send(new GetAnimalDataRequest(Barcode));
-
-        Animal = response;
+        Animal = await Mediator.Send(new GetAnimalDataRequest(Barcode));
 
         _isLoading = false;
     }
@@ -62,9 +60,7 @@ public partial class Clearance : ComponentBase
 
         try
         {
-            var response = await Mediator.Send(new UpdateAnimalRequest(Barcode, data.NettWeight));
-
-            Animal = response;
+            Animal = await Mediator.Send(new UpdateAnimalRequest(Barcode, data.NettWeight));
 
             AlertService.ShowToast($"Dier {Animal.Nummer} opgeslagen", ToastLevel.Success);
 

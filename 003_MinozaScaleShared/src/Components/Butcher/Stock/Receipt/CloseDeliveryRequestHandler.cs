@@ -8,9 +8,9 @@ using Minoza.Scale.Shared.Infrastructure;
 
 namespace Minoza.Scale.Shared.Components.Butcher.Stock.Receipt;
 
-public record CloseDeliveryRequest(int DeliveryId) : IRequest, IRequest<Unit>;
+public record CloseDeliveryRequest(int DeliveryId) : IRequest;
 
-public class CloseDeliveryRequestHandler : IRequestHandler<CloseDeliveryRequest>, IRequestHandler<CloseDeliveryRequest, Unit>
+public class CloseDeliveryRequestHandler : IRequestHandler<CloseDeliveryRequest>
 {
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
@@ -23,7 +23,7 @@ public class CloseDeliveryRequestHandler : IRequestHandler<CloseDeliveryRequest>
     {
         using (MySqlContext con = _dbConnectionFactory.CreateButcherConnection())
         {
-            Levering levering = await con.Leveringen.SingleAsync((Levering i) => i.Id == request.DeliveryId, cancellationToken);
+            Levering levering = await con.Leveringen.SingleAsync(i => i.Id == request.DeliveryId, cancellationToken);
             levering.IsOntvangen = true;
             await con.SaveChangesAsync(cancellationToken);
             return Unit.Value;

@@ -26,16 +26,16 @@ public class ReceivePieceRequestHandler : IRequestHandler<ReceivePieceRequest, V
         }
         using (MySqlContext con = _dbConnectionFactory.CreateButcherConnection())
         {
-            LeveringRegel line = await con.LeveringRegels.Include((LeveringRegel i) => i.Levering).Include((LeveringRegel i) => i.Batch)
-                .ThenInclude((Batch i) => i.Ras)
-                .Include((LeveringRegel i) => i.Batch)
-                .ThenInclude((Batch i) => i.Leveracier)
-                .SingleAsync((LeveringRegel i) => i.Id == request.LineId, cancellationToken);
+            LeveringRegel line = await con.LeveringRegels.Include(i => i.Levering).Include(i => i.Batch)
+                .ThenInclude(i => i.Ras)
+                .Include(i => i.Batch)
+                .ThenInclude(i => i.Leveracier)
+                .SingleAsync(i => i.Id == request.LineId, cancellationToken);
             if (line.Batch == null)
             {
                 throw new InvalidOperationException("Deze regel heeft nog geen batch. Vul eerst de batchgegevens in.");
             }
-            Product product = await con.Product.SingleAsync((Product i) => i.Id == request.ProductId, cancellationToken);
+            Product product = await con.Product.SingleAsync(i => i.Id == request.ProductId, cancellationToken);
             if (line.ProductId != product.Id)
             {
                 line.ProductId = product.Id;
@@ -44,7 +44,7 @@ public class ReceivePieceRequestHandler : IRequestHandler<ReceivePieceRequest, V
                     int supplierId = line.Levering.LeverancierId.Value;
                     if (!string.IsNullOrEmpty(line.LeverancierPlu))
                     {
-                        LeverancierArtikel entity = await con.LeverancierArtikelen.FirstOrDefaultAsync((LeverancierArtikel i) => i.LeverancierId == supplierId && i.LeverancierPlu == line.LeverancierPlu, cancellationToken);
+                        LeverancierArtikel entity = await con.LeverancierArtikelen.FirstOrDefaultAsync(i => i.LeverancierId == supplierId && i.LeverancierPlu == line.LeverancierPlu, cancellationToken);
                         if (entity == null)
                         {
                             con.LeverancierArtikelen.Add(new LeverancierArtikel

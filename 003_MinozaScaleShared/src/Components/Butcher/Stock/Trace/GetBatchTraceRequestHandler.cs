@@ -97,7 +97,7 @@ public class GetBatchTraceRequestHandler: IRequestHandler<GetBatchTraceRequest, 
             .Where(i => slipIds.Contains(i.Id))
             .ToListAsync(cancellationToken);
 
-        var batchTrace = new BatchTrace
+        return new BatchTrace
         {
             Batch = batch,
             Animals = animals,
@@ -116,7 +116,5 @@ public class GetBatchTraceRequestHandler: IRequestHandler<GetBatchTraceRequest, 
                 .OrderBy(i => i.PackingSlip.Datum)
                 .ToList()
         };
-
-        return batchTrace;
     }
 }

@@ -25,8 +25,7 @@ public partial class Trace : IDisposable
     {
         _scanTakeOver = ScanService.TakeOver(OnScanAsync);
 
-        var batches = await Mediator.Send(new GetTraceBatchesRequest(90));
-        _batches = batches;
+        _batches = await Mediator.Send(new GetTraceBatchesRequest(90));
     }
 
     protected override async Task OnParametersSetAsync()

@@ -37,8 +37,7 @@ public partial class CustomerSearch
 
     protected override async Task OnInitializedAsync()
     {
-        var items = await Mediator.Send(new GetCustomersRequest());
-        Customers = items;
+        Customers = await Mediator.Send(new GetCustomersRequest());
     }
 
     private void OnSearch()

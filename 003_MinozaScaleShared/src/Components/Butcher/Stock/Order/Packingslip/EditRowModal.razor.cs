@@ -58,7 +58,7 @@ public class EditRowModal : ComponentBase, IDisposable
 
         // Gewicht ophalen als component start
         WeightService = WeightFactory.GetWeightService();
-        WeightService.OnChange += OnWeightChanged; ;
+        WeightService.OnChange += OnWeightChanged;
 
         // Take over labelscanner input (never async)
         _scanTakeOver = ScanService.TakeOver(OnScanAsync);

@@ -100,8 +100,8 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production.Mix
                 var problem = piece is null
                     ? $"Geen stuk gevonden met barcode {barcode}"
                     : _sources.Any(i => i.Id == piece.Id) ? $"Stuk {piece.Id} is al gescand"
-                    : !Enum.Equals(piece.Status, VoorraadStatus.MetEtiket)
-                      && !Enum.Equals(piece.Status, VoorraadStatus.Toonbank)
+                    : piece.Status != VoorraadStatus.MetEtiket
+                      && piece.Status != VoorraadStatus.Toonbank
                         ? $"Stuk {piece.Id} is niet meer op voorraad ({piece.Status})"
                     : PieceShelfLife.IsExpired(piece) ? $"Stuk {piece.Id} is over de datum (THT {piece.Tht:dd-MM-yyyy})" : null;
 

@@ -45,8 +45,7 @@ public class PrimairProduction : ComponentBase, IDisposable
         WeightService.OnChange += OnWeightChanged;
         PageStateService.SetProperty("Primair", "/butcher/stock/primair");
 
-        var batchInfoResponse = await Mediator.Send(new GetAllBatchInfo(Id));
-        BatchInfo = batchInfoResponse;
+        BatchInfo = await Mediator.Send(new GetAllBatchInfo(Id));
 
         HandleProductChangePage(1);
 

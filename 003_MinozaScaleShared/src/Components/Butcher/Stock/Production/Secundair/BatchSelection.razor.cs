@@ -32,7 +32,7 @@ public partial class BatchSelection
     protected override async Task OnInitializedAsync()
     {
         IsLoading = true;
-        var resp = (await Mediator.Send(new GetBatches()));
+        var resp = await Mediator.Send(new GetBatches());
         Batches = resp.Batches.ToList();
         Sorts = resp.DierSoorten.ToList();
         SelectedSort = Sorts.FirstOrDefault();
@@ -44,7 +44,7 @@ public partial class BatchSelection
 
     private async Task UpdateProducts()
     {
-        var resp = (await Mediator.Send(new GetBatches()));
+        var resp = await Mediator.Send(new GetBatches());
         Batches = resp.Batches.ToList();
         Sorts = resp.DierSoorten.ToList();
         HandleProductChangePage(productPageNumber);

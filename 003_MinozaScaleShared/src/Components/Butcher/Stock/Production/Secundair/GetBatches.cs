@@ -31,9 +31,7 @@ public class GetBatchesHandler : IRequestHandler<GetBatches, GetBatchResponse>
 
     public async Task<GetBatchResponse> Handle(GetBatches request, CancellationToken cancellationToken)
     {
-        var con = _dbConnectionFactory.CreateButcherConnection();
-
-        try
+        using (var con = _dbConnectionFactory.CreateButcherConnection())
         {
             return new GetBatchResponse()
             {
@@ -45,10 +43,6 @@ public class GetBatchesHandler : IRequestHandler<GetBatches, GetBatchResponse>
                 .ToArrayAsync(), 
                 DierSoorten = await con.DierSoorten.ToArrayAsync()
             };
-        }
-        finally
-        {
-            con?.Dispose();
         }
     }
 }
