@@ -65,8 +65,8 @@ public static class AnimalBatchResolver
                     Boeren = [],
                     LandGeboren = "NL",
                     LandGemest = "NL",
-                    LandGeslacht = "NL",
-                    EgNummerSlachthuis = "9425"
+                    LandGeslacht = LocalSlaughterhouse.Country,
+                    EgNummerSlachthuis = LocalSlaughterhouse.EgNumber
                 };
 
                 if (create)

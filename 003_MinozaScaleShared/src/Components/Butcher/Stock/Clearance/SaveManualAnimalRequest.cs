@@ -44,8 +44,8 @@ public class SaveManualAnimalRequestHandler(IDbConnectionFactory dbConnectionFac
                 Boeren = [],
                 LandGeboren = "NL",
                 LandGemest = "NL",
-                LandGeslacht = "NL",
-                EgNummerSlachthuis = "9425",
+                LandGeslacht = LocalSlaughterhouse.Country,
+                EgNummerSlachthuis = LocalSlaughterhouse.EgNumber,
             };
             con.Batch.Add(batch);
         }
