@@ -45,9 +45,9 @@ public class RecipeDetails : ComponentBase
         IsLoading = false;
     }
 
-    void Navigate(int Id)
+    void Navigate(int id)
     {
-        NavManager.NavigateTo($"/recipe/{Id}/details");
+        NavManager.NavigateTo($"/recipe/{id}/details");
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

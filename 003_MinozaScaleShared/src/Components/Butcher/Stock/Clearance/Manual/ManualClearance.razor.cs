@@ -145,14 +145,14 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance.Manual
         private async Task<string> EditTextAsync(string value, string title)
         {
             BeepService.KeyBeep();
-            var p = new ModalParameters();
-            p.Add("StringValue", value);
-            p.Add("Title", title);
-            p.Add("AutoCapitalize", false);
+            var parameters = new ModalParameters();
+            parameters.Add("StringValue", value);
+            parameters.Add("Title", title);
+            parameters.Add("AutoCapitalize", false);
             var options = new ModalOptions { DisableBackgroundCancel = true, HideHeader = true, Class = "search-modal", Position = ModalPosition.Middle };
             // Opens InputKeyboard without a header title; background clicks cannot cancel it, so
             // it ends only through its own confirm or cancel.
-            var result = await Modal.Show<InputKeyboard>(null, parameters: p, options: options).Result;
+            var result = await Modal.Show<InputKeyboard>(null, parameters: parameters, options: options).Result;
             // Null means the dialog was cancelled or returned data that is not a string, and
             // callers treat both as no change; any other result comes back with surrounding
             // whitespace removed.
@@ -163,11 +163,11 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance.Manual
         {
             // Takes a fresh reading instead of _weight, which is only the last value shown on the
             // panel.
-            var w = _weightService.GetSerialValue();
+            var weight = _weightService.GetSerialValue();
             // Only a positive, unstable load blocks saving. An empty or negative scale passes and
             // is stored as zero cold weight, for example NettWeight -150 gives ColdWeightGrams 0,
             // leaving the warm weight as the only weight.
-            if (w.NettWeight > 0 && w.LoadcellStatus != LoadcellStatus.Stable)
+            if (weight.NettWeight > 0 && weight.LoadcellStatus != LoadcellStatus.Stable)
             {
                 BeepService.ErrorBeep();
                 AlertService.ShowToast("Wacht tot het gewicht stabiel is", ToastLevel.Warning);
@@ -179,7 +179,7 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Clearance.Manual
             _saving = true;
             try
             {
-                _animal.ColdWeightGrams = Math.Max(0, w.NettWeight);
+                _animal.ColdWeightGrams = Math.Max(0, weight.NettWeight);
                 var result = await Mediator.Send(new SaveManualAnimalRequest(_animal));
                 AlertService.ShowToast($"Dier {result.Nummer} ingeklaard", ToastLevel.Success);
                 // Leaves this page for the primary stock page of the returned batch, passing the

@@ -92,24 +92,24 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
             printText += EscPos.disBold;
             printText += "\n\n";
 
-            foreach (var i in pakbon.Regels)
+            foreach (var regel in pakbon.Regels)
             {
-                printText += $"{i.Omschrijving,-40}\n\r";
+                printText += $"{regel.Omschrijving,-40}\n\r";
 
-                if (i.Batch is not null)
+                if (regel.Batch is not null)
                 {
                     // The batch line holds the collective batch number, the external number in
                     // parentheses and the birth country only when these are non-blank, and the
                     // batch date as day-month-year.
-                    var batchLine = "  Batch " + i.Batch.VerzamelBatctNummer;
-                    if (!string.IsNullOrWhiteSpace(i.Batch.ExternBatchNummer))
+                    var batchLine = "  Batch " + regel.Batch.VerzamelBatctNummer;
+                    if (!string.IsNullOrWhiteSpace(regel.Batch.ExternBatchNummer))
                     {
-                        batchLine += " (" + i.Batch.ExternBatchNummer + ")";
+                        batchLine += " (" + regel.Batch.ExternBatchNummer + ")";
                     }
-                    batchLine += $" {i.Batch.Datum:dd-MM-yy}";
-                    if (!string.IsNullOrWhiteSpace(i.Batch.LandGeboren))
+                    batchLine += $" {regel.Batch.Datum:dd-MM-yy}";
+                    if (!string.IsNullOrWhiteSpace(regel.Batch.LandGeboren))
                     {
-                        batchLine += " " + i.Batch.LandGeboren;
+                        batchLine += " " + regel.Batch.LandGeboren;
                     }
 
                     printText += $"{batchLine,-40}\n\r";
@@ -119,22 +119,22 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Order.Packingslip
 
                 // Lines in unit ST are priced per piece with a whole-number quantity, for example
                 // Prijs 2.50 and Aantal 3 print 7.50.
-                if (i.Eenheid == "ST")
+                if (regel.Eenheid == "ST")
                 {
-                    prijsString = i.Prijs.ToString("F2");
+                    prijsString = regel.Prijs.ToString("F2");
                     // The euro sign and price are right-aligned in 25 characters, the quantity in
                     // 7 and the unit left-aligned in 4, keeping the columns lined up line after
                     // line.
-                    printText += $"{EscPos.euroSing + prijsString,25} {i.Aantal.ToString("f0"),7} {i.Eenheid,-4} {EscPos.euroSing}{(i.Prijs * i.Aantal).ToString("F2")}\n\n\r";
-                    total += i.Prijs * i.Aantal;
+                    printText += $"{EscPos.euroSing + prijsString,25} {regel.Aantal.ToString("f0"),7} {regel.Eenheid,-4} {EscPos.euroSing}{(regel.Prijs * regel.Aantal).ToString("F2")}\n\n\r";
+                    total += regel.Prijs * regel.Aantal;
                 }
                 else
                 {
                     // Other units divide the price by 1000 before multiplying, for example Prijs
                     // 12.50 and Aantal 400 give 5.00; the quantity prints with two decimals.
-                    prijsString = i.Prijs.ToString("F2");
-                    printText += $"{EscPos.euroSing + prijsString,25} {i.Aantal.ToString("f2"),7} {i.Eenheid,-4} {EscPos.euroSing}{(i.Prijs / 1000 * i.Aantal).ToString("F2")}\n\n\r";
-                    total += i.Prijs / 1000 * i.Aantal;
+                    prijsString = regel.Prijs.ToString("F2");
+                    printText += $"{EscPos.euroSing + prijsString,25} {regel.Aantal.ToString("f2"),7} {regel.Eenheid,-4} {EscPos.euroSing}{(regel.Prijs / 1000 * regel.Aantal).ToString("F2")}\n\n\r";
+                    total += regel.Prijs / 1000 * regel.Aantal;
                 }
             }
 

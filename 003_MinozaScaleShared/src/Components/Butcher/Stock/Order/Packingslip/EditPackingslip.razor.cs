@@ -97,7 +97,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled)
         {
             var editPackingslipResult = result.Data as EditRowModalResult;
@@ -126,7 +126,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle,
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled)
         {
             var editPackingslipResult = result.Data as EditRowModalResult;
@@ -170,7 +170,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled && (bool)result.Data)
         {
             await Mediator.Send(new ClosePackingslipRequest(Packingslip));
