@@ -16,13 +16,13 @@ public class BatchSelection : ComponentBase
     [Inject] private NavigationManager NavManager { get; set; }
     [Inject] private IMediator Mediator { get; set; }
 
-    private const int productPageSize = 20;
+    private const int batchPageSize = 20;
     public List<Batch> Batches { get; set; } = new();
     public Batch[] PagedBatches { get; set; } = [];
     public int BatchPages { get; set; } = 1;
     public DierSoort SelectedSort { get; set; }
     public List<DierSoort> Sorts { get; set; } = new();
-    private int productPageNumber = 1;
+    private int batchPageNumber = 1;
     private bool IsLoading = true;
 
     protected override async Task OnInitializedAsync()
@@ -32,7 +32,7 @@ public class BatchSelection : ComponentBase
         Batches = response.Batches.ToList();
         Sorts = response.DierSoorten.ToList();
         SelectedSort = Sorts.FirstOrDefault();
-        HandleProductChangePage(1, beep: false);
+        HandleBatchChangePage(1, beep: false);
 
         IsLoading = false;
     }
@@ -41,7 +41,7 @@ public class BatchSelection : ComponentBase
     void SelectGroup(DierSoort sort)
     {
         SelectedSort = sort;
-        HandleProductChangePage(1, beep: true);
+        HandleBatchChangePage(1, beep: true);
     }
 
     private void SelectBatch(Batch batch)
@@ -51,7 +51,7 @@ public class BatchSelection : ComponentBase
     }
 
 
-    void HandleProductChangePage(int p, bool beep = true)
+    void HandleBatchChangePage(int p, bool beep = true)
     {
         if (beep)
         {
@@ -59,9 +59,9 @@ public class BatchSelection : ComponentBase
         }
 
         var list = Batches.Where(i => i.DierSoort?.Id == SelectedSort?.Id).ToList();
-        BatchPages = Math.Max(1, (list.Count + productPageSize - 1) / productPageSize);
-        productPageNumber = Math.Clamp(p, 1, BatchPages);
-        PagedBatches = list.Skip((productPageNumber - 1) * productPageSize).Take(productPageSize).ToArray();
+        BatchPages = Math.Max(1, (list.Count + batchPageSize - 1) / batchPageSize);
+        batchPageNumber = Math.Clamp(p, 1, BatchPages);
+        PagedBatches = list.Skip((batchPageNumber - 1) * batchPageSize).Take(batchPageSize).ToArray();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
@@ -144,22 +144,22 @@ public class BatchSelection : ComponentBase
         __builder.OpenElement(43, "div");
         __builder.AddAttribute(44, "class", "sl-pager");
         __builder.OpenElement(45, "button");
-        __builder.AddAttribute(46, "class", "page-btn " + (productPageNumber > 1 ? "" : "disabled"));
-        __builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(productPageNumber - 1, beep: true)));
+        __builder.AddAttribute(46, "class", "page-btn " + (batchPageNumber > 1 ? "" : "disabled"));
+        __builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber - 1, beep: true)));
         __builder.AddMarkupContent(48, "<i class=\"fa fa-chevron-left\"></i>");
         __builder.CloseElement();
         __builder.AddMarkupContent(49, "\n                ");
         __builder.OpenElement(50, "span");
         __builder.AddAttribute(51, "class", "page-text");
         __builder.AddContent(52, "Pagina ");
-        __builder.AddContent(53, productPageNumber);
+        __builder.AddContent(53, batchPageNumber);
         __builder.AddContent(54, " van ");
         __builder.AddContent(55, BatchPages);
         __builder.CloseElement();
         __builder.AddMarkupContent(56, "\n                ");
         __builder.OpenElement(57, "button");
-        __builder.AddAttribute(58, "class", "page-btn " + (productPageNumber < BatchPages ? "" : "disabled"));
-        __builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(productPageNumber + 1, beep: true)));
+        __builder.AddAttribute(58, "class", "page-btn " + (batchPageNumber < BatchPages ? "" : "disabled"));
+        __builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber + 1, beep: true)));
         __builder.AddMarkupContent(60, "<i class=\"fa fa-chevron-right\"></i>");
         __builder.CloseElement();
         __builder.CloseElement();

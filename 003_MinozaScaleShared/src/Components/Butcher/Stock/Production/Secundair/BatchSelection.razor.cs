@@ -24,8 +24,8 @@ public partial class BatchSelection
 {
     bool IsLoading;
     public int BatchPages { get; set; } = 1;
-    private int productPageSize = 20;
-    private int productPageNumber = 1;
+    private int batchPageSize = 20;
+    private int batchPageNumber = 1;
     private int groupPageSize = 6;
     private int groupPageNumber = 1;
 
@@ -36,18 +36,18 @@ public partial class BatchSelection
         Batches = resp.Batches.ToList();
         Sorts = resp.DierSoorten.ToList();
         SelectedSort = Sorts.FirstOrDefault();
-        HandleProductChangePage(1);
+        HandleBatchChangePage(1);
         HandleGroupChangePage(1);
         IsLoading = false;
         StateHasChanged();
     }
 
-    private async Task UpdateProducts()
+    private async Task UpdateBatches()
     {
         var resp = await Mediator.Send(new GetBatches());
         Batches = resp.Batches.ToList();
         Sorts = resp.DierSoorten.ToList();
-        HandleProductChangePage(productPageNumber);
+        HandleBatchChangePage(batchPageNumber);
     }
 
     private async Task ShowSearchModal()
@@ -70,7 +70,7 @@ public partial class BatchSelection
     private void SelectGroup(DierSoort sort)
     {
         SelectedSort = sort;
-        HandleProductChangePage(1);
+        HandleBatchChangePage(1);
     }
 
     private void SelectBatch(Batch batch)
@@ -79,15 +79,15 @@ public partial class BatchSelection
         NavManager.NavigateTo($"/butcher/stock/primair/{batch.Id}");
     }
 
-    private void HandleProductChangePage(int p)
+    private void HandleBatchChangePage(int p)
     {
         BeepService.KeyBeep();
-        productPageNumber = p;
+        batchPageNumber = p;
         PagedBatches = Batches.Where(i=> i.DierSoort.Id == SelectedSort.Id)
-         .Skip((productPageNumber - 1) * productPageSize)
-         .Take(productPageSize)
+         .Skip((batchPageNumber - 1) * batchPageSize)
+         .Take(batchPageSize)
          .ToArray();
-        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
+        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + batchPageSize - 1) / batchPageSize);
         StateHasChanged();
     }
     private void HandleGroupChangePage(int p)

@@ -22,8 +22,8 @@ public partial class ProductSelection
 
     public List<Batch> Batches { get; set; }
     public Batch[] PagedBatches { get; set; }
-    private int productPageSize = 20;
-    private int productPageNumber = 1;
+    private int batchPageSize = 20;
+    private int batchPageNumber = 1;
 
 
     public List<DierSoort> Sorts { get; set; }
@@ -45,20 +45,20 @@ public partial class ProductSelection
 
         SelectedSort = Sorts.FirstOrDefault();
 
-        HandleProductChangePage(1);
+        HandleBatchChangePage(1);
         HandleGroupChangePage(1);
         
         IsLoading = false;
         StateHasChanged();
     }
 
-    private async Task UpdateProducts()
+    private async Task UpdateBatches()
     {
         var response = await Mediator.Send(new GetBatches());
 
         Batches = response.Batches.ToList();
         Sorts = response.DierSoorten.ToList();
-        HandleProductChangePage(productPageNumber);
+        HandleBatchChangePage(batchPageNumber);
     }
 
     private async Task ShowSearchModal()
@@ -81,7 +81,7 @@ public partial class ProductSelection
     private void SelectGroup(DierSoort sort)
     {
         SelectedSort = sort;
-        HandleProductChangePage(1);
+        HandleBatchChangePage(1);
     }
 
     private void SelectBatch(Batch batch)
@@ -90,13 +90,13 @@ public partial class ProductSelection
         NavManager.NavigateTo($"/butcher/stock/primair/{batch.Id}");
     }
 
-    private void HandleProductChangePage(int p)
+    private void HandleBatchChangePage(int p)
     {
         BeepService.KeyBeep();
-        productPageNumber = p;
-        PagedBatches = Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Skip((productPageNumber - 1) * productPageSize).Take(productPageSize).ToArray();
+        batchPageNumber = p;
+        PagedBatches = Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Skip((batchPageNumber - 1) * batchPageSize).Take(batchPageSize).ToArray();
 
-        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + productPageSize - 1) / productPageSize);
+        BatchPages = Math.Max(1, (Batches.Where(i => i.DierSoort.Id == SelectedSort.Id).Count() + batchPageSize - 1) / batchPageSize);
 
         StateHasChanged();
     }
