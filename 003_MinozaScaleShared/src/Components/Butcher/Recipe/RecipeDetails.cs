@@ -23,7 +23,7 @@ public class RecipeDetails : ComponentBase
     private NavigationManager NavManager { get; set; }
 
     [Inject]
-    private Infrastructure.Butcher.PageStateService PageStateSerivce { get; set; }
+    private Infrastructure.Butcher.PageStateService PageStateService { get; set; }
 
     [Inject]
     private MediatR.IMediator Mediator { get; set; }
@@ -36,18 +36,18 @@ public class RecipeDetails : ComponentBase
     {
         IsLoading = true;
 
-        // Stores the list route under the key "Primair" in the shared page state service before
+        // Stores the list route under the key "Productie" in the shared page state service before
         // the recipe loads.
-        PageStateSerivce.SetProperty("Productie", "/recipe/list");
+        PageStateService.SetProperty("Productie", "/recipe/list");
 
         Recipe = await Mediator.Send(new GetRecipeDetails(Id));
 
         IsLoading = false;
     }
 
-    void Navigate(int Id)
+    void Navigate(int id)
     {
-        NavManager.NavigateTo($"/recipe/{Id}/details");
+        NavManager.NavigateTo($"/recipe/{id}/details");
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -37,8 +37,7 @@ public partial class CustomerSearch
 
     protected override async Task OnInitializedAsync()
     {
-        var items = await Mediator.Send(new GetCustomersRequest());
-        Customers = items;
+        Customers = await Mediator.Send(new GetCustomersRequest());
     }
 
     private void OnSearch()
@@ -75,7 +74,7 @@ public partial class CustomerSearch
         await OnSelectedCustomer.InvokeAsync();
     }
 
-    private async Task SelectProduct(Klant customer)
+    private async Task SelectCustomer(Klant customer)
     {
         await OnSelectedCustomer.InvokeAsync(customer);
         BeepService.KeyBeep();

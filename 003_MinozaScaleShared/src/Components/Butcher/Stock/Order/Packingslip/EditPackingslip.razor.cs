@@ -20,7 +20,7 @@ public partial class EditPackingslip : ComponentBase
     private NavigationManager NavigationManager { get; set; }
 
     [Inject]
-    private PageStateService PageStateSerivce { get; set; }
+    private PageStateService PageStateService { get; set; }
 
     [Inject]
     private IMediator Mediator { get; set; }
@@ -42,7 +42,7 @@ public partial class EditPackingslip : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         _isLoading = true;
-        PageStateSerivce.SetProperty("Pakbon", "/butcher/order/list");
+        PageStateService.SetProperty("Pakbon", "/butcher/order/list");
 
         var response = await Mediator.Send(new GetPackingslipRequest(Id));
         Packingslip = response.Packingslip;
@@ -97,7 +97,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled)
         {
             var editPackingslipResult = result.Data as EditRowModalResult;
@@ -126,7 +126,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle,
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled)
         {
             var editPackingslipResult = result.Data as EditRowModalResult;
@@ -170,7 +170,7 @@ public partial class EditPackingslip : ComponentBase
             Position = ModalPosition.Middle
         });
 
-        var result = (await modal.Result);
+        var result = await modal.Result;
         if (!result.Cancelled && (bool)result.Data)
         {
             await Mediator.Send(new ClosePackingslipRequest(Packingslip));

@@ -25,7 +25,7 @@ public class PrimairProduction : ComponentBase, IDisposable
     [Inject] private Minoza.Scale.Shared.Infrastructure.IDbConnectionFactory DbConnectionFactory { get; set; }
     [Inject] private AlertService AlertService { get; set; }
     [Inject] private WeightFactory WeightFactory { get; set; }
-    [Inject] private Minoza.Scale.Shared.Infrastructure.Butcher.PageStateService PageStateSerivce { get; set; }
+    [Inject] private Minoza.Scale.Shared.Infrastructure.Butcher.PageStateService PageStateService { get; set; }
     [Inject] private IPrinterService PrinterService { get; set; }
     [Inject] private IMediator Mediator { get; set; }
 
@@ -43,10 +43,9 @@ public class PrimairProduction : ComponentBase, IDisposable
         _isLoading = true;
         WeightService = WeightFactory.GetWeightService();
         WeightService.OnChange += OnWeightChanged;
-        PageStateSerivce.SetProperty("Primair", "/butcher/stock/primair");
+        PageStateService.SetProperty("Primair", "/butcher/stock/primair");
 
-        var batchInfoResponse = await Mediator.Send(new GetAllBatchInfo(Id));
-        BatchInfo = batchInfoResponse;
+        BatchInfo = await Mediator.Send(new GetAllBatchInfo(Id));
 
         HandleProductChangePage(1);
 
@@ -104,7 +103,7 @@ public class PrimairProduction : ComponentBase, IDisposable
             return;
         }
 
-        var printerReqest = new Minoza.Scale.Shared.Infrastructure.PrintLabelRequest()
+        var printRequest = new Minoza.Scale.Shared.Infrastructure.PrintLabelRequest()
         {
             Weight = stockResult.Gewicht,
             Product = new Minoza.Scale.Data.Product
@@ -118,7 +117,7 @@ public class PrimairProduction : ComponentBase, IDisposable
             LabelId = 7
         };
 
-        await Task.Factory.StartNew(async () => { await Mediator.Send(printerReqest); }).Unwrap();
+        await Task.Factory.StartNew(async () => { await Mediator.Send(printRequest); }).Unwrap();
     }
 
     private async void OnWeightChanged()

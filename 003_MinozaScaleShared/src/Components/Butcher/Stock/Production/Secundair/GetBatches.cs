@@ -19,21 +19,19 @@ public class GetBatchResponse
 
 }
 
-public class GetProductsHandler : IRequestHandler<GetBatches, GetBatchResponse>
+public class GetBatchesHandler : IRequestHandler<GetBatches, GetBatchResponse>
 {
 
     private readonly IDbConnectionFactory _dbConnectionFactory;
 
-    public GetProductsHandler(IDbConnectionFactory dbConnectionFactory)
+    public GetBatchesHandler(IDbConnectionFactory dbConnectionFactory)
     {
         _dbConnectionFactory = dbConnectionFactory;
     }
 
     public async Task<GetBatchResponse> Handle(GetBatches request, CancellationToken cancellationToken)
     {
-        var con = _dbConnectionFactory.CreateButcherConnection();
-
-        try
+        using (var con = _dbConnectionFactory.CreateButcherConnection())
         {
             return new GetBatchResponse()
             {
@@ -45,10 +43,6 @@ public class GetProductsHandler : IRequestHandler<GetBatches, GetBatchResponse>
                 .ToArrayAsync(), 
                 DierSoorten = await con.DierSoorten.ToArrayAsync()
             };
-        }
-        finally
-        {
-            con?.Dispose();
         }
     }
 }
