@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Private MariaDB for the tests of 006 (and others): 127.0.0.1:3307, root without password, data under /tmp.
+# Private MariaDB for the tests of Slagerij.Core.Data (and others): 127.0.0.1:3307, root without password, data under /tmp.
 #   .ci/mariadb.sh start   installs Debian mariadb-server when missing, starts the server, waits until it answers
 #   .ci/mariadb.sh stop    shuts that server down
 # Tests connect with SLAGERIJ_TEST_DB="server=127.0.0.1;port=3307;user=root;password=;"

@@ -1,6 +1,6 @@
 // Stands in for the TelsaFen back-office API that the shop scale's TelsaFenClient calls, and for the cloud image store
 // (Google Cloud Storage) that its CloudStorageService and customer screen read from.
-// - Back office (routes as listed at the top of 003 src/TelsaFenClient.cs): labels with items, departments, groups,
+// - Back office (routes as listed at the top of Minoza.Scale.Shared/TelsaFenClient.cs): labels with items, departments, groups,
 //   articles by device type and promotions, answered from data.json; device pairing (register, poll: 409 until
 //   approved) and login/refresh hand out bearer tokens, and the data routes need one (else 401). A pending device is
 //   approved as someone would in the back office:  POST admin/devices/{deviceId}/approve

@@ -1,4 +1,4 @@
-// Stands in for Blazored.Modal's ModalOptions (package not served): the options 003 sets.
+// Stands in for Blazored.Modal's ModalOptions (package not served): the options Minoza.Scale.Shared sets.
 namespace Blazored.Modal;
 
 public class ModalOptions

@@ -1,4 +1,4 @@
-// Stands in for Blazored.Modal's ModalPosition (package not served): the positions 003 uses.
+// Stands in for Blazored.Modal's ModalPosition (package not served): the positions Minoza.Scale.Shared uses.
 namespace Blazored.Modal;
 
 public enum ModalPosition

@@ -1,4 +1,4 @@
-// Stands in for Dommel (package not served): the CRUD extension methods 003 calls on IDbConnection, building SQL for
+// Stands in for Dommel (package not served): the CRUD extension methods Minoza.Scale.Shared calls on IDbConnection, building SQL for
 // MySQL/MariaDB (backtick-quoted names, LAST_INSERT_ID()) and running it through Dapper. A closed connection is
 // opened for the call and closed again, as Dapper does.
 using System.Data;
@@ -99,7 +99,7 @@ public static class DommelMapper
         return ($"SELECT * FROM {EntityMap.Quote(map.TableName)} WHERE {where}", parameters);
     }
 
-    // The SQL is written for MySQL/MariaDB, the database 003 uses; SQLite (which also takes backticks) names the
+    // The SQL is written for MySQL/MariaDB, the database Minoza.Scale.Shared uses; SQLite (which also takes backticks) names the
     // last generated id differently.
     private static string LastInsertId(IDbConnection connection) =>
         connection.GetType().Name.Contains("Sqlite", StringComparison.OrdinalIgnoreCase)

@@ -1,6 +1,6 @@
 /*
  * Stands in for LibUsbDotNet.Main (LibUsbDotNet is not served): the finder, endpoint ids, endpoint type and
- * error codes that 001 and 003 use.
+ * error codes that Minoza.Scale.Hardware and Minoza.Scale.Shared use.
  */
 namespace LibUsbDotNet.Main;
 

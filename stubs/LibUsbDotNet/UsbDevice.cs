@@ -1,6 +1,6 @@
 /*
  * Stands in for LibUsbDotNet's UsbDevice, IUsbDevice and endpoint classes (LibUsbDotNet is not served).
- * Only the members that 001 and 003 call. No USB backend is bound here, so OpenUsbDevice finds no device and
+ * Only the members that Minoza.Scale.Hardware and Minoza.Scale.Shared call. No USB backend is bound here, so OpenUsbDevice finds no device and
  * returns null; the callers then report the printer as not connected. UsbDevice is IDisposable because the
  * callers open it in `using`.
  */

@@ -1,5 +1,5 @@
 -- Stands in for the recipe tables of the TelsaFen back-office database (`caspos`), an outside schema.
--- Tables as the Dommel stand-in maps 007's Minoza.Scale.Data recipe models: table = class name, key `Id`
+-- Tables as the Dommel stand-in maps Minoza.Scale.Core's Minoza.Scale.Data recipe models: table = class name, key `Id`
 -- auto-increment, enums as their number, list properties (Recipe.RecipeSteps, RecipeProduction.Steps) no columns.
 -- StepType: 0 Weight/Weigh, 1 Percentage/ReWeigh, 2 Time/Timer/Wait, 3 Manual.
 -- RecipeUnit: 0 Kilogram, 1 Gram, 2 Milligram, 3 Percent, 4 Hour, 5 Minute.

@@ -1,6 +1,6 @@
 /*
  * Stands in for the WinForms BlazorWebView control of Microsoft.AspNetCore.Components.WebView.WindowsForms (not
- * served). A plain stand-in for a host: it keeps the settings that 004's MainWindow gives it (HostPage, Services,
+ * served). A plain stand-in for a host: it keeps the settings that Minoza.Kitchen.Scale's MainWindow gives it (HostPage, Services,
  * RootComponents, the initializing/initialized events) and holds the WebView2 control of the served
  * Microsoft.Web.WebView2 package, but it does not bridge Blazor into that control (the renderer host is not
  * rebuilt). Off Windows the page is shown by stubs/WebViewHost instead.

@@ -1,7 +1,7 @@
 -- A little data to try the butcher screens on a fresh butcher database (made by `--create-butcher-db`):
 -- suppliers, an open delivery with lines, animal types, breeds, farmers, products with PLU and shelf life,
 -- product groups per animal type, a cut relation, customers and the shop's EG number.
--- Apply once:  mariadb -h127.0.0.1 -P3307 -uroot slagerij < 003_MinozaScaleShared/start/seed-butcher.sql
+-- Apply once:  mariadb -h127.0.0.1 -P3307 -uroot slagerij < Minoza.Scale.Start/seed-butcher.sql
 
 UPDATE `bedrijfsgegevens` SET `EgNummer` = 'NL 1234 EG' WHERE `Id` = 1;
 

@@ -38,7 +38,7 @@ static class Program
         services.AddSingleton<IAppLifetimeService>(new AppLifetime(stop));
         await using var provider = services.BuildServiceProvider();
 
-        // The butcher database from 006's model (all tables + seed), as no migration makes the later tables.
+        // The butcher database from Slagerij.Core.Data's model (all tables + seed), as no migration makes the later tables.
         if (args.Contains("--create-butcher-db"))
         {
             using var butcher = provider.GetRequiredService<IDbConnectionFactory>().CreateButcherConnection();

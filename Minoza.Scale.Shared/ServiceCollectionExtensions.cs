@@ -68,7 +68,7 @@ public static class ServiceCollectionExtensions
         return services;
     }
 
-    // The agent link, started as 004's ScaleAgentService does: the app's status (GetAppStatus) goes to the agent on
+    // The agent link, started as Minoza.Kitchen.Scale's ScaleAgentService does: the app's status (GetAppStatus) goes to the agent on
     // every (re)connect and after a settings change; the agent's exit request closes the app.
     public static void StartScaleAgent(this IServiceProvider provider)
     {

@@ -1,6 +1,6 @@
 /*
- * P/Invoke declarations for the Kontron JIDA board driver (jida.dll), written from the calls that 001
- * UcWeightService and 003 JidaBoardLocator, JidaBoardService and UcWeightService make. The driver returns
+ * P/Invoke declarations for the Kontron JIDA board driver (jida.dll), written from the calls that Minoza.Scale.Hardware
+ * UcWeightService and Minoza.Scale.Shared JidaBoardLocator, JidaBoardService and UcWeightService make. The driver returns
  * Windows BOOLs; names are ANSI, and with CharSet.Ansi the runtime also finds an entry point named with an A.
  */
 using System.Runtime.InteropServices;
