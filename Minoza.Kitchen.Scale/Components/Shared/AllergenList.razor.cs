@@ -10,29 +10,29 @@ public class AllergenList : ComponentBase
 
     [Parameter] public Allergens MayContain { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "allergens");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "allergens");
         foreach (Allergens allergen in AllergenInfo.Split(Allergens))
         {
-            __builder.OpenElement(2, "span");
-            __builder.AddAttribute(3, "class", "allergen");
-            __builder.AddContent(4, AllergenInfo.DutchName(allergen));
-            __builder.CloseElement();
+            builder.OpenElement(2, "span");
+            builder.AddAttribute(3, "class", "allergen");
+            builder.AddContent(4, AllergenInfo.DutchName(allergen));
+            builder.CloseElement();
         }
         foreach (Allergens trace in AllergenInfo.Split(MayContain))
         {
-            __builder.OpenElement(5, "span");
-            __builder.AddAttribute(6, "class", "allergen trace");
-            __builder.AddContent(7, "sporen ");
-            __builder.AddContent(8, AllergenInfo.DutchName(trace).ToLowerInvariant());
-            __builder.CloseElement();
+            builder.OpenElement(5, "span");
+            builder.AddAttribute(6, "class", "allergen trace");
+            builder.AddContent(7, "sporen ");
+            builder.AddContent(8, AllergenInfo.DutchName(trace).ToLowerInvariant());
+            builder.CloseElement();
         }
         if (Allergens == default && MayContain == default)
         {
-            __builder.AddMarkupContent(9, "<span class=\"muted small\">Geen allergenen</span>");
+            builder.AddMarkupContent(9, "<span class=\"muted small\">Geen allergenen</span>");
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }
