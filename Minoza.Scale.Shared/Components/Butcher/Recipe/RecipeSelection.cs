@@ -61,72 +61,72 @@ public class RecipeSelection : ComponentBase
         NavManager.NavigateTo(url);
     }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
         // While loading, the loader is the only output, and the return skips all markup below.
         if (IsLoading)
         {
-            __builder.OpenComponent<Shared.ScaleLoader>(0);
-            __builder.CloseComponent();
+            builder.OpenComponent<ScaleLoader>(0);
+            builder.CloseComponent();
             return;
         }
 
         // recipes → new production
-        __builder.OpenElement(1, "div");
-        __builder.AddAttribute(2, "class", "sl-page recipes");
-        __builder.AddAttribute(3, "b-v0jpjw1qo0");
-        __builder.OpenElement(4, "div");
-        __builder.AddAttribute(5, "class", "sl-main");
-        __builder.AddAttribute(6, "b-v0jpjw1qo0");
-        __builder.AddMarkupContent(7, "<div class=\"sl-header\" b-v0jpjw1qo0><div class=\"sl-title\" b-v0jpjw1qo0>Productie<small b-v0jpjw1qo0>Kies een recept om te starten</small></div></div>");
+        builder.OpenElement(1, "div");
+        builder.AddAttribute(2, "class", "sl-page recipes");
+        builder.AddAttribute(3, "b-v0jpjw1qo0");
+        builder.OpenElement(4, "div");
+        builder.AddAttribute(5, "class", "sl-main");
+        builder.AddAttribute(6, "b-v0jpjw1qo0");
+        builder.AddMarkupContent(7, "<div class=\"sl-header\" b-v0jpjw1qo0><div class=\"sl-title\" b-v0jpjw1qo0>Productie<small b-v0jpjw1qo0>Kies een recept om te starten</small></div></div>");
         // With no recipes, a hint to create them in the Manager replaces the tile grid completely.
         if (Recipes.Length == 0)
         {
-            __builder.AddMarkupContent(8, "<div class=\"sl-empty\" b-v0jpjw1qo0><i class=\"fa fa-book-open\" b-v0jpjw1qo0></i>Nog geen recepten. Maak ze aan in de Manager.</div>");
+            builder.AddMarkupContent(8, "<div class=\"sl-empty\" b-v0jpjw1qo0><i class=\"fa fa-book-open\" b-v0jpjw1qo0></i>Nog geen recepten. Maak ze aan in de Manager.</div>");
         }
         else
         {
             // recipe tiles
-            __builder.OpenElement(9, "div");
-            __builder.AddAttribute(10, "class", "sl-tiles recipe-tiles");
-            __builder.AddAttribute(11, "b-v0jpjw1qo0");
+            builder.OpenElement(9, "div");
+            builder.AddAttribute(10, "class", "sl-tiles recipe-tiles");
+            builder.AddAttribute(11, "b-v0jpjw1qo0");
             foreach (var recipe in Recipes)
             {
                 // Navigate(start production with this recipe)
-                __builder.OpenComponent<TouchElement>(12);
-                __builder.AddAttribute(13, "Class", "sl-tile");
+                builder.OpenComponent<TouchElement>(12);
+                builder.AddAttribute(13, "Class", "sl-tile");
                 // Each tile's lambda captures its own foreach variable, so a tile for recipe Id 7
                 // navigates to /recipe/7/production/start.
-                __builder.AddAttribute(14, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, (System.Action)(() => Navigate($"/recipe/{recipe.Id}/production/start")))));
-                __builder.AddAttribute(15, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+                builder.AddAttribute(14, "OnClick", EventCallback.Factory.Create(this, () => Navigate($"/recipe/{recipe.Id}/production/start")));
+                builder.AddAttribute(15, "ChildContent", (RenderFragment)(tileBuilder =>
                 {
-                    __builder2.AddMarkupContent(16, "<i class=\"fa fa-book-open\" b-v0jpjw1qo0></i>\r\n                            ");
-                    __builder2.OpenElement(17, "span");
-                    __builder2.AddAttribute(18, "class", "name");
-                    __builder2.AddAttribute(19, "b-v0jpjw1qo0");
-                    __builder2.AddContent(20, recipe.Name);
-                    __builder2.CloseElement();
+                    tileBuilder.AddMarkupContent(16, "<i class=\"fa fa-book-open\" b-v0jpjw1qo0></i>\r\n                            ");
+                    tileBuilder.OpenElement(17, "span");
+                    tileBuilder.AddAttribute(18, "class", "name");
+                    tileBuilder.AddAttribute(19, "b-v0jpjw1qo0");
+                    tileBuilder.AddContent(20, recipe.Name);
+                    tileBuilder.CloseElement();
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
-            __builder.CloseElement();
+            builder.CloseElement();
         }
 
-        __builder.CloseElement();
-        __builder.AddMarkupContent(21, "\r\n\r\n        ");
+        builder.CloseElement();
+        builder.AddMarkupContent(21, "\r\n\r\n        ");
         // running productions side
-        __builder.OpenElement(22, "div");
-        __builder.AddAttribute(23, "class", "sl-side running");
-        __builder.AddAttribute(24, "b-v0jpjw1qo0");
-        __builder.AddMarkupContent(25, "<span class=\"sl-label\" b-v0jpjw1qo0>Lopende productie</span>\r\n            ");
-        __builder.OpenElement(26, "div");
-        __builder.AddAttribute(27, "class", "sl-scroll sl-list");
-        __builder.AddAttribute(28, "b-v0jpjw1qo0");
+        builder.OpenElement(22, "div");
+        builder.AddAttribute(23, "class", "sl-side running");
+        builder.AddAttribute(24, "b-v0jpjw1qo0");
+        builder.AddMarkupContent(25, "<span class=\"sl-label\" b-v0jpjw1qo0>Lopende productie</span>\r\n            ");
+        builder.OpenElement(26, "div");
+        builder.AddAttribute(27, "class", "sl-scroll sl-list");
+        builder.AddAttribute(28, "b-v0jpjw1qo0");
         // The empty message is added when there are no productions; the loop below then adds
         // nothing.
         if (Productions.Length == 0)
         {
-            __builder.AddMarkupContent(29, "<div class=\"none\" b-v0jpjw1qo0>Geen lopende productie</div>");
+            builder.AddMarkupContent(29, "<div class=\"none\" b-v0jpjw1qo0>Geen lopende productie</div>");
         }
 
         foreach (var production in Productions)
@@ -144,75 +144,75 @@ public class RecipeSelection : ComponentBase
                             s.Id == production.ActiveStep)
                          ?? production.Steps.FirstOrDefault(s =>
                              !s.DateCompleted.HasValue);
-            __builder.OpenComponent<TouchElement>(30);
-            __builder.AddAttribute(31, "Class", "sl-panel production");
+            builder.OpenComponent<TouchElement>(30);
+            builder.AddAttribute(31, "Class", "sl-panel production");
             // Tapping a running production opens its details page by production Id.
-            __builder.AddAttribute(32, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, (System.Action)(() => Navigate($"/production/{production.Id}/details")))));
-            __builder.AddAttribute(33, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+            builder.AddAttribute(32, "OnClick", EventCallback.Factory.Create(this, () => Navigate($"/production/{production.Id}/details")));
+            builder.AddAttribute(33, "ChildContent", (RenderFragment)(panelBuilder =>
             {
-                __builder2.OpenElement(34, "div");
-                __builder2.AddAttribute(35, "class", "head");
-                __builder2.AddAttribute(36, "b-v0jpjw1qo0");
-                __builder2.OpenElement(37, "span");
-                __builder2.AddAttribute(38, "class", "name");
-                __builder2.AddAttribute(39, "b-v0jpjw1qo0");
-                __builder2.AddContent(40, production.Name);
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(41, "\r\n                            ");
-                __builder2.OpenElement(42, "span");
-                __builder2.AddAttribute(43, "class", "sl-tag dark");
-                __builder2.AddAttribute(44, "b-v0jpjw1qo0");
-                __builder2.AddContent(45, production.BatchNumber);
-                __builder2.CloseElement();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(46, "\r\n                        ");
-                __builder2.OpenElement(47, "div");
-                __builder2.AddAttribute(48, "class", "step");
-                __builder2.AddAttribute(49, "b-v0jpjw1qo0");
+                panelBuilder.OpenElement(34, "div");
+                panelBuilder.AddAttribute(35, "class", "head");
+                panelBuilder.AddAttribute(36, "b-v0jpjw1qo0");
+                panelBuilder.OpenElement(37, "span");
+                panelBuilder.AddAttribute(38, "class", "name");
+                panelBuilder.AddAttribute(39, "b-v0jpjw1qo0");
+                panelBuilder.AddContent(40, production.Name);
+                panelBuilder.CloseElement();
+                panelBuilder.AddMarkupContent(41, "\r\n                            ");
+                panelBuilder.OpenElement(42, "span");
+                panelBuilder.AddAttribute(43, "class", "sl-tag dark");
+                panelBuilder.AddAttribute(44, "b-v0jpjw1qo0");
+                panelBuilder.AddContent(45, production.BatchNumber);
+                panelBuilder.CloseElement();
+                panelBuilder.CloseElement();
+                panelBuilder.AddMarkupContent(46, "\r\n                        ");
+                panelBuilder.OpenElement(47, "div");
+                panelBuilder.AddAttribute(48, "class", "step");
+                panelBuilder.AddAttribute(49, "b-v0jpjw1qo0");
                 // A null active step shows the ready-to-close text. Otherwise the step number is
                 // its list position plus one, so the third step reads "Stap 3: name".
-                __builder2.AddContent(50, active == null
+                panelBuilder.AddContent(50, active == null
                                 ? "Klaar om af te sluiten"
                                 : $"Stap {production.Steps.IndexOf(active) + 1}: {active.Name}");
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(51, "\r\n                        ");
-                __builder2.OpenElement(52, "div");
-                __builder2.AddAttribute(53, "class", "bar");
-                __builder2.AddAttribute(54, "b-v0jpjw1qo0");
-                __builder2.OpenElement(55, "div");
-                __builder2.AddAttribute(56, "class", "fill");
+                panelBuilder.CloseElement();
+                panelBuilder.AddMarkupContent(51, "\r\n                        ");
+                panelBuilder.OpenElement(52, "div");
+                panelBuilder.AddAttribute(53, "class", "bar");
+                panelBuilder.AddAttribute(54, "b-v0jpjw1qo0");
+                panelBuilder.OpenElement(55, "div");
+                panelBuilder.AddAttribute(56, "class", "fill");
                 // Integer percentage that truncates: 3 of 4 done gives 75%, 2 of 3 gives 66%, and
                 // 0 steps gives 0 * 100 / 1 = 0%.
-                __builder2.AddAttribute(57, "style", "width: " + (done * 100 / total).ToString() + "%");
-                __builder2.AddAttribute(58, "b-v0jpjw1qo0");
-                __builder2.CloseElement();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(59, "\r\n                        ");
-                __builder2.OpenElement(60, "div");
-                __builder2.AddAttribute(61, "class", "foot");
-                __builder2.AddAttribute(62, "b-v0jpjw1qo0");
-                __builder2.OpenElement(63, "span");
-                __builder2.AddAttribute(64, "b-v0jpjw1qo0");
-                __builder2.AddContent(65, done);
-                __builder2.AddContent(66, "/");
+                panelBuilder.AddAttribute(57, "style", "width: " + (done * 100 / total).ToString() + "%");
+                panelBuilder.AddAttribute(58, "b-v0jpjw1qo0");
+                panelBuilder.CloseElement();
+                panelBuilder.CloseElement();
+                panelBuilder.AddMarkupContent(59, "\r\n                        ");
+                panelBuilder.OpenElement(60, "div");
+                panelBuilder.AddAttribute(61, "class", "foot");
+                panelBuilder.AddAttribute(62, "b-v0jpjw1qo0");
+                panelBuilder.OpenElement(63, "span");
+                panelBuilder.AddAttribute(64, "b-v0jpjw1qo0");
+                panelBuilder.AddContent(65, done);
+                panelBuilder.AddContent(66, "/");
                 // Uses the raw step count, not the clamped total, so a production without steps
                 // reads "0/0 stappen".
-                __builder2.AddContent(67, production.Steps.Count);
-                __builder2.AddContent(68, " stappen");
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(69, "\r\n                            ");
-                __builder2.OpenElement(70, "span");
-                __builder2.AddAttribute(71, "b-v0jpjw1qo0");
+                panelBuilder.AddContent(67, production.Steps.Count);
+                panelBuilder.AddContent(68, " stappen");
+                panelBuilder.CloseElement();
+                panelBuilder.AddMarkupContent(69, "\r\n                            ");
+                panelBuilder.OpenElement(70, "span");
+                panelBuilder.AddAttribute(71, "b-v0jpjw1qo0");
                 // Abbreviated weekday plus 24-hour time, formatted in the current culture.
-                __builder2.AddContent(72, production.DateCreated.ToString("ddd HH:mm"));
-                __builder2.CloseElement();
-                __builder2.CloseElement();
+                panelBuilder.AddContent(72, production.DateCreated.ToString("ddd HH:mm"));
+                panelBuilder.CloseElement();
+                panelBuilder.CloseElement();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
 
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -126,89 +126,89 @@ public class PrimairProduction : ComponentBase, IDisposable
     public void Dispose()
         => WeightService.OnChange -= OnWeightChanged;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (_isLoading)
         {
-            __builder.OpenComponent<ScaleLoader>(0);
-            __builder.CloseComponent();
+            builder.OpenComponent<ScaleLoader>(0);
+            builder.CloseComponent();
             return;
         }
 
-        __builder.OpenElement(1, "div");
-        __builder.AddAttribute(2, "class", "sl-page column primair");
-        __builder.OpenElement(3, "div");
-        __builder.AddAttribute(4, "class", "weight-section");
-        __builder.OpenComponent<StockWeightSection>(5);
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(6, "\n        ");
-        __builder.OpenElement(7, "div");
-        __builder.AddAttribute(8, "class", "sl-main");
-        __builder.OpenElement(9, "div");
-        __builder.AddAttribute(10, "class", "batch-bar sl-panel");
-        __builder.OpenElement(11, "div");
-        __builder.AddAttribute(12, "class", "batch-number");
-        __builder.AddMarkupContent(13, "<span class=\"sl-label\">Batch</span>\n                    ");
-        __builder.AddContent(14, string.IsNullOrEmpty(BatchInfo.Batch.ExternBatchNummer) ? BatchInfo.Batch.VerzamelBatctNummer : BatchInfo.Batch.ExternBatchNummer);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(15, "\n                ");
-        __builder.OpenElement(16, "div");
-        __builder.AddAttribute(17, "class", "batch-meta");
-        __builder.AddContent(18, BatchInfo.Batch.Datum.ToString("dd-MM-yyyy"));
+        builder.OpenElement(1, "div");
+        builder.AddAttribute(2, "class", "sl-page column primair");
+        builder.OpenElement(3, "div");
+        builder.AddAttribute(4, "class", "weight-section");
+        builder.OpenComponent<StockWeightSection>(5);
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(6, "\n        ");
+        builder.OpenElement(7, "div");
+        builder.AddAttribute(8, "class", "sl-main");
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "batch-bar sl-panel");
+        builder.OpenElement(11, "div");
+        builder.AddAttribute(12, "class", "batch-number");
+        builder.AddMarkupContent(13, "<span class=\"sl-label\">Batch</span>\n                    ");
+        builder.AddContent(14, string.IsNullOrEmpty(BatchInfo.Batch.ExternBatchNummer) ? BatchInfo.Batch.VerzamelBatctNummer : BatchInfo.Batch.ExternBatchNummer);
+        builder.CloseElement();
+        builder.AddMarkupContent(15, "\n                ");
+        builder.OpenElement(16, "div");
+        builder.AddAttribute(17, "class", "batch-meta");
+        builder.AddContent(18, BatchInfo.Batch.Datum.ToString("dd-MM-yyyy"));
         var origin = BatchInfo.Batch.Ras?.Naam ?? BatchInfo.Batch.Leveracier?.Naam;
         if (origin != null)
         {
-            __builder.OpenElement(19, "span");
-            __builder.AddMarkupContent(20, " · ");
-            __builder.AddContent(21, origin);
-            __builder.CloseElement();
+            builder.OpenElement(19, "span");
+            builder.AddMarkupContent(20, " · ");
+            builder.AddContent(21, origin);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
         if (AnimalId.HasValue)
         {
-            __builder.OpenElement(22, "div");
-            __builder.AddAttribute(23, "class", "sl-tag counter animal");
-            __builder.AddMarkupContent(24, "<i class=\"fa fa-tag\"></i> Dier ");
-            __builder.AddContent(25, AnimalNumber);
-            __builder.CloseElement();
+            builder.OpenElement(22, "div");
+            builder.AddAttribute(23, "class", "sl-tag counter animal");
+            builder.AddMarkupContent(24, "<i class=\"fa fa-tag\"></i> Dier ");
+            builder.AddContent(25, AnimalNumber);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(26, "\n\n            ");
-        __builder.OpenElement(27, "div");
-        __builder.AddAttribute(28, "class", "sl-tiles products");
+        builder.CloseElement();
+        builder.AddMarkupContent(26, "\n\n            ");
+        builder.OpenElement(27, "div");
+        builder.AddAttribute(28, "class", "sl-tiles products");
         foreach (var product in PagedProducts)
         {
-            __builder.OpenComponent<TouchElement>(29);
-            __builder.AddAttribute(30, "Class", "sl-tile");
-            __builder.AddAttribute(31, "OnClick", EventCallback.Factory.Create(this, () => AddToStock(product)));
-            __builder.AddAttribute(32, "ChildContent", new RenderFragment(__builder2 =>
+            builder.OpenComponent<TouchElement>(29);
+            builder.AddAttribute(30, "Class", "sl-tile");
+            builder.AddAttribute(31, "OnClick", EventCallback.Factory.Create(this, () => AddToStock(product)));
+            builder.AddAttribute(32, "ChildContent", new RenderFragment(tileBuilder =>
             {
-                __builder2.OpenElement(33, "span");
-                __builder2.AddAttribute(34, "class", "name");
-                __builder2.AddContent(35, string.IsNullOrEmpty(product.ProductieNaam) ? product.Naam : product.ProductieNaam);
-                __builder2.CloseElement();
+                tileBuilder.OpenElement(33, "span");
+                tileBuilder.AddAttribute(34, "class", "name");
+                tileBuilder.AddContent(35, string.IsNullOrEmpty(product.ProductieNaam) ? product.Naam : product.ProductieNaam);
+                tileBuilder.CloseElement();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(36, "\n\n            ");
-        __builder.OpenElement(37, "div");
-        __builder.AddAttribute(38, "class", "sl-pager");
-        __builder.OpenElement(39, "button");
-        __builder.AddAttribute(40, "class", "page-btn " + (ProductPageNumber > 1 ? "" : "disabled"));
-        __builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(ProductPageNumber - 1)));
-        __builder.AddMarkupContent(42, "<i class=\"fa fa-chevron-left\"></i>");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(43, "\n                ");
-        __builder.AddMarkupContent(44, "<span class=\"page-text\">Leg het deel op de weegschaal en tik het product aan</span>\n                ");
-        __builder.OpenElement(45, "button");
-        __builder.AddAttribute(46, "class", "page-btn " + (ProductPageNumber < ProductPages ? "" : "disabled"));
-        __builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(ProductPageNumber + 1)));
-        __builder.AddMarkupContent(48, "<i class=\"fa fa-chevron-right\"></i>");
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(36, "\n\n            ");
+        builder.OpenElement(37, "div");
+        builder.AddAttribute(38, "class", "sl-pager");
+        builder.OpenElement(39, "button");
+        builder.AddAttribute(40, "class", "page-btn " + (ProductPageNumber > 1 ? "" : "disabled"));
+        builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(ProductPageNumber - 1)));
+        builder.AddMarkupContent(42, "<i class=\"fa fa-chevron-left\"></i>");
+        builder.CloseElement();
+        builder.AddMarkupContent(43, "\n                ");
+        builder.AddMarkupContent(44, "<span class=\"page-text\">Leg het deel op de weegschaal en tik het product aan</span>\n                ");
+        builder.OpenElement(45, "button");
+        builder.AddAttribute(46, "class", "page-btn " + (ProductPageNumber < ProductPages ? "" : "disabled"));
+        builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleProductChangePage(ProductPageNumber + 1)));
+        builder.AddMarkupContent(48, "<i class=\"fa fa-chevron-right\"></i>");
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -64,106 +64,106 @@ public class BatchSelection : ComponentBase
         PagedBatches = list.Skip((batchPageNumber - 1) * batchPageSize).Take(batchPageSize).ToArray();
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (IsLoading)
         {
-            __builder.OpenComponent<ScaleLoader>(0);
-            __builder.CloseComponent();
+            builder.OpenComponent<ScaleLoader>(0);
+            builder.CloseComponent();
             return;
         }
 
-        __builder.OpenElement(1, "div");
-        __builder.AddAttribute(2, "class", "sl-page column batch-selection");
-        __builder.OpenElement(3, "div");
-        __builder.AddAttribute(4, "class", "sl-main");
-        __builder.OpenElement(5, "div");
-        __builder.AddAttribute(6, "class", "sl-header");
-        __builder.AddMarkupContent(7, "<div class=\"sl-title\">Batches<small>Kies de batch die je gaat uitsnijden, of scan een karkas</small></div>\n                ");
-        __builder.OpenElement(8, "button");
-        __builder.AddAttribute(9, "class", "touch-btn small");
-        __builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NavManager.NavigateTo("/butcher/stock/clearance/manual")));
-        __builder.AddMarkupContent(11, "<i class=\"fa fa-pen\"></i>\n                    ");
-        __builder.AddMarkupContent(12, "<span>Karkas zonder barcode</span>");
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(13, "\n\n            ");
-        __builder.OpenElement(14, "div");
-        __builder.AddAttribute(15, "class", "sl-chips");
+        builder.OpenElement(1, "div");
+        builder.AddAttribute(2, "class", "sl-page column batch-selection");
+        builder.OpenElement(3, "div");
+        builder.AddAttribute(4, "class", "sl-main");
+        builder.OpenElement(5, "div");
+        builder.AddAttribute(6, "class", "sl-header");
+        builder.AddMarkupContent(7, "<div class=\"sl-title\">Batches<small>Kies de batch die je gaat uitsnijden, of scan een karkas</small></div>\n                ");
+        builder.OpenElement(8, "button");
+        builder.AddAttribute(9, "class", "touch-btn small");
+        builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NavManager.NavigateTo("/butcher/stock/clearance/manual")));
+        builder.AddMarkupContent(11, "<i class=\"fa fa-pen\"></i>\n                    ");
+        builder.AddMarkupContent(12, "<span>Karkas zonder barcode</span>");
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(13, "\n\n            ");
+        builder.OpenElement(14, "div");
+        builder.AddAttribute(15, "class", "sl-chips");
         foreach (var sort in Sorts)
         {
-            __builder.OpenElement(16, "button");
-            __builder.AddAttribute(17, "class", "sl-chip " + (sort.Id == SelectedSort?.Id ? "selected" : ""));
-            __builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectGroup(sort)));
-            __builder.AddContent(19, sort.Naam);
-            __builder.AddMarkupContent(20, "\n                        ");
-            __builder.OpenElement(21, "span");
-            __builder.AddAttribute(22, "class", "count");
-            __builder.AddContent(23, Batches.Count(i => i.DierSoort?.Id == sort.Id));
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(16, "button");
+            builder.AddAttribute(17, "class", "sl-chip " + (sort.Id == SelectedSort?.Id ? "selected" : ""));
+            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectGroup(sort)));
+            builder.AddContent(19, sort.Naam);
+            builder.AddMarkupContent(20, "\n                        ");
+            builder.OpenElement(21, "span");
+            builder.AddAttribute(22, "class", "count");
+            builder.AddContent(23, Batches.Count(i => i.DierSoort?.Id == sort.Id));
+            builder.CloseElement();
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
 
         if (PagedBatches.Length == 0)
         {
-            __builder.OpenElement(24, "div");
-            __builder.AddAttribute(25, "class", "sl-empty");
-            __builder.AddMarkupContent(26, "<i class=\"fa fa-box-open\"></i>\n                    Geen batches van ");
-            __builder.AddContent(27, SelectedSort?.Naam);
-            __builder.AddMarkupContent(28, ".\n                ");
-            __builder.CloseElement();
+            builder.OpenElement(24, "div");
+            builder.AddAttribute(25, "class", "sl-empty");
+            builder.AddMarkupContent(26, "<i class=\"fa fa-box-open\"></i>\n                    Geen batches van ");
+            builder.AddContent(27, SelectedSort?.Naam);
+            builder.AddMarkupContent(28, ".\n                ");
+            builder.CloseElement();
         }
         else
         {
-            __builder.OpenElement(29, "div");
-            __builder.AddAttribute(30, "class", "sl-tiles batches");
+            builder.OpenElement(29, "div");
+            builder.AddAttribute(30, "class", "sl-tiles batches");
             foreach (var batch in PagedBatches)
             {
-                __builder.OpenComponent<TouchElement>(31);
-                __builder.AddAttribute(32, "Class", "sl-tile");
-                __builder.AddAttribute(33, "OnClick", EventCallback.Factory.Create(this, () => SelectBatch(batch)));
-                __builder.AddAttribute(34, "ChildContent", new RenderFragment(__builder2 =>
+                builder.OpenComponent<TouchElement>(31);
+                builder.AddAttribute(32, "Class", "sl-tile");
+                builder.AddAttribute(33, "OnClick", EventCallback.Factory.Create(this, () => SelectBatch(batch)));
+                builder.AddAttribute(34, "ChildContent", new RenderFragment(tileBuilder =>
                 {
-                    __builder2.OpenElement(35, "span");
-                    __builder2.AddAttribute(36, "class", "name");
-                    __builder2.AddContent(37, string.IsNullOrEmpty(batch.ExternBatchNummer) ? batch.VerzamelBatctNummer : batch.ExternBatchNummer);
-                    __builder2.CloseElement();
-                    __builder2.AddMarkupContent(38, "\n                            ");
-                    __builder2.OpenElement(39, "span");
-                    __builder2.AddAttribute(40, "class", "sub");
-                    __builder2.AddContent(41, batch.Datum.ToString("dd-MM-yy"));
-                    __builder2.AddContent(42, batch.Leveracier == null ? "" : " · " + batch.Leveracier.Naam);
-                    __builder2.CloseElement();
+                    tileBuilder.OpenElement(35, "span");
+                    tileBuilder.AddAttribute(36, "class", "name");
+                    tileBuilder.AddContent(37, string.IsNullOrEmpty(batch.ExternBatchNummer) ? batch.VerzamelBatctNummer : batch.ExternBatchNummer);
+                    tileBuilder.CloseElement();
+                    tileBuilder.AddMarkupContent(38, "\n                            ");
+                    tileBuilder.OpenElement(39, "span");
+                    tileBuilder.AddAttribute(40, "class", "sub");
+                    tileBuilder.AddContent(41, batch.Datum.ToString("dd-MM-yy"));
+                    tileBuilder.AddContent(42, batch.Leveracier == null ? "" : " · " + batch.Leveracier.Naam);
+                    tileBuilder.CloseElement();
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
-            __builder.CloseElement();
+            builder.CloseElement();
         }
 
-        __builder.OpenElement(43, "div");
-        __builder.AddAttribute(44, "class", "sl-pager");
-        __builder.OpenElement(45, "button");
-        __builder.AddAttribute(46, "class", "page-btn " + (batchPageNumber > 1 ? "" : "disabled"));
-        __builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber - 1, beep: true)));
-        __builder.AddMarkupContent(48, "<i class=\"fa fa-chevron-left\"></i>");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(49, "\n                ");
-        __builder.OpenElement(50, "span");
-        __builder.AddAttribute(51, "class", "page-text");
-        __builder.AddContent(52, "Pagina ");
-        __builder.AddContent(53, batchPageNumber);
-        __builder.AddContent(54, " van ");
-        __builder.AddContent(55, BatchPages);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(56, "\n                ");
-        __builder.OpenElement(57, "button");
-        __builder.AddAttribute(58, "class", "page-btn " + (batchPageNumber < BatchPages ? "" : "disabled"));
-        __builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber + 1, beep: true)));
-        __builder.AddMarkupContent(60, "<i class=\"fa fa-chevron-right\"></i>");
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.OpenElement(43, "div");
+        builder.AddAttribute(44, "class", "sl-pager");
+        builder.OpenElement(45, "button");
+        builder.AddAttribute(46, "class", "page-btn " + (batchPageNumber > 1 ? "" : "disabled"));
+        builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber - 1, beep: true)));
+        builder.AddMarkupContent(48, "<i class=\"fa fa-chevron-left\"></i>");
+        builder.CloseElement();
+        builder.AddMarkupContent(49, "\n                ");
+        builder.OpenElement(50, "span");
+        builder.AddAttribute(51, "class", "page-text");
+        builder.AddContent(52, "Pagina ");
+        builder.AddContent(53, batchPageNumber);
+        builder.AddContent(54, " van ");
+        builder.AddContent(55, BatchPages);
+        builder.CloseElement();
+        builder.AddMarkupContent(56, "\n                ");
+        builder.OpenElement(57, "button");
+        builder.AddAttribute(58, "class", "page-btn " + (batchPageNumber < BatchPages ? "" : "disabled"));
+        builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleBatchChangePage(batchPageNumber + 1, beep: true)));
+        builder.AddMarkupContent(60, "<i class=\"fa fa-chevron-right\"></i>");
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
     }
 }
