@@ -68,7 +68,7 @@ public class RemoteSessionService
         SetLocalActive(true);
         try
         {
-            await RemoteSessionBridge.RunAsync(relayUrl, "127.0.0.1", 5900, cancellation.Token);
+            await RemoteSessionBridge.RunAsync(relayUrl, "127.0.0.1", RemoteSessionBridge.DefaultVncPort, cancellation.Token);
         }
         catch
         {
