@@ -160,7 +160,7 @@ public class UcWeightService : WeightService
 
                 // Open yields a board number and name as a pair; when it returns null the
                 // positional pattern fails and start stops again here.
-                if (JidaBoardLocator.Open(DeviceSettings.JidaBoardName, _log) is not (var boardNumber, var boardName))
+                if (JidaBoardLocator.Open(DeviceSettings.JidaBoardName, _log) is not (var boardHandle, var boardName))
                 {
                     _logger.LogError(
                         "No JIDA board found (configured: {Board}), the loadcell will not report weights",
@@ -169,7 +169,7 @@ public class UcWeightService : WeightService
                     return;
                 }
                 BoardName = boardName;
-                _ucLoadcell = new UcLoadcell(boardNumber);
+                _ucLoadcell = new UcLoadcell(boardHandle);
                 _logger.LogInformation("JIDA board {Board} opened", boardName);
 
                 // Unlock runs before the init bytes are written; its result is only logged, so
