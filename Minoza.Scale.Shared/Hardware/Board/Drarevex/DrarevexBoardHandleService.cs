@@ -23,18 +23,18 @@ namespace Minoza.Scale.Shared.Hardware.Board.Drarevex
 
         public int GetBootCount()
         {
-            int BootCountValue = 0;
-            KEApiGetBootCounter(out BootCountValue);
+            int bootCount = 0;
+            KEApiGetBootCounter(out bootCount);
 
-            return BootCountValue;
+            return bootCount;
         }
 
         public int GetBacklightValue()
         {
-            int BacklightValue = 0;
-            KEApiGetBacklightValue(1, out BacklightValue);
+            int backlightValue = 0;
+            KEApiGetBacklightValue(1, out backlightValue);
 
-            return BacklightValue;
+            return backlightValue;
         }
 
         public bool SetBacklightValue(int backlightValue)
