@@ -63,9 +63,9 @@ namespace Minoza.Scale.Shared
 
                 }
 
-                var modalParamaters = new ModalParameters();
-                modalParamaters.Add("CancellationTokenSource", source);
-                modalReference = _modalService?.Show<PrintLabelModal>(null, modalParamaters, new ModalOptions()
+                var modalParameters = new ModalParameters();
+                modalParameters.Add("CancellationTokenSource", source);
+                modalReference = _modalService?.Show<PrintLabelModal>(null, modalParameters, new ModalOptions()
                 {
                     HideHeader = true,
                     DisableBackgroundCancel = true
