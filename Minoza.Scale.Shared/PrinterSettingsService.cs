@@ -59,7 +59,7 @@ namespace Minoza.Scale.Shared
         {
             try
             {
-                var digits = intToArray(value);
+                var digits = ToDigits(value);
                 var command = new byte[] { 0x2, 0x1b, 79, 48, 48, 48 };
 
                 if (digits.Length is 3)
@@ -137,8 +137,8 @@ namespace Minoza.Scale.Shared
                     }
 
 
-                    int lastComamndId = 2 + commands.Length;
-                    printer.Write(new byte[] { (byte)lastComamndId, 27, 108, 48 }, timeOut, out transferredPrinter);
+                    int lastCommandId = 2 + commands.Length;
+                    printer.Write(new byte[] { (byte)lastCommandId, 27, 108, 48 }, timeOut, out transferredPrinter);
                     printReader.Read(printerBuff, timeOut, out transferredPrinter);
 
                     printer.Reset();
@@ -188,9 +188,9 @@ namespace Minoza.Scale.Shared
                     {
                         string result = string.Empty;
 
-                        foreach (var settingAddres in setting.Addresses)
+                        foreach (var settingAddress in setting.Addresses)
                         {
-                            result += Encoding.Default.GetString(new[] { printerBuff[settingAddres] });
+                            result += Encoding.Default.GetString(new[] { printerBuff[settingAddress] });
                             Console.WriteLine(result);
                         }
 
@@ -232,7 +232,7 @@ namespace Minoza.Scale.Shared
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine(e.StackTrace.ToString());
+                    Console.WriteLine(e.StackTrace);
                     printer.Reset();
                     printer.Abort();
                     printer.Dispose();
@@ -246,17 +246,17 @@ namespace Minoza.Scale.Shared
         }
 
 
-        static int[] intToArray(int num)
+        static int[] ToDigits(int num)
         {
-            List<int> digit_list = new List<int>();
+            List<int> digits = new List<int>();
 
             do
             {
-                digit_list.Insert(0, num % 10);
+                digits.Insert(0, num % 10);
                 num = num / 10;
             } while (num > 0);
 
-            return digit_list.ToArray();
+            return digits.ToArray();
         }
 
     }
