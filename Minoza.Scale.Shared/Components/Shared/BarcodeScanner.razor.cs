@@ -47,7 +47,7 @@ public class BarcodeScanner : ComponentBase
         builder.OpenComponent<EditForm>(0);
         // The form's model is the barcode string itself; EditForm needs a non-null model, which
         // the empty default provides.
-        builder.AddAttribute(1, "Model", (object)Barcode);
+        builder.AddAttribute(1, "Model", Barcode);
         builder.AddAttribute(2, "ChildContent", (RenderFragment<EditContext>)(context => content =>
         {
             content.OpenComponent<InputText>(3);
