@@ -42,9 +42,9 @@ public class MainLayout : LayoutComponentBase
         // The flag is set and pushed to the UI before the request is awaited, so the spinner is
         // visible for the whole sync.
         isSyncing = true;
-        await this.InvokeAsync(() =>
+        await InvokeAsync(() =>
         {
-            this.StateHasChanged();
+            StateHasChanged();
         });
 
 
@@ -74,9 +74,9 @@ public class MainLayout : LayoutComponentBase
             // its idle state after every attempt.
             isSyncing = false;
 
-            await this.InvokeAsync(() =>
+            await InvokeAsync(() =>
             {
-                this.StateHasChanged();
+                StateHasChanged();
             });
         }
     }
@@ -100,8 +100,8 @@ public class MainLayout : LayoutComponentBase
         BeepService.KeyBeep();
         // zodat de data wordt geinitialiseerd.
         Thread.Sleep(2000);
-        this.OnInitialized();
-        this.StateHasChanged();
+        OnInitialized();
+        StateHasChanged();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
