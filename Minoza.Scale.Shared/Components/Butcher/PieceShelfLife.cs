@@ -27,5 +27,5 @@ public static class PieceShelfLife
     }
 
     /// <summary>True when the piece's shelf-life date is already in the past.</summary>
-    public static bool IsExpired(Voorraad piece) => piece.Tht is { } th && th.Date < DateTime.Today;
+    public static bool IsExpired(Voorraad piece) => piece.Tht is { } bestBefore && bestBefore.Date < DateTime.Today;
 }

@@ -51,12 +51,12 @@ public class SaveManualAnimalRequestHandler(IDbConnectionFactory dbConnectionFac
         }
 
         if (!batch.Boeren.Any(i => i.BoerId == farmer.Id)) {
-            var farmerRel = new BatchBoer {
+            var batchFarmer = new BatchBoer {
                 Batch = batch,
                 Boer = farmer
             };
-            batch.Boeren.Add(farmerRel);
-            con.BatchBoer.Add(farmerRel);
+            batch.Boeren.Add(batchFarmer);
+            con.BatchBoer.Add(batchFarmer);
         }
 
         var animal = batch.Id == 0

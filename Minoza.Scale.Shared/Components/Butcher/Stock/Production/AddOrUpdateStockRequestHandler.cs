@@ -60,12 +60,12 @@ namespace Minoza.Scale.Shared.Components.Butcher.Stock.Production
 				*/
 				if (newStock.Status == VoorraadStatus.Sales)
 				{
-					var prevBatches = await con.Voorrraad.Where(i => i.Status == VoorraadStatus.Sales && i.Product.Id == newStock.Product.Id)
+					var counterPieces = await con.Voorrraad.Where(i => i.Status == VoorraadStatus.Sales && i.Product.Id == newStock.Product.Id)
 						.ToListAsync(cancellationToken: cancellationToken);
-					foreach (var prevBatch in prevBatches)
+					foreach (var counterPiece in counterPieces)
 					{ 
-						prevBatch.Status = VoorraadStatus.Expired;
-						prevBatch.MutatieTijd = now;
+						counterPiece.Status = VoorraadStatus.Expired;
+						counterPiece.MutatieTijd = now;
 					}
 				}
 

@@ -56,13 +56,13 @@ public class GetOpenDeliveriesRequestHandler(IDbConnectionFactory dbConnectionFa
                 .OrderBy(r => r.Id)
                 .Select(r =>
                 {
-                    var rec = received.FirstOrDefault(x => x.LineId == r.Id);
+                    var receivedForLine = received.FirstOrDefault(x => x.LineId == r.Id);
 
                     return new ReceiptLine
                     {
                         Line = r,
-                        ReceivedWeight = rec?.Weight ?? 0m,
-                        ReceivedPieces = rec?.Pieces ?? 0
+                        ReceivedWeight = receivedForLine?.Weight ?? 0m,
+                        ReceivedPieces = receivedForLine?.Pieces ?? 0
                     };
                 }).ToList()
         }).ToList();

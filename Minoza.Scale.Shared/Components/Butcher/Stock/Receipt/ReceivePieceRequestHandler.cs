@@ -44,8 +44,8 @@ public class ReceivePieceRequestHandler : IRequestHandler<ReceivePieceRequest, V
                     int supplierId = line.Levering.LeverancierId.Value;
                     if (!string.IsNullOrEmpty(line.LeverancierPlu))
                     {
-                        LeverancierArtikel entity = await con.LeverancierArtikelen.FirstOrDefaultAsync(i => i.LeverancierId == supplierId && i.LeverancierPlu == line.LeverancierPlu, cancellationToken);
-                        if (entity == null)
+                        LeverancierArtikel supplierArticle = await con.LeverancierArtikelen.FirstOrDefaultAsync(i => i.LeverancierId == supplierId && i.LeverancierPlu == line.LeverancierPlu, cancellationToken);
+                        if (supplierArticle == null)
                         {
                             con.LeverancierArtikelen.Add(new LeverancierArtikel
                             {
@@ -56,7 +56,7 @@ public class ReceivePieceRequestHandler : IRequestHandler<ReceivePieceRequest, V
                         }
                         else
                         {
-                            entity.ProductId = product.Id;
+                            supplierArticle.ProductId = product.Id;
                         }
                     }
                 }
