@@ -57,9 +57,7 @@ public class PrintProductionLabelHandler : IRequestHandler<PrintProductionLabel,
             if (production?.RecipeId != null)
             {
                 // Safe to unwrap because the check above already proved RecipeId has a value.
-                var recipeId = production.RecipeId.GetValueOrDefault();
-
-                recipe = await con.GetAsync<Data.Recipe>(recipeId);
+                recipe = await con.GetAsync<Data.Recipe>(production.RecipeId.GetValueOrDefault());
             }
         }
 

@@ -18,7 +18,7 @@ public class AddToStockRequestHandler : IRequestHandler<AddToStockRequest, Voorr
 
 	public async Task<Voorraad> Handle( AddToStockRequest request, CancellationToken cancellationToken)
 	{
-		if (request.Weight <= decimal.Zero)
+		if (request.Weight <= 0m)
 		{
 			throw new ArgumentOutOfRangeException(nameof(request.Weight), "Nothing on the scale");
 		}

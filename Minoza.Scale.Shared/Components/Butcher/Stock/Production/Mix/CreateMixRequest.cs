@@ -22,7 +22,7 @@ public class CreateMixRequestHandler : IRequestHandler<CreateMixRequest, Voorraa
 
     public async Task<Voorraad> Handle(CreateMixRequest request, CancellationToken cancellationToken)
     {
-        if (request.WeightKg <= decimal.Zero) throw new ArgumentOutOfRangeException("WeightKg", "Nothing on the scale");
+        if (request.WeightKg <= 0m) throw new ArgumentOutOfRangeException("WeightKg", "Nothing on the scale");
         if (request.SourceIds.Count == 0) throw new ArgumentException("Scan eerst de stukken die erin gaan");
 
         using var con = _dbConnectionFactory.CreateButcherConnection();
