@@ -130,10 +130,10 @@ public partial class LabelRenderer
         DrawText(ctx, prepared, Font(layout.PreparedFont, FontStyle.Regular), Margin, y, Width - 2 * Margin);
         if (!string.IsNullOrWhiteSpace(content.EmployeeInitials))
         {
-            var initials = Font(layout.PreparedFont, FontStyle.Bold);
+            var initialsFont = Font(layout.PreparedFont, FontStyle.Bold);
             var text = content.EmployeeInitials.ToUpperInvariant();
-            var textWidth = Measure(text, initials, Width).Width;
-            DrawText(ctx, text, initials, Width - Margin - textWidth, y, textWidth + 4);
+            var textWidth = Measure(text, initialsFont, Width).Width;
+            DrawText(ctx, text, initialsFont, Width - Margin - textWidth, y, textWidth + 4);
         }
         return y + layout.PreparedLine;
     }
