@@ -244,7 +244,7 @@ public class UcWeightService : WeightService
             {
                 // matches[1] is the weight, matches[2] the tarra weight
                 var divider = _options.ScaleType == ScaleType.UcCddtM ? 100 : 1000;
-                var nettDivider = _options.ScaleType == ScaleType.UcCddtM ? 10 : 1;
+                var nettFactor = _options.ScaleType == ScaleType.UcCddtM ? 10 : 1;
 
                 // nl-NL uses the comma as decimal sign and the dot as group separator, so a dot
                 // matched by WeightRegex does not act as a decimal point; a failed parse leaves 0.
@@ -252,7 +252,7 @@ public class UcWeightService : WeightService
                 decimal.TryParse(matches[2].Value, NumberStyles.Number, DutchCulture, out var tarra);
 
                 WeightData.Weight = weight / divider;
-                WeightData.NettWeight = weight * nettDivider;
+                WeightData.NettWeight = weight * nettFactor;
                 WeightData.Tarra = tarra / divider;
             }
 
