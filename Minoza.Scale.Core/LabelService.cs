@@ -80,7 +80,7 @@ public class LabelService
                         break;
 
                     case ItemType.Code2d:
-                        var writer = new ZXing.ImageSharp.BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
+                        var writer = new ZXing.ImageSharp.BarcodeWriter<Rgba32>
                         {
                             Format = BarcodeFormat.QR_CODE,
                             Options = { Margin = 0, Height = labelItem.Height, Width = labelItem.Width }
@@ -154,7 +154,7 @@ public class LabelService
             1,
             labelItem.Height - (int)Math.Ceiling(textSize.Height) - 2);
 
-        var barcodeWriter = new ZXing.ImageSharp.BarcodeWriter<SixLabors.ImageSharp.PixelFormats.Rgba32>
+        var barcodeWriter = new ZXing.ImageSharp.BarcodeWriter<Rgba32>
         {
             Format = format,
             Options = new EncodingOptions
@@ -172,7 +172,7 @@ public class LabelService
 
         var textOptions = new RichTextOptions(font)
         {
-            Origin = new SixLabors.ImageSharp.PointF(origin.X + (barcodeImg.Width / 2f), origin.Y + barcodeHeight + 2),
+            Origin = new PointF(origin.X + (barcodeImg.Width / 2f), origin.Y + barcodeHeight + 2),
             HorizontalAlignment = HorizontalAlignment.Center
         };
 
