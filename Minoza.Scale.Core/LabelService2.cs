@@ -113,11 +113,11 @@ public class LabelService2
         if (string.IsNullOrEmpty(html)) return string.Empty;
         var lineBreakRegex = new Regex(@"<(br|BR)\s{0,1}\/{0,1}>", RegexOptions.Multiline);
         var stripFormattingRegex = new Regex(@"<[^>]*(>|$)", RegexOptions.Multiline);
-        var lineBreakRegex2 = new Regex(@"(>|$)(\W|\n|\r)+<", RegexOptions.Multiline);
+        var tagWhiteSpaceRegex = new Regex(@"(>|$)(\W|\n|\r)+<", RegexOptions.Multiline);
         var paragraphBreakRegex = new Regex(@"<(p|P)\s{0,1}\/{0,1}>", RegexOptions.Multiline);
         string text = html;
         text = WebUtility.HtmlDecode(text);
-        text = lineBreakRegex2.Replace(text, "><");
+        text = tagWhiteSpaceRegex.Replace(text, "><");
         text = lineBreakRegex.Replace(text, Environment.NewLine);
         text = paragraphBreakRegex.Replace(text, Environment.NewLine);
         text = stripFormattingRegex.Replace(text, string.Empty);
