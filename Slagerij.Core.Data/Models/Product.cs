@@ -59,7 +59,7 @@ namespace Slagerij.Core.Data.Models
                 return string.Format("22{0}{1}", this.StoreWorldNumber, (price * 100).ToString("000000"));
             }
 
-            return string.Format("25{0}{1}", this.StoreWorldNumber, ((weight) * 1000).ToString("000000"));
+            return string.Format("25{0}{1}", this.StoreWorldNumber, (weight * 1000).ToString("000000"));
         }
     }
 }
